@@ -1,0 +1,12 @@
+using JalleRio.Windows.Desktop.Interfaces;
+
+namespace Lorvino.Pitch.Interfaces
+{
+    public interface IPresenterWindow : IChildWindow
+    {
+        /// <summary>
+        /// Moves this window to the screen that otherData window is not on.
+        /// </summary>
+        void SwitchScreen(IChildWindow otherWindow);
+    }
+}

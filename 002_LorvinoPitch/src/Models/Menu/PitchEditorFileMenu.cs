@@ -1,0 +1,15 @@
+using Lorvino.Pitch.Interfaces.Menu;
+using JalleRio.Windows.Core.Interfaces.Platform;
+
+namespace Lorvino.Pitch.Models.Menu
+{
+    public class PitchEditorFileMenu : PitchMenu, IPitchEditorFileMenu
+    {
+        public PitchEditorFileMenu(IPitchNewLorvinoEditorMenuItem newLorvinoMenuItem, ITranslationManager translationManager)
+            : base(translationManager.GetTranslation("FileMenu"), "fileMenu", 0)
+        {
+            // The file menu always starts with the new-document item as its first entry.
+            WritableMenuItems.Add(newLorvinoMenuItem);
+        }
+    }
+}

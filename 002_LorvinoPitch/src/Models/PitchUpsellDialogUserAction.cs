@@ -1,0 +1,11 @@
+namespace Lorvino.Pitch.Models
+{
+    /// <summary>
+    /// How the upsell dialog was closed.
+    /// </summary>
+    public enum PitchUpsellDialogUserAction
+    {
+        Close,
+        Upgrade
+    }
+}

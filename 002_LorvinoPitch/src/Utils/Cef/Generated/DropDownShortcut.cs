@@ -1,0 +1,7 @@
+namespace Lorvino.Pitch.Utils.Cef.Generated
+{
+	public class DropDownShortcut
+	{
+		public string key;
+	}
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
+using System.Runtime.Serialization.Json;
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Models.Lorvino;
+using Lorvino.Pitch.Interfaces;
+using Lorvino.Pitch.Utils.Interfaces;
+using Newtonsoft.Json;
+
+namespace Lorvino.Pitch.Utils.Cef.Generated
+{
+    /// <summary>
+    /// Takes log records from the editor as loose key-value maps.
+    /// </summary>
+    public interface ILoggerProvider : IEditorServiceProviderBase
+    {
+        Task Log(Dictionary<string, object> logRecord);
+    }
+}

@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Lorvino.Pitch.Views.Dialogs
+{
+    /// <summary>
+    /// Interaction logic for PitchLinkListView.xaml
+    /// </summary>
+    public partial class PitchLinkListView : UserControl
+    {
+        public PitchLinkListView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Selecting the whole read-only URL on focus lets the user copy it in one step.
+        /// </summary>
+        private void CopyUrlTextbox_GotFocus(object sender, RoutedEventArgs e)
+        {
+            (sender as TextBox).SelectAll();
+        }
+    }
+}
