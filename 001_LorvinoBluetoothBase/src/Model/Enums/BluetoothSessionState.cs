@@ -10,6 +10,11 @@ namespace Lorvino.Bluetooth.Base.Model.Enums
         /// attempt.
         /// </summary>
         Disabled = 4,
-        FailedToConnect = 5
+        FailedToConnect = 5,
+        ConnectionLost = 6,
+        BrokenConnection = 7,
+        TimedOut = 8,
+        BluetoothDisabled = 9,
+        NotSupported = 10
     }
 }

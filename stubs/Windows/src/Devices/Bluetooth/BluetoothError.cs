@@ -1,0 +1,10 @@
+// Stand-in for the WinRT Bluetooth LE API (Windows.winmd), which exists only on Windows: it carries
+// the members that 003_LorvinoBluetooth calls, over a simulated radio and phone (see Simulation/).
+namespace Windows.Devices.Bluetooth
+{
+    public enum BluetoothError
+    {
+        Success = 0,
+        RadioNotAvailable = 1
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the WinRT Bluetooth LE API (Windows.winmd), which exists only on Windows: it carries
+// the members that 003_LorvinoBluetooth calls, over a simulated radio and phone (see Simulation/).
+namespace Windows.Storage.Streams
+{
+    internal sealed class ByteBuffer : IBuffer
+    {
+        public ByteBuffer(byte[] bytes)
+        {
+            Bytes = bytes;
+        }
+
+        public byte[] Bytes { get; }
+
+        public uint Length => (uint)Bytes.Length;
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Models;
+using Lorvino.Bluetooth.Base.Interfaces;
+using Lorvino.Bluetooth.Base.Model.Enums;
+using Lorvino.Bluetooth.Base.Model.NavigationCommands;
+using Windows.Devices.Bluetooth.Simulation;
+using Xunit;
+
+namespace Lorvino.Tests.Bluetooth
+{
+    /// <summary>
+    /// Drives the clicker plug-in as the program loads it, against the simulated phone and the
+    /// native stand-in, whose service and characteristics these are.
+    /// </summary>
+    public class BluetoothSessionTests
+    {
+        private static readonly Guid ServiceUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e10");
+        private static readonly Guid FromPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e11");
+        private static readonly Guid ToPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e12");
+        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(10);
+        private static readonly Lazy<IBluetoothSessionFactory> Factory = new Lazy<IBluetoothSessionFactory>(LoadFactory);
+        private static int lastUserId = 1000;
+
+        // As the program's BluetoothConnector does: Bluetooth/Lorvino.Bluetooth.dll, the first
+        // type that implements the factory interface.
+        private static IBluetoothSessionFactory LoadFactory()
+        {
+            var folder = Path.GetDirectoryName(typeof(BluetoothSessionTests).Assembly.Location);
+            var type = Assembly.LoadFrom(Path.Combine(folder, "Bluetooth", "Lorvino.Bluetooth.dll")).GetTypes()
+                .First(t => t.GetInterface(typeof(IBluetoothSessionFactory).FullName) != null);
+            return (IBluetoothSessionFactory)Activator.CreateInstance(type);
+        }
+
+        private static IBluetoothSession CreateSession(out SimulatedPhone phone)
+        {
+            var userId = Interlocked.Increment(ref lastUserId);
+            phone = new SimulatedPhone((ulong)userId, $"LV-{userId}-oid{userId}-3", ServiceUuid, FromPhoneUuid, ToPhoneUuid);
+            return Factory.Value.CreateSession(UserId.Create(userId.ToString()), Oid.Create("oid" + userId), 3);
+        }
+
+        private static Task<BluetoothSessionState> Next(IBluetoothSession session, BluetoothSessionState state)
+        {
+            return session.StateChanged.FirstAsync(s => s == state).Timeout(Patience).ToTask();
+        }
+
+        private static IBluetoothSession Connect(out SimulatedPhone phone)
+        {
+            var session = CreateSession(out phone);
+            var connected = Next(session, BluetoothSessionState.Connected);
+            phone.Advertise();
+            connected.Wait();
+            return session;
+        }
+
+        private static byte[] ImageOf(NavigationCommand command)
+        {
+            var image = new byte[48];
+            var pointer = Marshal.AllocHGlobal(image.Length);
+            Marshal.StructureToPtr(command.GetNativeStruct(), pointer, false);
+            Marshal.Copy(pointer, image, 0, image.Length);
+            Marshal.FreeHGlobal(pointer);
+            return image;
+        }
+
+        private static void SendInChunks(SimulatedPhone phone, byte[] image)
+        {
+            for (var offset = 0; offset < image.Length; offset += 20)
+            {
+                phone.Notify(FromPhoneUuid, image.Skip(offset).Take(20).ToArray());
+            }
+        }
+
+        [Fact]
+        public void ACommandThePhoneSendsInChunksArrivesWhole()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var sent = new GoToPathCommand(5, 6);
+                var received = session.NavigationCommandRequested.FirstAsync().Timeout(Patience).ToTask();
+
+                SendInChunks(phone, ImageOf(sent));
+
+                Assert.Equal<NavigationCommand>(sent, received.Result);
+            }
+        }
+
+        [Fact]
+        public void ACommandTheProgramSendsReachesThePhone()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var chunks = new BlockingCollection<byte[]>();
+                phone.WriteReceived += (uuid, chunk) => chunks.Add(uuid == ToPhoneUuid ? chunk : null);
+                var command = new MoveCameraCommand(1.5, -2, 300, 200, 0.25);
+
+                session.SendNavigationCommand(command);
+
+                var received = new List<byte>();
+                while (received.Count < 48 && chunks.TryTake(out var chunk, Patience))
+                {
+                    Assert.InRange(chunk.Length, 1, 20);
+                    received.AddRange(chunk);
+                }
+                Assert.Equal(ImageOf(command), received.ToArray());
+            }
+        }
+
+        [Fact]
+        public void TheSessionReportsConnectedThenConnectionLostWhenThePhoneDropsTheLink()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var lost = Next(session, BluetoothSessionState.ConnectionLost);
+
+                phone.Drop();
+
+                Assert.Equal(BluetoothSessionState.ConnectionLost, lost.Result);
+                Assert.False(session.IsBluetoothDisabled);
+            }
+        }
+
+        [Fact]
+        public void APhoneThatHangsUpBreaksTheConnection()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var broken = Next(session, BluetoothSessionState.BrokenConnection);
+
+                SendInChunks(phone, new byte[48]);
+
+                Assert.Equal(BluetoothSessionState.BrokenConnection, broken.Result);
+            }
+        }
+
+        [Fact]
+        public void WithTheRadioOffBeforeAnyConnectionTheSessionTimesOut()
+        {
+            BluetoothSimulation.RadioOn = false;
+            try
+            {
+                using (var session = CreateSession(out _))
+                {
+                    Assert.Equal(BluetoothSessionState.TimedOut, Next(session, BluetoothSessionState.TimedOut).Result);
+                    Assert.True(session.IsBluetoothDisabled);
+                }
+            }
+            finally
+            {
+                BluetoothSimulation.RadioOn = true;
+            }
+        }
+
+        [Fact]
+        public void DisposeUnhooksThePhoneAndASecondDisposeDoesNothing()
+        {
+            var session = Connect(out var phone);
+            var received = session.NavigationCommandRequested.FirstAsync().Timeout(TimeSpan.FromMilliseconds(500)).ToTask();
+
+            session.Dispose();
+            SendInChunks(phone, ImageOf(new FlyToOverviewCommand()));
+
+            Assert.IsType<TimeoutException>(Record.Exception(() => received.Wait()).InnerException);
+            Assert.Null(Record.Exception(() => session.Dispose()));
+        }
+    }
+}
