@@ -81,7 +81,7 @@ namespace Lorvino.Tests.Bluetooth
         }
 
         [Fact]
-        public void ACommandThePhoneSendsInChunksArrivesWhole()
+        public async Task ACommandThePhoneSendsInChunksArrivesWhole()
         {
             using (var session = Connect(out var phone))
             {
@@ -90,7 +90,7 @@ namespace Lorvino.Tests.Bluetooth
 
                 SendInChunks(phone, ImageOf(sent));
 
-                Assert.Equal<NavigationCommand>(sent, received.Result);
+                Assert.Equal<NavigationCommand>(sent, await received);
             }
         }
 
@@ -116,7 +116,7 @@ namespace Lorvino.Tests.Bluetooth
         }
 
         [Fact]
-        public void TheSessionReportsConnectedThenConnectionLostWhenThePhoneDropsTheLink()
+        public async Task TheSessionReportsConnectedThenConnectionLostWhenThePhoneDropsTheLink()
         {
             using (var session = Connect(out var phone))
             {
@@ -124,13 +124,13 @@ namespace Lorvino.Tests.Bluetooth
 
                 phone.Drop();
 
-                Assert.Equal(BluetoothSessionState.ConnectionLost, lost.Result);
+                Assert.Equal(BluetoothSessionState.ConnectionLost, await lost);
                 Assert.False(session.IsBluetoothDisabled);
             }
         }
 
         [Fact]
-        public void APhoneThatHangsUpBreaksTheConnection()
+        public async Task APhoneThatHangsUpBreaksTheConnection()
         {
             using (var session = Connect(out var phone))
             {
@@ -138,19 +138,19 @@ namespace Lorvino.Tests.Bluetooth
 
                 SendInChunks(phone, new byte[48]);
 
-                Assert.Equal(BluetoothSessionState.BrokenConnection, broken.Result);
+                Assert.Equal(BluetoothSessionState.BrokenConnection, await broken);
             }
         }
 
         [Fact]
-        public void WithTheRadioOffBeforeAnyConnectionTheSessionTimesOut()
+        public async Task WithTheRadioOffBeforeAnyConnectionTheSessionTimesOut()
         {
             BluetoothSimulation.RadioOn = false;
             try
             {
                 using (var session = CreateSession(out _))
                 {
-                    Assert.Equal(BluetoothSessionState.TimedOut, Next(session, BluetoothSessionState.TimedOut).Result);
+                    Assert.Equal(BluetoothSessionState.TimedOut, await Next(session, BluetoothSessionState.TimedOut));
                     Assert.True(session.IsBluetoothDisabled);
                 }
             }
@@ -161,7 +161,7 @@ namespace Lorvino.Tests.Bluetooth
         }
 
         [Fact]
-        public void DisposeUnhooksThePhoneAndASecondDisposeDoesNothing()
+        public async Task DisposeUnhooksThePhoneAndASecondDisposeDoesNothing()
         {
             var session = Connect(out var phone);
             var received = session.NavigationCommandRequested.FirstAsync().Timeout(TimeSpan.FromMilliseconds(500)).ToTask();
@@ -169,7 +169,7 @@ namespace Lorvino.Tests.Bluetooth
             session.Dispose();
             SendInChunks(phone, ImageOf(new FlyToOverviewCommand()));
 
-            Assert.IsType<TimeoutException>(Record.Exception(() => received.Wait()).InnerException);
+            await Assert.ThrowsAsync<TimeoutException>(() => received);
             Assert.Null(Record.Exception(() => session.Dispose()));
         }
     }

@@ -1,0 +1,12 @@
+namespace JalleRio.Windows.Common.Interfaces
+{
+    /// <summary>
+    /// Rewrites hosted media links to one canonical form.
+    /// </summary>
+    public interface IUrlRewriter
+    {
+        string RewriteToCloudFrontUrl(string url);
+
+        string UniformS3Url(string url);
+    }
+}

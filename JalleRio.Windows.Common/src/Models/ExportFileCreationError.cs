@@ -1,0 +1,7 @@
+namespace JalleRio.Windows.Common.Models
+{
+    public enum ExportFileCreationError
+    {
+        Unknown
+    }
+}

@@ -1,0 +1,21 @@
+using System.Threading;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Models;
+
+namespace JalleRio.Windows.Common.Services.Interfaces
+{
+    /// <summary>
+    /// The user's online presentations.
+    /// </summary>
+    public interface ILorvinoService
+    {
+        /// <summary>
+        /// Null when the presentation could not be created.
+        /// </summary>
+        Task<RemoteLorvinoV4> CreateRemoteLorvinoAsync(string schemaVersion, DesktopPrivacyLevel privacyLevel, CancellationToken cancellationToken = default(CancellationToken), string title = null);
+
+        Task<bool> DeleteRemoteLorvinoAsync(Oid oid);
+    }
+}

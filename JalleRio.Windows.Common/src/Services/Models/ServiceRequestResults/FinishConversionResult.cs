@@ -1,0 +1,7 @@
+namespace JalleRio.Windows.Common.Services.Models.ServiceRequestResults
+{
+    public class FinishConversionResult
+    {
+        public ConvertedMediaEntry[] MediaEntries { get; set; }
+    }
+}
