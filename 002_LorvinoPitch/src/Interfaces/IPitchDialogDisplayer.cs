@@ -50,8 +50,8 @@ namespace Lorvino.Pitch.Interfaces
         /// <summary>
         /// Creates and shows <see cref="PitchConflictResolutionDialogViewModel"/>.
         /// </summary>
-        Task<PitchConflictResolutionDialogResult> ShowLorvinoSynchronizationConflictAsync(LorvinoDescriptor lorvinoDescriptor, bool inEditorWindow, string lorvinoXmlToSave,
-            PitchLorvinoCoeditSessionState coeditSessionStateToSave);
+        Task<PitchConflictResolutionDialogResult> ShowLorvinoSynchronizationConflictAsync(LorvinoDescriptor lorvinoDescriptor, bool isInEditor, string lorvinoXmlToSave,
+            PitchLorvinoCoeditSessionState lorvinoCoeditSessionState);
 
         /// <summary>
         /// Creates and shows <see cref="PitchSaveLorvinoFailedBeforeReloadViewModel"/>.

@@ -7,6 +7,9 @@ namespace Lorvino.Pitch.Models
     {
         Cancel,
         MakeACopy,
-        DiscardLocalChanges
+        DiscardLocalChanges,
+        ResolveById,
+        OverrideRemote,
+        RefreshCremaUrl
     }
 }

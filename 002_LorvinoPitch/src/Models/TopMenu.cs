@@ -139,7 +139,7 @@ namespace Lorvino.Pitch.Models
                     IEnumerable<DropDownItem> addables = additionalMenuItem.CreateDropDownItems();
 
                     //Add subitems to sublist of parent
-                    itemList.InsertRange(additionalMenuItem.Position == WindowMenuPosition.Top ? 0 : itemList.Count, addables);
+                    itemList.InsertRange(additionalMenuItem.Position == Enums.PitchAdditionalMenuItemPosition.Top ? 0 : itemList.Count, addables);
 
                     // Save them back to the parent
                     parent.items = itemList.ToArray();

@@ -15,6 +15,7 @@ namespace Lorvino.Pitch.Models
         UpdateIsReady,
         UpdateIsInProgress,
         ShowReleaseNotesOnStartup,
-        ShowReleaseNotes
+        ShowReleaseNotes,
+        UpdateFailed
     }
 }

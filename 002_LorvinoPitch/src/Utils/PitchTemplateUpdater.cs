@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Polly;
 using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Models;
+using Lorvino.Pitch.Models.Enums;
 using Lorvino.Pitch.Models.TemplateUpdate;
 using Lorvino.Pitch.Utils.TemplateUpdate;
 using JalleRio.Windows.Common.Core.Models;

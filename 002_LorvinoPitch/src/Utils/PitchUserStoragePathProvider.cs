@@ -1,3 +1,4 @@
+using Lorvino.Pitch.Interfaces;
 namespace Lorvino.Pitch.Utils
 {
     using System.IO;

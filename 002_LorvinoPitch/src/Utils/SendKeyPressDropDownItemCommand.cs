@@ -1,6 +1,6 @@
 namespace Lorvino.Pitch.Utils
 {
-    using Lorvino.Pitch.Interfaces;
+    using global::Lorvino.Pitch.Interfaces;
 
     public class SendKeyPressDropDownItemCommand : DropDownItemCommand
     {

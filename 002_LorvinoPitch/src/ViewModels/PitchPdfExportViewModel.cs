@@ -256,6 +256,19 @@ namespace Lorvino.Pitch.ViewModels
 		}
 		public IDialogStackViewModel DialogStackViewModel => dialogStackViewModel;
 
+		/// <summary>
+		/// The export renders the presentation in an editor of its own, opened in Purchased mode,
+		/// the one mode in which the editor allows a PDF export.
+		/// </summary>
+		public void Initialize(LorvinoDescriptor lorvinoDescriptor)
+		{
+			LorvinoDescriptor = lorvinoDescriptor;
+			var exportEditorViewModel = (IPitchEditorViewModel)viewModelFactory.Create<IEditorViewModel>();
+			exportEditorViewModel.LorvinoDescriptor = lorvinoDescriptor;
+			exportEditorViewModel.OpeningMode = JalleRio.Windows.Core.Models.Enums.LorvinoOpeningMode.Purchased;
+			EditorViewModel = exportEditorViewModel;
+		}
+
 		public void Export()
 		{
 			structuredLogging.CreateLogEntry(ActionLogFieldValues.ExportPdf, ObjectLogFieldValues.PdfExport, TriggerLogFieldValues.UserClick)

@@ -3,7 +3,7 @@ using JalleRio.Windows.Common.Services.Models;
 namespace JalleRio.Windows.Common.Interfaces
 {
     /// <summary>
-    /// The signed-in user's stored account.
+    /// The signed-in user's stored account and sign-in session.
     /// </summary>
     public interface IPreferencesDataStorage
     {
@@ -16,5 +16,20 @@ namespace JalleRio.Windows.Common.Interfaces
         /// The account as JSON, the form the editor reads.
         /// </summary>
         string UserAccountJson { get; }
+
+        /// <summary>
+        /// Null when nobody is signed in.
+        /// </summary>
+        SessionData SessionData { get; }
+
+        /// <summary>
+        /// Keeps (and stores) the account, with its effective licence chosen.
+        /// </summary>
+        void UpdateUserAccount(UserAccount userAccount);
+
+        /// <summary>
+        /// Keeps (and stores) the sign-in session; null forgets it.
+        /// </summary>
+        void UpdateSessionData(SessionData sessionData);
     }
 }

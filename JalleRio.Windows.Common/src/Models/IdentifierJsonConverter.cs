@@ -5,14 +5,15 @@ using Newtonsoft.Json;
 namespace JalleRio.Windows.Common.Models
 {
     /// <summary>
-    /// Reads and writes an Oid or a UserId as its plain value, so the backend's "abc" or 42 and a
-    /// stored account both map to the id types. A JSON number becomes its invariant string form.
+    /// Reads and writes an Oid, a Lid or a UserId as its plain value, so the backend's "abc" or 42,
+    /// a stored account and a stored presentation descriptor all map to the id types. A JSON
+    /// number becomes its invariant string form.
     /// </summary>
     public class IdentifierJsonConverter : JsonConverter
     {
         public override bool CanConvert(Type objectType)
         {
-            return objectType == typeof(Oid) || objectType == typeof(UserId);
+            return objectType == typeof(Oid) || objectType == typeof(Lid) || objectType == typeof(UserId);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -31,6 +32,11 @@ namespace JalleRio.Windows.Common.Models
             if (objectType == typeof(Oid))
             {
                 return Oid.Create(value);
+            }
+
+            if (objectType == typeof(Lid))
+            {
+                return Lid.Create(value);
             }
 
             return UserId.Create(value);

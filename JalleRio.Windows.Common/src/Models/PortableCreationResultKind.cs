@@ -7,6 +7,7 @@ namespace JalleRio.Windows.Common.Models
     {
         CannotConvertLorvino,
         CannotProcessPdomObjects,
-        UnableToCopyPdfAssetFile
+        UnableToCopyPdfAssetFile,
+        MissingContent
     }
 }

@@ -188,6 +188,14 @@ namespace Lorvino.Tests.Common
             public UserAccount UserAccount { get; set; }
 
             public string UserAccountJson => null;
+
+            public SessionData SessionData => null;
+
+            public void UpdateUserAccount(UserAccount userAccount) => UserAccount = userAccount;
+
+            public void UpdateSessionData(SessionData sessionData)
+            {
+            }
         }
 
         private class RecordingLogger : ILogger

@@ -7,6 +7,7 @@ namespace Lorvino.Pitch.Models.Enums
     {
         Default,
         Online,
-        Upgrade
+        Upgrade,
+        Offline
     }
 }

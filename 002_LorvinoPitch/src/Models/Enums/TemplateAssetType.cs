@@ -10,6 +10,7 @@ namespace Lorvino.Pitch.Models.Enums
         Thumbnail,
         PreviewXml,
         ThemeThumbnail,
-        Media
+        Media,
+        MainAsset = Xml
     }
 }

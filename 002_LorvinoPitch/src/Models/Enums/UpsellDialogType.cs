@@ -7,6 +7,7 @@ namespace Lorvino.Pitch.Models.Enums
     {
         LiveLorvino,
         Commenting,
-        Analytics
+        Analytics,
+        PremiumFeature
     }
 }

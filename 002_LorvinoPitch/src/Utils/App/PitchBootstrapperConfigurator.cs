@@ -41,6 +41,7 @@ using Lorvino.Pitch.Utils.Sync;
 using Lorvino.Pitch.Utils.TemplateUpdate;
 using Lorvino.Pitch.Utils.UI;
 using Lorvino.Pitch.Utils.Update;
+using Lorvino.Pitch.Utils.Interfaces;
 using Lorvino.Pitch.ViewModels;
 using Lorvino.Pitch.ViewModels.Dialogs;
 using Lorvino.Pitch.ViewModels.UserControls;

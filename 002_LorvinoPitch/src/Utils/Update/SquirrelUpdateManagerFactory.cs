@@ -17,6 +17,8 @@ using JalleRio.Windows.Common.Constants;
 
 namespace Lorvino.Pitch.Utils.Update
 {
+    using File = System.IO.File;
+
     /// <summary>
     /// Builds Squirrel update managers from per-global registry URLs with hard-coded fallbacks, and
     /// handles the Squirrel install, update, uninstall and first-run events.

@@ -244,7 +244,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
                        : await dialogDisplayer.ShowLinkDetailsDialogAsync(lorvinoDescriptor, null);
 
             // Any other user action leaves the list unchanged.
-            if (result.UserAction == PitchLinkDetailsDialogUserAction.Ok)
+            if (result.UserAction == PitchLinkDetailsAction.LinkGenerated)
             {
                 var addedLink = pitchLinkDetailsFactory.GetLinkDetail(
                     lorvinoDescriptor,

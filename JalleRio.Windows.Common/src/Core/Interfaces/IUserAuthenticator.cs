@@ -31,5 +31,15 @@ namespace JalleRio.Windows.Common.Core.Interfaces
         /// Reads the user's name from the backend again, after it was changed elsewhere.
         /// </summary>
         Task RefreshUserNameAsync();
+
+        /// <summary>
+        /// Signs the user in with their email and password; false when the backend refuses.
+        /// </summary>
+        Task<bool> LoginAsync(string email, string password);
+
+        /// <summary>
+        /// Signs the user out and forgets the stored account.
+        /// </summary>
+        Task LogoutAsync();
     }
 }

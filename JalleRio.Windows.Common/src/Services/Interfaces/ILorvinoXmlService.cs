@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
@@ -12,5 +13,8 @@ namespace JalleRio.Windows.Common.Services.Interfaces
         /// <param name="compressedLorvinoXml">The XML zlib-compressed and Base64-encoded.</param>
         /// <returns>The backend's answer body.</returns>
         Task<ServiceRequestResult<string>> UploadLorvinoXmlAsync(Oid oid, string compressedLorvinoXml);
+
+        /// <returns>The presentation's current XML (plain text).</returns>
+        Task<ServiceRequestResult<string>> DownloadLorvinoXmlAsync(Oid oid, CancellationToken cancellationToken);
     }
 }

@@ -1,10 +1,21 @@
+using System.Threading.Tasks;
+
 namespace JalleRio.Windows.Common.Services.Interfaces
 {
     /// <summary>
-    /// The user's settings kept online. The first commit only passes it on and calls none of its
-    /// members.
+    /// The user's settings kept online (the editor user settings storage reads and writes them).
     /// </summary>
     public interface IUserSettingsService
     {
+        /// <summary>
+        /// The settings document as JSON (<c>{"boolean_settings": {...}, ...}</c>); null when it
+        /// could not be fetched.
+        /// </summary>
+        Task<string> GetUserSettingsAsync();
+
+        /// <summary>
+        /// Stores one boolean setting; false when the server did not take it.
+        /// </summary>
+        Task<bool> SetBooleanSettingAsync(string key, bool value);
     }
 }

@@ -5,6 +5,8 @@ namespace JalleRio.Windows.Common.Services.Models
     /// </summary>
     public class LicenseOrganization
     {
+        public string Id { get; set; }
+
         public bool IsAdmin { get; set; }
 
         public string GroupAdminEmail { get; set; }

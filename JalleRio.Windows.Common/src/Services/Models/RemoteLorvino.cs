@@ -1,4 +1,6 @@
 using System;
+using JalleRio.Windows.Common.Models;
+using Newtonsoft.Json;
 
 namespace JalleRio.Windows.Common.Services.Models
 {
@@ -7,6 +9,19 @@ namespace JalleRio.Windows.Common.Services.Models
     /// </summary>
     public class RemoteLorvino
     {
+        [JsonConverter(typeof(IdentifierJsonConverter))]
+        public Oid Oid { get; set; }
+
+        [JsonConverter(typeof(IdentifierJsonConverter))]
+        public UserId OwnerId { get; set; }
+
+        public string Title { get; set; }
+
+        /// <summary>
+        /// Whether the user may edit it (owner or editor collaborator).
+        /// </summary>
+        public bool CanEdit { get; set; }
+
         /// <summary>
         /// The content hash of the online copy.
         /// </summary>

@@ -1,10 +1,12 @@
 namespace JalleRio.Windows.Common.Services.Models
 {
     /// <summary>
-    /// The sign-in session the preferences storage streams to its observers. The first commit
-    /// reads none of its members.
+    /// A sign-in session: the tokens the backend issued for it.
     /// </summary>
     public class SessionData
     {
+        public string SessionToken { get; set; }
+
+        public string CsrfToken { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace Lorvino.Pitch.Utils.Cef.Generated
         NO_CONVERSION,
         CONVERSION_RESULT_REQUIRED,
         LAZY_CONVERSION,
+        NONE = NO_CONVERSION,
     }
 }

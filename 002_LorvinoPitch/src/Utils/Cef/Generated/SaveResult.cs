@@ -7,6 +7,7 @@ namespace Lorvino.Pitch.Utils.Cef.Generated
     {
         Success,
         Error,
-        ErrorExternalEdit
+        ErrorExternalEdit,
+        FailWithUploadAttempt
     }
 }

@@ -43,6 +43,7 @@ namespace JalleRio.Windows.Common.Logging.Models.LogFields
         GetStartedPopopClose,
         SaveConflictResolutionDialog,
         TemplateSyncProgressDialog,
+        TermsOfUseDialog,
         OrgTemplate,
         templates_list,
         JsLoadedAllAssets,

@@ -5,6 +5,11 @@ namespace JalleRio.Windows.Common.Services.Models.Share
     /// </summary>
     public class PitchLorvinoCollaborator : SimplePitchLorvinoCollaborator
     {
+        /// <summary>
+        /// The address the person was invited with; it identifies them on the list.
+        /// </summary>
+        public string Email { get; set; }
+
         public bool IsCurrentUser { get; set; }
 
         public bool IsOwner { get; set; }

@@ -1,0 +1,15 @@
+using System.Threading;
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Models.Lorvino;
+
+namespace JalleRio.Windows.Common.Interfaces
+{
+    /// <summary>
+    /// The user's online folders.
+    /// </summary>
+    public interface IFolderStore
+    {
+        /// <summary>Puts the online presentation into the folder it was assigned to, if any.</summary>
+        Task AddLorvinoToFolderIfAssignedAsync(LorvinoDescriptor lorvinoDescriptor, CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalleRio.Windows.Core.Interfaces.Lorvino
+{
+    /// <summary>Processes presentation XML (only registered by the first commit).</summary>
+    public interface ILorvinoXmlProcessor
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace JalleRio.Windows.Core.Models.Enums
+{
+    /// <summary>
+    /// How the licence expiration dialog was left.
+    /// </summary>
+    public enum LicenseDialogUserAction
+    {
+        Close,
+        GotoLorvino
+    }
+}

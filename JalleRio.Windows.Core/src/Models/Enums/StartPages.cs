@@ -1,0 +1,10 @@
+namespace JalleRio.Windows.Core.Models.Enums
+{
+    /// <summary>
+    /// The first page of the start screen.
+    /// </summary>
+    public enum StartPages
+    {
+        LoginPage
+    }
+}

@@ -1,0 +1,16 @@
+namespace JalleRio.Windows.Core.Models
+{
+    /// <summary>
+    /// A piece of JavaScript the program runs in the editor's page, e.g.
+    /// <c>window['DesktopAPI'].triggerSave();</c>.
+    /// </summary>
+    public class JavascriptCall
+    {
+        public string Code { get; set; }
+
+        public override string ToString()
+        {
+            return Code;
+        }
+    }
+}

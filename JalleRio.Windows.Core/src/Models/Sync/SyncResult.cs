@@ -1,0 +1,15 @@
+namespace JalleRio.Windows.Core.Models.Sync
+{
+    /// <summary>
+    /// How a sync of one presentation ended.
+    /// </summary>
+    public enum SyncResult
+    {
+        Success,
+        Failed,
+        Cancelled,
+        NoSyncNeeded,
+        NotAuthenticated,
+        SkippedBecauseOffline
+    }
+}

@@ -1,0 +1,53 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Core.Interfaces.Platform;
+
+namespace JalleRio.Windows.Services.Services
+{
+    public class LorvinoService : ILorvinoService
+    {
+        private readonly IFluentRequestFactory requestFactory;
+
+        public LorvinoService(IFluentRequestFactory requestFactory)
+        {
+            this.requestFactory = requestFactory;
+        }
+
+        public async Task<RemoteLorvinoV4> CreateRemoteLorvinoAsync(string schemaVersion, DesktopPrivacyLevel privacyLevel,
+            CancellationToken cancellationToken = default(CancellationToken), string title = null)
+        {
+            var response = await requestFactory.Create(HttpMethod.Post, "api/lorvinos")
+                .WithAuth()
+                .WithJson(new { SchemaVersion = schemaVersion, Privacy = ToPrivacy(privacyLevel), Title = title })
+                .TrySendAsync(cancellationToken);
+            return response?.ReadJson<RemoteLorvinoV4>();
+        }
+
+        public async Task<bool> DeleteRemoteLorvinoAsync(Oid oid)
+        {
+            var response = await requestFactory.Create(HttpMethod.Delete, "api/lorvinos/" + LorvinoPath.Escape(oid)).WithAuth().TrySendAsync();
+            return response?.IsSuccess == true;
+        }
+
+        /// <summary>The backend's name of a level; null (the backend's default) for one it does not know.</summary>
+        private static string ToPrivacy(DesktopPrivacyLevel privacyLevel)
+        {
+            switch (privacyLevel)
+            {
+                case DesktopPrivacyLevel.OnlyLorvinoOwner:
+                    return "private";
+                case DesktopPrivacyLevel.Public:
+                    return "public";
+                case DesktopPrivacyLevel.Discoverable:
+                    return "discoverable";
+                default:
+                    return null;
+            }
+        }
+    }
+}

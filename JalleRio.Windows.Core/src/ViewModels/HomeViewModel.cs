@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using JalleRio.Windows.Common.Core.Interfaces;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Logging;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
+
+namespace JalleRio.Windows.Core.ViewModels
+{
+    /// <summary>
+    /// The home screen: one page at a time (the list of presentations by default, the settings,
+    /// details of a presentation) beside a sidebar with the filter list. Selecting a filter lists
+    /// the presentations it lets through; no selection lists the synced presentations. Also counts
+    /// the stored presentations.
+    /// </summary>
+    public abstract class HomeViewModel : Conductor<IConductorItemViewModel>.Collection.OneActive,
+        IHomeViewModel, IUploadBlocked, ISyncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer, IFilterViewModel
+    {
+        private readonly IDefaultContentViewModel defaultContentViewModel;
+        private readonly IUserAuthenticator userAuthenticator;
+        private readonly ILorvinoStore lorvinoStore;
+        private readonly ILorvinoFilterProvider lorvinoFilterProvider;
+        private readonly ISettingsViewModel settingsViewModel;
+        private readonly IPreferencesDataStorage preferencesDataStorage;
+        private readonly IProductCapabilities productCapabilities;
+        private readonly List<IDisposable> subscriptions;
+        private bool isSidebarOpen;
+        private bool isCreatingLorvinoEnabled;
+        private bool isWaitingForLogout;
+        private bool isResettingFilter;
+        private int syncedLorvinoCount;
+        private int ownedSyncedLorvinoCount;
+        private int sharedSyncedLorvinoCount;
+        private int localLorvinoCount;
+
+        protected HomeViewModel(
+            IDefaultContentViewModel defaultContentViewModel,
+            IUserAuthenticator userAuthenticator,
+            IHomeScreenLoggingHelper homeScreenLoggingHelper,
+            IUriNavigator uriNavigator,
+            ITranslationManager translationManager,
+            ILorvinoStore lorvinoStore,
+            ILorvinoDescriptorSyncManager lorvinoDescriptorSyncManager,
+            ILorvinoFilterProvider lorvinoFilterProvider,
+            ISearchTextProvider searchTextProvider,
+            ILorvinoFilterListViewModel lorvinoFilterListViewModel,
+            ISettingsViewModel settingsViewModel,
+            IPreferencesDataStorage preferencesDataStorage,
+            ISyncManager syncManager,
+            IProductCapabilities productCapabilities)
+        {
+            this.defaultContentViewModel = defaultContentViewModel;
+            this.userAuthenticator = userAuthenticator;
+            this.lorvinoStore = lorvinoStore;
+            this.lorvinoFilterProvider = lorvinoFilterProvider;
+            this.settingsViewModel = settingsViewModel;
+            this.preferencesDataStorage = preferencesDataStorage;
+            this.productCapabilities = productCapabilities;
+            Filters = lorvinoFilterListViewModel;
+
+            subscriptions = new List<IDisposable>
+            {
+                Filters.OnPropertyChanges(filters => filters.SelectedFilter).DistinctUntilChanged().Subscribe(HandleSelectedFilterChanged),
+                lorvinoFilterProvider.FilterChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected))),
+                productCapabilities.IsUploadBlockedChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(IsUploadBlocked)))
+            };
+        }
+
+        public ILorvinoFilterListViewModel Filters { get; }
+
+        public IDefaultContentViewModel DefaultContentViewModel => defaultContentViewModel;
+
+        public ISettingsViewModel SettingsViewModel => settingsViewModel;
+
+        public bool IsSidebarOpen
+        {
+            get => isSidebarOpen;
+            set => Set(ref isSidebarOpen, value);
+        }
+
+        public IObservable<bool> IsSidebarOpenObservable => this.OnPropertyChanges(home => home.IsSidebarOpen);
+
+        public bool IsCreatingLorvinoEnabled
+        {
+            get => isCreatingLorvinoEnabled;
+            set => Set(ref isCreatingLorvinoEnabled, value);
+        }
+
+        public bool IsWaitingForLogout
+        {
+            get => isWaitingForLogout;
+            private set => Set(ref isWaitingForLogout, value);
+        }
+
+        /// <summary>
+        /// True while the synced presentations are listed: no filter selected, no search running
+        /// and the list shown.
+        /// </summary>
+        public virtual bool IsSyncedPrezisNodeSelected => Filters.SelectedFilter == null
+                                                          && !lorvinoFilterProvider.CurrentFilter.IsSearching
+                                                          && IsDefaultViewModel(ActiveItem);
+
+        public bool IsUploadBlocked => productCapabilities.IsUploadBlocked;
+
+        public int SyncedLorvinoCount
+        {
+            get => syncedLorvinoCount;
+            set => Set(ref syncedLorvinoCount, value);
+        }
+
+        public int OwnedSyncedLorvinoCount
+        {
+            get => ownedSyncedLorvinoCount;
+            set => Set(ref ownedSyncedLorvinoCount, value);
+        }
+
+        public int SharedSyncedLorvinoCount
+        {
+            get => sharedSyncedLorvinoCount;
+            set => Set(ref sharedSyncedLorvinoCount, value);
+        }
+
+        public int LocalLorvinoCount
+        {
+            get => localLorvinoCount;
+            set => Set(ref localLorvinoCount, value);
+        }
+
+        public void ToggleSidebar()
+        {
+            IsSidebarOpen = !IsSidebarOpen;
+        }
+
+        public void ActivateViewModel(IConductorItemViewModel viewModel)
+        {
+            ActivateItemAsync(viewModel).Forget();
+        }
+
+        public void ActivateDefaultContentViewModel()
+        {
+            ActivateViewModel(defaultContentViewModel);
+        }
+
+        public void ShowSettings()
+        {
+            ActivateViewModel(settingsViewModel);
+        }
+
+        public bool IsDefaultViewModel(IConductorItemViewModel viewModel)
+        {
+            return viewModel != null && ReferenceEquals(viewModel, defaultContentViewModel);
+        }
+
+        /// <summary>
+        /// Signs the user out; <see cref="IsWaitingForLogout"/> is true meanwhile.
+        /// </summary>
+        public async void Logout()
+        {
+            if (IsWaitingForLogout)
+            {
+                return;
+            }
+
+            IsWaitingForLogout = true;
+            try
+            {
+                ResetFilter();
+                await userAuthenticator.LogoutAsync();
+            }
+            finally
+            {
+                IsWaitingForLogout = false;
+            }
+        }
+
+        public void ShowSyncedPrezis()
+        {
+            SyncedPrezisSelected();
+        }
+
+        /// <summary>
+        /// The synced presentations node was chosen: the filter and the search are cleared and the
+        /// list is shown.
+        /// </summary>
+        public virtual void SyncedPrezisSelected()
+        {
+            ResetFilter();
+            ActivateDefaultContentViewModel();
+            NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected));
+        }
+
+        /// <summary>
+        /// Recounts the stored presentations: synced ones (owned by the user or shared with them)
+        /// and local ones.
+        /// </summary>
+        public void UpdateLorvinoCounts(IEnumerable<LorvinoDescriptor> lorvinoDescriptors)
+        {
+            var descriptors = lorvinoDescriptors.ToList();
+            var userId = preferencesDataStorage.UserAccount?.UserId;
+            var synced = descriptors.Where(descriptor => !descriptor.IsCurrentlyLocal()).ToList();
+
+            SyncedLorvinoCount = synced.Count;
+            OwnedSyncedLorvinoCount = synced.Count(descriptor => userId != null && descriptor.OwnerId == userId);
+            SharedSyncedLorvinoCount = SyncedLorvinoCount - OwnedSyncedLorvinoCount;
+            LocalLorvinoCount = descriptors.Count - synced.Count;
+        }
+
+        public virtual void Dispose()
+        {
+            subscriptions.DisposeAll();
+            subscriptions.Clear();
+        }
+
+        /// <summary>
+        /// The filter list's selection changed: the list is shown with the new filter.
+        /// </summary>
+        protected virtual void HandleSelectedFilterChanged(ILorvinoFilterViewModel filter)
+        {
+            if (filter == null)
+            {
+                lorvinoFilterProvider.ShowSyncedPrezis();
+            }
+            else
+            {
+                lorvinoFilterProvider.ChangeFilter(filter.Filter, filter.Name);
+            }
+
+            if (!isResettingFilter)
+            {
+                ActivateDefaultContentViewModel();
+            }
+        }
+
+        /// <summary>
+        /// Clears the filter selection and the search, without changing the page shown.
+        /// </summary>
+        protected void ResetFilter()
+        {
+            isResettingFilter = true;
+            try
+            {
+                Filters.SelectedFilter = null;
+                lorvinoFilterProvider.ShowSyncedPrezis();
+            }
+            finally
+            {
+                isResettingFilter = false;
+            }
+        }
+
+        /// <summary>
+        /// Runs after a page has been shown.
+        /// </summary>
+        protected virtual void AfterActivationProcessed(IConductorItemViewModel item)
+        {
+        }
+
+        protected override void OnActivationProcessed(IConductorItemViewModel item, bool success)
+        {
+            base.OnActivationProcessed(item, success);
+            if (success)
+            {
+                NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected));
+                AfterActivationProcessed(item);
+            }
+        }
+
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
+        {
+            await base.OnInitializeAsync(cancellationToken);
+            var descriptors = lorvinoStore.LorvinoDescriptors.Count > 0
+                ? lorvinoStore.LorvinoDescriptors
+                : await lorvinoStore.LoadLorvinoDescriptorsAsync();
+            UpdateLorvinoCounts(descriptors);
+            ActivateDefaultContentViewModel();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace JalleRio.Windows.Core.ViewModels.Interfaces
+{
+    /// <summary>
+    /// Asks for which systems a presentation is exported as a portable copy.
+    /// </summary>
+    public interface IExportPresentationDialogViewModel
+    {
+        string LorvinoTitle { get; }
+
+        bool IsWindowsSelected { get; set; }
+
+        bool IsMacSelected { get; set; }
+
+        void Export();
+    }
+}

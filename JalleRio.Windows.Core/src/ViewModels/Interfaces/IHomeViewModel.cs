@@ -1,0 +1,23 @@
+using System;
+using Caliburn.Micro;
+
+namespace JalleRio.Windows.Core.ViewModels.Interfaces
+{
+    /// <summary>
+    /// The home screen shown after sign-in.
+    /// </summary>
+    public interface IHomeViewModel : IScreen, IDisposable
+    {
+        bool IsSidebarOpen { get; set; }
+
+        IObservable<bool> IsSidebarOpenObservable { get; }
+
+        bool IsWaitingForLogout { get; }
+
+        void ShowSettings();
+
+        void ActivateDefaultContentViewModel();
+
+        void Logout();
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.ViewModels.Factory;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
+
+namespace JalleRio.Windows.Core.ViewModels
+{
+    /// <summary>
+    /// The home screen's default page: a card for each stored presentation, shown or hidden by the
+    /// current filter and search.
+    /// </summary>
+    public class LorvinoListViewModel : ConductorItemBase, IDefaultContentViewModel, ILorvinoListViewModel, IDisposable
+    {
+        private readonly ILorvinoStore lorvinoStore;
+        private readonly IObjectFactory<ILorvinoCardViewModel, LorvinoCardViewModelCreationArgs> lorvinoCardFactory;
+        private readonly ITranslationManager translationManager;
+        private readonly IDisposable filterSubscription;
+
+        public LorvinoListViewModel(
+            ILorvinoStore lorvinoStore,
+            ISynchronizedLorvinoCardViewModelCollection lorvinoCards,
+            IObjectFactory<ILorvinoCardViewModel, LorvinoCardViewModelCreationArgs> lorvinoCardFactory,
+            ILorvinoFilterProvider lorvinoFilterProvider,
+            ITranslationManager translationManager)
+        {
+            this.lorvinoStore = lorvinoStore;
+            this.lorvinoCardFactory = lorvinoCardFactory;
+            this.translationManager = translationManager;
+            LorvinoThumbnailItems = lorvinoCards;
+            filterSubscription = lorvinoFilterProvider.FilterChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(NoResultInAppMessageText)));
+        }
+
+        public ISynchronizedLorvinoCardViewModelCollection LorvinoThumbnailItems { get; }
+
+        /// <summary>
+        /// The message shown when no card is shown; null while some are.
+        /// </summary>
+        public string NoResultInAppMessageText => LorvinoThumbnailItems.Any(card => card.IsVisible)
+            ? null
+            : translationManager.GetTranslation("NoResultInAppMessage");
+
+        public ILorvinoCardViewModel InsertLorvinoDescriptorToBeginning(LorvinoDescriptor lorvinoDescriptor)
+        {
+            var card = lorvinoCardFactory.Create(new LorvinoCardViewModelCreationArgs(lorvinoDescriptor));
+            LorvinoThumbnailItems.InsertToBeginning(card);
+            NotifyOfPropertyChange(nameof(NoResultInAppMessageText));
+            return card;
+        }
+
+        public void RemoveLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor)
+        {
+            var card = LorvinoThumbnailItems.FirstOrDefault(candidate => candidate.LorvinoDescriptor.Lid == lorvinoDescriptor.Lid);
+            if (card == null)
+            {
+                return;
+            }
+
+            LorvinoThumbnailItems.Remove(card);
+            card.Dispose();
+            NotifyOfPropertyChange(nameof(NoResultInAppMessageText));
+        }
+
+        public void Dispose()
+        {
+            filterSubscription.Dispose();
+            foreach (var card in LorvinoThumbnailItems.ToList())
+            {
+                card.Dispose();
+            }
+
+            LorvinoThumbnailItems.Clear();
+        }
+
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
+        {
+            await base.OnInitializeAsync(cancellationToken);
+            var descriptors = lorvinoStore.LorvinoDescriptors.Count > 0
+                ? lorvinoStore.LorvinoDescriptors
+                : await lorvinoStore.LoadLorvinoDescriptorsAsync();
+            foreach (var descriptor in descriptors)
+            {
+                LorvinoThumbnailItems.AddLorvinoCard(lorvinoCardFactory.Create(new LorvinoCardViewModelCreationArgs(descriptor)));
+            }
+
+            NotifyOfPropertyChange(nameof(NoResultInAppMessageText));
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
+{
+    public interface IPresenterViewResourceHandler : ICefResourceHandler
+    {
+    }
+}

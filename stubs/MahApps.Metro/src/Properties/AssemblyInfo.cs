@@ -1,0 +1,5 @@
+// Stand-in for MahApps.Metro (not served here): maps its XAML namespace onto the stand-in controls.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://metro.mahapps.com/winfx/xaml/controls", "MahApps.Metro.Controls")]
+[assembly: XmlnsPrefix("http://metro.mahapps.com/winfx/xaml/controls", "controls")]

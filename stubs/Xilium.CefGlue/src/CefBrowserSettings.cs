@@ -1,0 +1,8 @@
+// Stand-in for Xilium.CefGlue's CefBrowserSettings (CEF is not served here): per-browser options.
+namespace Xilium.CefGlue
+{
+    public sealed class CefBrowserSettings
+    {
+        public string DefaultEncoding { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Xilium.CefGlue's CefContextMenuParams (CEF is not served here): where and on what a context menu was asked for.
+namespace Xilium.CefGlue
+{
+    public sealed class CefContextMenuParams
+    {
+        public int X { get; set; }
+        public int Y { get; set; }
+        public string LinkUrl { get; set; }
+        public string SelectionText { get; set; }
+        public bool IsEditable { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for Xilium.CefGlue's CefKeyEvent (CEF is not served here): a keyboard event as the browser reports it.
+namespace Xilium.CefGlue
+{
+    public sealed class CefKeyEvent
+    {
+        public CefKeyEventType EventType { get; set; }
+        public CefEventFlags Modifiers { get; set; }
+        /// <summary>The Windows virtual-key code.</summary>
+        public int WindowsKeyCode { get; set; }
+        public int NativeKeyCode { get; set; }
+        public bool IsSystemKey { get; set; }
+        public char Character { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for Xilium.CefGlue's CefLifeSpanHandler (CEF is not served here): the browser life-span handler base class.
+namespace Xilium.CefGlue
+{
+    public abstract class CefLifeSpanHandler
+    {
+        /// <summary>A page asks for a popup; true blocks it.</summary>
+        protected internal virtual bool OnBeforePopup(CefBrowser browser, CefFrame frame, string targetUrl, string targetFrameName,
+            CefWindowOpenDisposition targetDisposition, bool userGesture, CefPopupFeatures popupFeatures, CefWindowInfo windowInfo,
+            ref CefClient client, CefBrowserSettings settings, ref bool noJavascriptAccess)
+        {
+            return false;
+        }
+
+        protected internal virtual void OnAfterCreated(CefBrowser browser)
+        {
+        }
+
+        /// <summary>False lets the browser close its window.</summary>
+        protected internal virtual bool DoClose(CefBrowser browser)
+        {
+            return false;
+        }
+
+        protected internal virtual void OnBeforeClose(CefBrowser browser)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Xilium.CefGlue's CefWindowOpenDisposition (CEF is not served here): where a page asks a new page to open.
+namespace Xilium.CefGlue
+{
+    public enum CefWindowOpenDisposition
+    {
+        Unknown,
+        CurrentTab,
+        SingletonTab,
+        NewForegroundTab,
+        NewBackgroundTab,
+        NewPopup,
+        NewWindow,
+        SaveToDisk,
+        OffTheRecord,
+        IgnoreAction
+    }
+}
