@@ -8,7 +8,7 @@ namespace Lorvino.Pitch.Models
     /// </summary>
     public class SimpleDropDownMenu : BindableDropDownMenu<SimpleDropDownItem>
     {
-        public SimpleDropDownMenu(string header, IEnumerable<SimpleDropDownItem> menuItems)
+        public SimpleDropDownMenu(string header, params IEnumerable<SimpleDropDownItem> menuItems)
         {
             Text = header;
             NativeMenuItems = new ObservableCollection<SimpleDropDownItem>(menuItems);

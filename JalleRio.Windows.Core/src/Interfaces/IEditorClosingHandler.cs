@@ -19,6 +19,12 @@ namespace JalleRio.Windows.Core.Interfaces
 
         void TriggerEditorSave();
 
+        /// <summary>
+        /// The editor window was asked to close with changes unsaved: saves them, then closes the
+        /// window; when the save does not finish, the user goes back to the editor.
+        /// </summary>
+        void SaveBeforeClose();
+
         void GoBackToEditor();
 
         void RetrySave();

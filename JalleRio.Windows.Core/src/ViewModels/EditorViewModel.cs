@@ -231,8 +231,8 @@ namespace JalleRio.Windows.Core.ViewModels
         }
 
         /// <summary>
-        /// Closing waits for the editor's pending save (up to the closing handler's time); when
-        /// the save does not finish, the editor stays open.
+        /// With changes unsaved, the close is refused and handed to the closing handler, which
+        /// saves them and then closes the window (or goes back to the editor).
         /// </summary>
         public override void CanClose(Action<bool> callback)
         {
@@ -243,25 +243,10 @@ namespace JalleRio.Windows.Core.ViewModels
                 return;
             }
 
-            var saved = LorvinoDescriptor.LorvinoState.SaveNeededStream
-                .TakeFirstWithTimeout(saveNeeded => !saveNeeded, editorClosingHandler.TimeToWaitForSaving, schedulerHelper.TimerScheduler)
-                .Select(_ => true)
-                .Catch(Observable.Return(false))
-                .ObserveOn(schedulerHelper.UIScheduler);
-            saved.Subscribe(isSaved =>
-            {
-                if (isSaved)
-                {
-                    PerformActionBeforeClose();
-                }
-                else
-                {
-                    editorClosingHandler.GoBackToEditor();
-                }
-
-                callback(isSaved);
-            });
-            editorClosingHandler.TriggerEditorSave();
+            // The window stays open while the closing handler saves; the handler closes it once
+            // the save has finished.
+            callback(false);
+            editorClosingHandler.SaveBeforeClose();
         }
 
         public virtual void Dispose()

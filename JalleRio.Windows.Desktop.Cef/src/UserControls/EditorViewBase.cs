@@ -82,7 +82,7 @@ namespace JalleRio.Windows.Desktop.UserControls
             BrowserHost?.LorvinoCefBrowser?.ExecuteJavaScript(javascript);
         }
 
-        protected void FocusOnContent()
+        public void FocusOnContent()
         {
             Execute.OnUIThread(() =>
             {

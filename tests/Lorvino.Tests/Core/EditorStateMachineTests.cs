@@ -120,6 +120,7 @@ namespace Lorvino.Tests.Core
             public TimeSpan TimeToWaitForSaving => TimeSpan.Zero;
             public bool SaveNeeded => false;
             public void TriggerEditorSave() { }
+            public void SaveBeforeClose() { }
             public void GoBackToEditor() { }
             public void RetrySave() { }
             public event PropertyChangedEventHandler PropertyChanged;

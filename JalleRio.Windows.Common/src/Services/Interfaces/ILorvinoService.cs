@@ -17,5 +17,10 @@ namespace JalleRio.Windows.Common.Services.Interfaces
         Task<RemoteLorvinoV4> CreateRemoteLorvinoAsync(string schemaVersion, DesktopPrivacyLevel privacyLevel, CancellationToken cancellationToken = default(CancellationToken), string title = null);
 
         Task<bool> DeleteRemoteLorvinoAsync(Oid oid);
+
+        /// <summary>
+        /// Gives the online presentation a new title; false when the server refused or could not be reached.
+        /// </summary>
+        Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title);
     }
 }

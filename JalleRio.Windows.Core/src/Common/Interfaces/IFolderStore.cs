@@ -11,5 +11,8 @@ namespace JalleRio.Windows.Common.Interfaces
     {
         /// <summary>Puts the online presentation into the folder it was assigned to, if any.</summary>
         Task AddLorvinoToFolderIfAssignedAsync(LorvinoDescriptor lorvinoDescriptor, CancellationToken cancellationToken);
+
+        /// <summary>Whether the presentation was created in or added to the folder.</summary>
+        bool IsLorvinoInFolder(LorvinoDescriptor lorvinoDescriptor, string fid);
     }
 }

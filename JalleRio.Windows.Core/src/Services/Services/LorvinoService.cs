@@ -34,6 +34,15 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true;
         }
 
+        public async Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title)
+        {
+            var response = await requestFactory.Create(new HttpMethod("PATCH"), "api/lorvinos/" + LorvinoPath.Escape(oid))
+                .WithAuth()
+                .WithJson(new { Title = title })
+                .TrySendAsync();
+            return response?.IsSuccess == true;
+        }
+
         /// <summary>The backend's name of a level; null (the backend's default) for one it does not know.</summary>
         private static string ToPrivacy(DesktopPrivacyLevel privacyLevel)
         {

@@ -4,6 +4,7 @@ using System.Reactive.Linq;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.ViewModels;
 
 namespace JalleRio.Windows.Core.Utils.Lorvino
 {

@@ -28,6 +28,15 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         protected AppBootstrapper Bootstrapper { get; private set; }
 
+        /// <summary>
+        /// Loads the program's application markup. The markup compiler writes its own
+        /// InitializeComponent only for markup with content (resources, start page, events);
+        /// without content there is nothing to load.
+        /// </summary>
+        public void InitializeComponent()
+        {
+        }
+
         protected override void OnStartup(StartupEventArgs e)
         {
             // The bootstrapper handles the Startup event, so it must exist before it is raised.

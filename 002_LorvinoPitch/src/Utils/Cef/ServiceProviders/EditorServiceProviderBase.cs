@@ -38,7 +38,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public virtual void ExecuteOnUIThreadAsync(Action action)
         {
-            Execute.OnUIThreadAsync(action);
+            Execute.BeginOnUIThread(action);
         }
 
         /// <summary>
