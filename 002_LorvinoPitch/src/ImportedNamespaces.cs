@@ -35,4 +35,3 @@ namespace JalleRio.Windows.Desktop.Models { }
 namespace JalleRio.Windows.Desktop.UserControls.Menus { }
 namespace JalleRio.Windows.Desktop.Utils.Behaviors { }
 namespace JalleRio.Windows.Desktop.Utils.CEF.SmartResourceLoader.Context { }
-namespace JalleRio.Windows.Desktop.Utils.Platform { }
