@@ -260,7 +260,7 @@ namespace Lorvino.Backend
                 {
                     return Json(new JArray(lorvinos.Values.Where(item => item.RoleOf(user) != null).Select(item => new JObject
                     {
-                        ["Oid"] = item.Oid, ["OwnerId"] = item.Owner.Id, ["Title"] = item.Title, ["Schema"] = item.Schema,
+                        ["Oid"] = item.Oid, ["OwnerId"] = item.Owner.Id, ["Title"] = item.Title, ["Schema"] = item.Schema, ["Privacy"] = item.Privacy,
                         ["CanEdit"] = item.RoleOf(user) == "owner" || item.RoleOf(user) == "editor", ["PitchHash"] = Hash(item.Xml),
                         ["ModifiedAt"] = ToBudapestTime(item.ModifiedAt).ToString("yyyy-MM-ddTHH:mm:ss")
                     })));
@@ -286,9 +286,10 @@ namespace Lorvino.Backend
             {
                 case "DELETE":
                     return role == "owner" && lorvinos.Remove(lorvino.Oid) ? Status(204) : Status(403);
-                case "PATCH":
-                    lorvino.Title = canEdit ? (string)json["Title"] : lorvino.Title;
-                    return Status(canEdit ? 204 : 403);
+                case "PATCH" when canEdit:
+                    lorvino.Title = json["Title"] != null ? (string)json["Title"] : lorvino.Title;
+                    lorvino.Privacy = (string)json["Privacy"] ?? lorvino.Privacy;
+                    return Status(204);
                 case "xml" when method == "GET":
                     return lorvino.Xml == null ? Status(404) : new Reply { Status = 200, Body = Encoding.UTF8.GetBytes(lorvino.Xml), ContentType = "text/xml; charset=utf-8" };
                 case "xml" when canEdit:
@@ -338,33 +339,43 @@ namespace Lorvino.Backend
             return new JObject { ["IsSuccessful"] = merged, ["LorvinoXml"] = lorvino.Xml, ["Hash"] = Hash(lorvino.Xml), ["SyncInfo"] = lorvino.SyncInfo };
         }
 
-        /// <summary>Owners and editors may invite and remove anyone; others see the list only.</summary>
+        /// <summary>
+        /// Each person's rights follow from their role (owner and editor: all; commenter: comment and view; viewer: view). One
+        /// may invite to a role one holds the right of, remove anyone with the right to edit, and always remove oneself.
+        /// </summary>
         private Reply Collaborators(string method, string[] route, JObject json, Lorvino lorvino, User user)
         {
-            var mayInvite = lorvino.RoleOf(user) == "owner" || lorvino.RoleOf(user) == "editor";
+            bool May(User person, string right) => lorvino.RoleOf(person) is string role &&
+                (role == "owner" || role == "editor" || role == right || right == "viewer");
             if (method == "GET")
             {
                 return Json(new JArray(new[] { lorvino.Owner }.Concat(lorvino.Roles.Keys.Select(email => users[email])).Select(person => new JObject
                 {
                     ["Email"] = person.Email, ["FirstName"] = person.FirstName, ["LastName"] = person.LastName, ["Name"] = person.Name,
                     ["IsOwner"] = person == lorvino.Owner, ["IsCurrentUser"] = person == user,
-                    ["CanView"] = person == user && mayInvite, ["CanEdit"] = person == user && mayInvite, ["CanComment"] = person == user && mayInvite
+                    ["CanView"] = May(person, "viewer"), ["CanEdit"] = May(person, "editor"), ["CanComment"] = May(person, "commenter")
                 })));
-            }
-
-            if (!mayInvite)
-            {
-                return Status(403);
             }
 
             if (method == "DELETE")
             {
-                return Status(users.TryGetValue(route[3], out var removed) && lorvino.Roles.Remove(removed.Email) ? 204 : 404);
+                var known = users.TryGetValue(route[3], out var removed);
+                return !May(user, "editor") && removed != user ? Status(403) : Status(known && lorvino.Roles.Remove(removed.Email) ? 204 : 404);
+            }
+
+            if (!May(user, (string)json["Role"] ?? ""))
+            {
+                return Status(403);
             }
 
             if (!users.TryGetValue((string)json["Email"] ?? "", out var invited))
             {
                 return Json(new JObject { ["Result"] = "UserNotLorvinoUser" });
+            }
+
+            if ((string)json["Role"] == "commenter")
+            {
+                return Json(new JObject { ["Result"] = "NoProPermission" }); // inviting commenters is licensed; every licence has expired
             }
 
             if (invited != lorvino.Owner)

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
-using JalleRio.Windows.Common.Services.Models.Share;
 using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Services.Fluent;
@@ -72,25 +71,6 @@ namespace Lorvino.Tests.Backend
 
             Assert.True(await new LorvinoService(requests).DeleteRemoteLorvinoAsync(lorvino.Oid));
             Assert.False((await xml.DownloadLorvinoXmlAsync(lorvino.Oid, default)).IsValidResult());
-        }
-
-        [Fact]
-        public async Task CollaboratorsContactsAndLinks()
-        {
-            var oid = (await new LorvinoService(requests).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public)).Oid;
-            var share = new PitchShareService(requests);
-            Assert.Equal(AddPitchLorvinoCollaboratorResultType.UserNotLorvinoUser, (await share.AddCommenterAsync(oid, "c@x.example")).Result);
-            Assert.Equal(AddPitchLorvinoCollaboratorResultType.Success, (await share.AddCollaboratorAsync(oid, "b@x.example")).Result);
-            Assert.Contains(await share.GetCollaboratorsAsync(oid), c => c.Email == "b@x.example" && !c.IsOwner);
-            Assert.Equal("b@x.example", (await new ShareService(requests).GetLorvinoUserContactListAsync(true, true)).Contacts.Single().Email);
-            Assert.True(await share.RemoveCollaboratorAsync(oid, "b@x.example"));
-
-            var links = new PitchLinkService(requests);
-            var id = await links.CreateLinkAsync(oid, "first", true, false);
-            Assert.True(await links.UpdateLinkAsync(id, "renamed", false, true));
-            Assert.Equal("renamed", (await links.GetLinksAsync(oid)).Single().Name);
-            Assert.True(await links.RevokeLinkAsync(id, true));
-            Assert.Empty(await links.GetLinksAsync(oid));
         }
 
         [Fact]

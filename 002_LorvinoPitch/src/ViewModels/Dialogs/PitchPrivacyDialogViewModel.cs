@@ -1,8 +1,8 @@
-using System;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -21,6 +21,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
     public class PitchPrivacyDialogViewModel : DialogViewModelBase<PitchPrivacyDialogResult, PitchPrivacyUserAction>, IPitchPrivacyDialogViewModel
     {
         private readonly IConnectionHealthChecker connectionHealthChecker;
+        private readonly ILorvinoService lorvinoService;
         private LorvinoDescriptor lorvinoDescriptor;
         private bool showInEditorWindow;
         private bool initializing;
@@ -30,10 +31,12 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         private string title;
         private OnlinePrivacyLevels privacySetting;
 
-        public PitchPrivacyDialogViewModel(ILocalizationManager localizationManager, IConnectionHealthChecker connectionHealthChecker)
+        public PitchPrivacyDialogViewModel(ILocalizationManager localizationManager, IConnectionHealthChecker connectionHealthChecker,
+            ILorvinoService lorvinoService)
             : base(localizationManager)
         {
             this.connectionHealthChecker = connectionHealthChecker;
+            this.lorvinoService = lorvinoService;
         }
 
         public override WindowId ParentWindowId => showInEditorWindow
@@ -139,15 +142,13 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
                 return;
             }
 
-            try
+            var privacyLevel = newPrivacy == OnlinePrivacyLevels.Private ? DesktopPrivacyLevel.OnlyLorvinoOwner : DesktopPrivacyLevel.Public;
+            if (await lorvinoService.ChangePrivacyAsync(lorvinoDescriptor.Oid, privacyLevel))
             {
-                await ChangeOnlinePrivacyAsync(newPrivacy);
                 PrivacySetting = newPrivacy;
-                lorvinoDescriptor.PrivacyLevel = newPrivacy == OnlinePrivacyLevels.Private
-                    ? DesktopPrivacyLevel.OnlyLorvinoOwner
-                    : DesktopPrivacyLevel.Public;
+                lorvinoDescriptor.PrivacyLevel = privacyLevel;
             }
-            catch (Exception)
+            else
             {
                 FailedToModifyVisible = true;
             }
@@ -160,14 +161,6 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 
         protected override void InitializeUI()
         {
-        }
-
-        /// <summary>
-        /// No backend call changes the privacy of an online copy yet (privacy job).
-        /// </summary>
-        protected virtual Task ChangeOnlinePrivacyAsync(OnlinePrivacyLevels newPrivacy)
-        {
-            throw new NotImplementedException();
         }
 
         private static OnlinePrivacyLevels? ToOnlinePrivacyLevel(DesktopPrivacyLevel privacyLevel)

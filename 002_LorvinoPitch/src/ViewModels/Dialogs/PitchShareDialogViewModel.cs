@@ -135,7 +135,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         private void HandleCurrentUserRemovedFromLorvino()
         {
             IsDialogClosedUsingTheKeyboard = false;
-            DialogResult = ShareDialogUserAction.Cancel;
+            DialogResult = ShareDialogUserAction.PermissionsChanged;
         }
     }
 }

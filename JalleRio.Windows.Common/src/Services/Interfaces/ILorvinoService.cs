@@ -22,5 +22,10 @@ namespace JalleRio.Windows.Common.Services.Interfaces
         /// Gives the online presentation a new title; false when the server refused or could not be reached.
         /// </summary>
         Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title);
+
+        /// <summary>
+        /// Sets who can see the online presentation; false when the server refused or could not be reached.
+        /// </summary>
+        Task<bool> ChangePrivacyAsync(Oid oid, DesktopPrivacyLevel privacyLevel);
     }
 }

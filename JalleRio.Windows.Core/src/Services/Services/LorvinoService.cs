@@ -34,11 +34,21 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true;
         }
 
-        public async Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title)
+        public Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title)
+        {
+            return PatchAsync(oid, new { Title = title });
+        }
+
+        public Task<bool> ChangePrivacyAsync(Oid oid, DesktopPrivacyLevel privacyLevel)
+        {
+            return PatchAsync(oid, new { Privacy = ToPrivacy(privacyLevel) });
+        }
+
+        private async Task<bool> PatchAsync(Oid oid, object changes)
         {
             var response = await requestFactory.Create(new HttpMethod("PATCH"), "api/lorvinos/" + LorvinoPath.Escape(oid))
                 .WithAuth()
-                .WithJson(new { Title = title })
+                .WithJson(changes)
                 .TrySendAsync();
             return response?.IsSuccess == true;
         }
