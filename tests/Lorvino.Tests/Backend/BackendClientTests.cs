@@ -15,6 +15,7 @@ using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Services.Fluent;
 using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
+using Lorvino.Pitch.Utils.Cef.ServiceProviders;
 using Xunit;
 
 namespace Lorvino.Tests.Backend
@@ -104,13 +105,17 @@ namespace Lorvino.Tests.Backend
         [Fact]
         public async Task ForwardedAddressesTemplatesAndSettingsStayOnTheStandIn()
         {
-            var forward = new ForwardService(requests);
-            var json = "https://templates.example/templates.json";
-            var stored = await forward.ForwardWithJsonDataAsync(json, "[{\"Id\":\"t1\",\"Version\":3,\"Extra\":1}]", HttpMethod.Put);
-            Assert.Equal(stored.Response, (await forward.GetResponseWithoutAuthAsync(json)).Response);
+            var proxy = new ProxyProvider(new ForwardService(requests)); // the editor's calls to lorvino.example
+            var stored = await proxy.ProxyJsonWithAuth("PUT", "/api/v1/prefs", "{\"grid\":true}");
+            Assert.Equal((200, "{\"grid\":true}"), ((await proxy.ProxyWithAuth("GET", "/api/v1/prefs")).statusCode, stored.data));
+            Assert.Equal(404, (await proxy.ProxyWithAuth("GET", "/x")).statusCode);
+
+            var json = "https://templates.example/templates.json"; // the editor's remote assets, and the template list
+            await new ForwardService(requests).ForwardWithJsonDataAsync(json, "[{\"Id\":\"t1\",\"Version\":3,\"Extra\":1}]", HttpMethod.Put);
+            var asset = await new AssetLoaderProvider(null, new ForwardService(requests)).LoadRemoteResource("//templates.example/templates.json");
+            Assert.StartsWith("[{", Encoding.UTF8.GetString(asset.Response));
             var template = (await new TemplateService(requests).DownloadTemplatesJson(default)).Single();
             Assert.Equal(("t1", 3, 1), (template.Id, template.Version, (int)template.OriginalJson["Extra"]));
-            Assert.Equal(HttpStatusCode.NotFound, (await forward.GetResponseAsync("https://lorvino.example/x", HttpMethod.Get)).StatusCode);
 
             var settings = new UserSettingsService(requests);
             Assert.True(await settings.SetBooleanSettingAsync("tips", true));
