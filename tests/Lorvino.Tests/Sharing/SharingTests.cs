@@ -34,6 +34,7 @@ using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Interfaces.ViewModels;
 using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.App;
+using Lorvino.Pitch.Utils.Cef.ServiceProviders;
 using Lorvino.Pitch.Utils.Lorvino;
 using Lorvino.Pitch.ViewModels.Dialogs;
 using Lorvino.Tests.Core;
@@ -164,7 +165,7 @@ namespace Lorvino.Tests.Sharing
         }
 
         [Fact]
-        public async Task LinkIsCreatedRenamedAndRevoked()
+        public async Task LinkFromTheEditorIsCreatedRenamedAndRevoked()
         {
             var links = new PitchLinkService(requests);
             displayer.Answers.Enqueue(async dialog =>
@@ -197,7 +198,7 @@ namespace Lorvino.Tests.Sharing
             });
             displayer.Answers.Enqueue(dialog => Answer(() => ((MessageBoxViewModel)dialog).Accept()));
 
-            Assert.Equal(ShareViaLinkUserAction.Ok, (await displayer.ShowShareViaLinkDialogInMainWindowAsync(lorvino)).Action);
+            await new ShareProviderFactory(displayer, null) { LorvinoDescriptor = lorvino }.LaunchExternalShareViaLinkDialog(); // as the editor calls it
             Assert.Matches("^https://presentations.example/view/[^/]+/$", host.Copied);
             Assert.Empty(await links.GetLinksAsync(lorvino.Oid));
         }
@@ -258,14 +259,19 @@ namespace Lorvino.Tests.Sharing
 
             public Exception Failure { get; private set; }
 
+            /// <summary>As a modal window, returns once the user has answered.</summary>
             protected override void ShowModal(object viewModel, WindowId parentWindowId)
             {
-                var answer = Answers.Dequeue()(viewModel);
-                answer.ContinueWith(done =>
+                var answer = Answers.Dequeue();
+                try
                 {
-                    Failure = done.Exception;
+                    Task.Run(() => answer(viewModel)).Wait();
+                }
+                catch (AggregateException failure)
+                {
+                    Failure = failure;
                     viewModel.GetType().GetMethod("Close", Type.EmptyTypes).Invoke(viewModel, null);
-                }, TaskContinuationOptions.OnlyOnFaulted);
+                }
             }
         }
 
