@@ -7,7 +7,7 @@ namespace Lorvino.Pitch.Utils
     public static class PitchUpsellDialogLogExtensions
     {
         /// <summary>
-        /// Only Commenting, LiveLorvino and Analytics have a feature value; any other dialog type
+        /// Each dialog type has a feature value (PremiumFeature logs as Paywall); any other value
         /// throws, so a new type needs a case added here.
         /// </summary>
         public static FeatureLogFieldValues ToFeatureLogFieldValue(this UpsellDialogType upsellDialogType)
@@ -20,6 +20,8 @@ namespace Lorvino.Pitch.Utils
                     return FeatureLogFieldValues.LiveLorvino;
                 case UpsellDialogType.Analytics:
                     return FeatureLogFieldValues.Analytics;
+                case UpsellDialogType.PremiumFeature:
+                    return FeatureLogFieldValues.Paywall;
                 default:
                     throw new NotSupportedException();
             }

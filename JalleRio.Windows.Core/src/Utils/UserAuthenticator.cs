@@ -118,6 +118,8 @@ namespace JalleRio.Windows.Core.Utils
                 }
 
                 ApplyUserAccount(userAccount, AuthenticationEvent.Login);
+                // The new session is confirmed too: per-user stores (the editor's key/value store) reload on this.
+                Publish(new AuthenticationResult(AuthenticationEvent.UserAuthenticated, GetLicenseData(userAccount.EffectiveLicenseInformation).HasLicense));
                 return true;
             }
             catch (Exception e) when (!(e is OperationCanceledException))

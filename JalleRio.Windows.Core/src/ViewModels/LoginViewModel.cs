@@ -95,16 +95,22 @@ namespace JalleRio.Windows.Core.ViewModels
 
         public bool IsOffline => !connectionHealthChecker.IsOnline;
 
-        public bool CanLogin => !IsLoggingIn && !IsOffline && !string.IsNullOrWhiteSpace(Email) && !string.IsNullOrEmpty(Password);
+        public bool CanLogin => !IsLoggingIn && !IsOffline;
 
         /// <summary>
-        /// Signs in with the entered email and password; a refusal is shown in
-        /// <see cref="ErrorMessage"/> and the password is cleared.
+        /// Signs in with the entered email and password; an empty field or a refusal is shown in
+        /// <see cref="ErrorMessage"/> (a refusal also clears the password).
         /// </summary>
         public async Task Login()
         {
             if (!CanLogin)
             {
+                return;
+            }
+
+            if (string.IsNullOrWhiteSpace(Email) || string.IsNullOrEmpty(Password))
+            {
+                ErrorMessage = translationManager.GetTranslation("LoginFieldsMissing");
                 return;
             }
 

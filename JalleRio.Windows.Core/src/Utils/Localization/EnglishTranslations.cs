@@ -62,6 +62,9 @@ namespace JalleRio.Windows.Core.Utils.Localization
             // Licence
             ["PitchLicenseExpirationTitle"] = "Your Lorvino Pitch licence has expired",
             ["LicenseExpirationSecondLine"] = "Renew your licence to keep creating and editing presentations.",
+            ["LicenseExpirationTitle"] = "Your licence has expired",
+            ["LicenseExpirationFirstLine"] = "Your licence does not include this application.",
+            ["LicenseExpirationGoToOtherApplication"] = "Go to {0}",
             ["BusinessLicenseRequired"] = "A {0} business licence is required.",
 
             // Export
@@ -88,6 +91,10 @@ namespace JalleRio.Windows.Core.Utils.Localization
             ["DeleteLinkButtonText"] = "Delete link",
             ["DeleteLinkAndKeepDataButtonText"] = "Delete link, keep data",
             ["DeleteBothButtonText"] = "Delete both",
+
+            // Sign-in
+            ["LoginFailed"] = "The email or password is not correct.",
+            ["LoginFieldsMissing"] = "Enter your email and password.",
 
             // Upsell
             ["UpsellFeatures"] = "Live presenting\nCommenting\nPresentation analytics",
