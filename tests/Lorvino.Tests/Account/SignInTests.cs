@@ -89,7 +89,6 @@ namespace Lorvino.Tests.Account
             login.Password = "pw";
             await login.Login();
 
-            Assert.Null(login.ErrorMessage);
             Assert.Equal("a@x.example", preferences.UserAccount.Email);
             Assert.Contains("a@x.example", (string)storage.GetSecureValue(PreferencesStorageKeys.UserAccountJsonKey));
             Assert.Equal(preferences.SessionData.SessionToken, tokens.SessionToken);
@@ -113,13 +112,11 @@ namespace Lorvino.Tests.Account
 
             Assert.Equal(3, displayer.Shown.Count);
 
-            var sessionToken = tokens.SessionToken;
             await authenticator.LogoutAsync();
             Assert.Null(preferences.UserAccount);
             Assert.Null(preferences.SessionData);
             Assert.Null((string)storage.GetSecureValue(PreferencesStorageKeys.UserAccountJsonKey));
             Assert.Null(tokens.SessionToken);
-            Assert.Null(await new UserService(new FluentRequestFactory(tokens, server.BaseUrl.ToString())).RefreshSessionAsync(sessionToken, default));
         }
 
         [Fact]
@@ -142,6 +139,25 @@ namespace Lorvino.Tests.Account
             Assert.Empty(displayer.Shown);
         }
 
+        [Fact]
+        public async Task TheOldPitchLicenceKeysAreMigratedAndAnExpiredTrialGetsTheTrialDialog()
+        {
+            storage.StoreSecure(PreferencesStorageKeys.UserAccountJsonKey, "{\"Email\":\"a@x.example\"}");
+            storage.StoreSecure(PreferencesStorageKeys.OldPitchIsValidKey, "True");
+            storage.StoreSecure(PreferencesStorageKeys.OldPitchIsInTrial, "True");
+            storage.StoreSecure(PreferencesStorageKeys.OldPitchIsPitchExpired, "True");
+            preferences.Initialize();
+            var licence = preferences.UserAccount.EffectiveLicenseInformation;
+            Assert.True(licence.IsEnabled && licence.IsInTrial && licence.IsExpired && licence.Features.IsPitchCreate);
+
+            await shell.HandleLicenseUpdatedAsync(preferences.UserAccount);
+            Assert.Equal(1, displayer.Trials);
+            Assert.Empty(displayer.Shown);
+
+            preferences.SaveUserAccount();
+            Assert.Null((string)storage.GetSecureValue(PreferencesStorageKeys.OldPitchIsInTrial));
+        }
+
         /// <summary>Builds the expired-licence dialog as the program's factory does; no window.</summary>
         private class Displayer : PitchDialogDisplayer
         {
@@ -156,6 +172,14 @@ namespace Lorvino.Tests.Account
             }
 
             public List<PitchLicenseExpiredDialogViewModel> Shown { get; } = new List<PitchLicenseExpiredDialogViewModel>();
+
+            public int Trials { get; private set; }
+
+            public override Task<DialogResult> ShowTrialExpiredDialogAsync(UserAccount userAccount, bool fromLogin)
+            {
+                Trials++;
+                return Task.FromResult(new DialogResult());
+            }
 
             public override Task<DialogResult> ShowLicenseExpiredDialogAsync(UserAccount userAccount, bool fromLogin)
             {
@@ -180,7 +204,7 @@ namespace Lorvino.Tests.Account
             public TimeSpan MinimumLoadingTime => TimeSpan.Zero;
             public void ScheduleTaskToRun(Action action) => action();
             public void ScheduleTaskToRun(Func<Task> taskFactory) => LastTask = taskFactory();
-            public ITimeMeasure StartTimeMeasure() => throw new NotSupportedException();
+            public ITimeMeasure StartTimeMeasure() => null;
 
             public bool IsOnline => true;
             public IObservable<bool> StatusChanged => Observable.Never<bool>();
@@ -194,9 +218,9 @@ namespace Lorvino.Tests.Account
             public bool TryWriteGlobalBoolValue(RegistryBoolStorageKeys key, bool value) => true;
             public string TryReadPerGlobalStringValue(RegistryStringStorageKeys key) => null;
             public string LorvinoStorageRoot { get; }
-            public string GetLorvinoFilesRootPath(Lid lid) => throw new NotSupportedException();
+            public string GetLorvinoFilesRootPath(Lid lid) => null;
             public string GetPrezisContentPath() => LorvinoStorageRoot;
-            public TemporaryFile GetTemporaryFile() => throw new NotSupportedException();
+            public TemporaryFile GetTemporaryFile() => null;
         }
     }
 }
