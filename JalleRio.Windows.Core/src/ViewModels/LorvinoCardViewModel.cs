@@ -57,7 +57,10 @@ namespace JalleRio.Windows.Core.ViewModels
                 childWindowStatusMonitor.ChildWindowClosed
                     .Where(IsEditorWindow)
                     .ObserveOn(schedulerHelper.UIScheduler)
-                    .Subscribe(_ => IsEditorOpened = false)
+                    .Subscribe(_ => IsEditorOpened = false),
+                lorvinoDescriptor.LorvinoState.SyncStarted
+                    .ObserveOn(schedulerHelper.UIScheduler)
+                    .Subscribe(_ => IsSyncing = true)
             };
             syncEventSubscription = SubscribeToSyncEvents(schedulerHelper);
         }

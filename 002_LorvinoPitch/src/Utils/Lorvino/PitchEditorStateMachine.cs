@@ -135,7 +135,11 @@ namespace Lorvino.Pitch.Utils.Lorvino
                         return EditorDisplayState.EditorLoaded;
                     case PitchConflictResolutionStrategy.OverrideRemote:
                     case PitchConflictResolutionStrategy.RefreshCremaUrl:
+                    case PitchConflictResolutionStrategy.MakeACopy:
+                    case PitchConflictResolutionStrategy.DiscardLocalChanges:
                         return EditorDisplayState.LorvinoCreation;
+                    case PitchConflictResolutionStrategy.Cancel:
+                        return args.EditorViewModel.LorvinoLoadingDisplayState;
                     // A new strategy value throws here until it is mapped to a display state.
                     default:
                         throw new NotImplementedException($"{strategy} is not handled.");

@@ -15,6 +15,7 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         private readonly Subject<bool> saveNeededStream = new Subject<bool>();
         private readonly AsyncSubject<Unit> editorLoadingCompleted = new AsyncSubject<Unit>();
         private readonly Subject<SyncEvent> syncEvents = new Subject<SyncEvent>();
+        private readonly Subject<Unit> syncStarted = new Subject<Unit>();
         private bool xmlSaveNeeded;
         private bool previewSaveNeeded;
 
@@ -75,6 +76,16 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         /// The outcome of each synchronisation (upload, download …) of the presentation.
         /// </summary>
         public IObservable<SyncEvent> SyncEvents => syncEvents.AsObservable();
+
+        /// <summary>
+        /// Emits when a synchronisation of the presentation starts running.
+        /// </summary>
+        public IObservable<Unit> SyncStarted => syncStarted.AsObservable();
+
+        public void NotifySyncStarted()
+        {
+            syncStarted.OnNext(Unit.Default);
+        }
 
         /// <summary>
         /// Called by the synchronisation when it has finished with the presentation.

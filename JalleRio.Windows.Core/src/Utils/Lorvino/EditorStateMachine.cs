@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Caliburn.Micro;
 using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Models.Sync;
 using JalleRio.Windows.Core.Utils.Sync.CreationArgs;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
@@ -59,7 +63,33 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             }
 
             var editorViewModel = viewManager.OpenLorvinoEditor(lorvinoDescriptor, openingMode);
-            await RunAsync(CreateOpenLorvinoArgs(lorvinoDescriptor, editorViewModel, openingMode), StartState);
+            var args = CreateOpenLorvinoArgs(lorvinoDescriptor, editorViewModel, openingMode);
+            FollowFailedUploads(args);
+            await RunAsync(args, StartState);
+        }
+
+        /// <summary>
+        /// An upload of the presentation that fails while its editor is open (the editor's own
+        /// priority uploads: upload for copy, conflict resolution) takes the editor to
+        /// <see cref="EditorDisplayState.SyncLorvinoError"/>, whose handler decides what follows.
+        /// Stops once the editor is closed (no longer active).
+        /// </summary>
+        protected void FollowFailedUploads(OpenLorvinoArgs args)
+        {
+            IDisposable subscription = null;
+            subscription = args.LorvinoDescriptor.LorvinoState.SyncEvents
+                .Where(syncEvent => syncEvent.Action == SyncAction.Upload && syncEvent.Result == SyncResult.Failed)
+                .Subscribe(_ =>
+                {
+                    if (args.EditorViewModel.IsActive)
+                    {
+                        Execute.BeginOnUIThread(() => RunAsync(args, EditorDisplayState.SyncLorvinoError).Forget());
+                    }
+                    else
+                    {
+                        subscription?.Dispose();
+                    }
+                });
         }
 
         /// <summary>

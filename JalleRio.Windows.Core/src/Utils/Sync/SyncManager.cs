@@ -152,6 +152,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
                     }
                 }
 
+                command.LorvinoDescriptor.LorvinoState.NotifySyncStarted();
                 var result = await ExecuteAsync(command);
                 syncCommandList.Finish(command);
                 Notify(command, result);

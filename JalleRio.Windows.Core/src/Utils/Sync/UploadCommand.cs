@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Logging.Interfaces;
@@ -177,7 +178,8 @@ namespace JalleRio.Windows.Core.Utils.Sync
         }
 
         /// <summary>
-        /// Uploads the locally saved preview image, when there is one.
+        /// Uploads the locally saved preview image, when there is one, as the form field the
+        /// editor's previews use for it ("data_3", base64).
         /// </summary>
         public async Task UploadThumbnailsAsync()
         {
@@ -187,7 +189,8 @@ namespace JalleRio.Windows.Core.Utils.Sync
                 return;
             }
 
-            if (!await previewUploaderService.UploadAsync(LorvinoDescriptor.Oid, fileManager.ReadAllBytes(thumbnailPath), CancellationToken))
+            var form = "data_3=" + Uri.EscapeDataString(Convert.ToBase64String(fileManager.ReadAllBytes(thumbnailPath)));
+            if (!await previewUploaderService.UploadAsync(LorvinoDescriptor.Oid, Encoding.ASCII.GetBytes(form), CancellationToken))
             {
                 throw ThrowsCancelledOrCreateSyncFailedException();
             }
