@@ -50,6 +50,8 @@ namespace Lorvino.Tests.Sync
         private readonly LorvinoService lorvinos;
         private readonly PitchLorvinoStore store;
         private readonly ThumbnailImageCache thumbnails;
+        private readonly MediaStore mediaStore;
+        private readonly PitchMediaManager media;
         private readonly PitchSyncCommandManager commands;
         private readonly SyncManager syncManager;
         private readonly SyncMachine machine;
@@ -65,8 +67,8 @@ namespace Lorvino.Tests.Sync
             var files = new FileManager();
             var logging = new StructuredLogging(fakes);
             var diagnostics = new DiagnosticsLoggingHelper(fakes);
-            var mediaStore = new MediaStore(fakes, files);
-            var media = new PitchMediaManager(mediaStore, new HashProvider(), new BinaryDownloaderService(requests), fakes, new PitchUrlRewriter());
+            mediaStore = new MediaStore(fakes, files);
+            media = new PitchMediaManager(mediaStore, new HashProvider(), new BinaryDownloaderService(requests), fakes, new PitchUrlRewriter());
             var pdom = new PdomServiceProvider(media);
             thumbnails = new ThumbnailImageCache(fakes, files);
             xml = new LorvinoXmlService(requests);
@@ -99,15 +101,23 @@ namespace Lorvino.Tests.Sync
         }
 
         [Fact]
-        public async Task ANewLocalLorvinoIsUploadedWithItsXmlAndThumbnail()
+        public async Task ANewLocalLorvinoIsUploadedWithItsMediaXmlAndThumbnail()
         {
-            var local = await CreateLocalAsync("<lorvino>mine</lorvino>");
+            const string localUrl = "https://lorvino-local/pic.png";
+            var local = await CreateLocalAsync("<lorvino><asset kind=\"image\" id=\"a1\" url=\"" + localUrl + "\"/></lorvino>");
             await thumbnails.SavePreviewThumbnailAsync(local.Lid, new byte[] { 137, 80, 78, 71 });
+            Directory.CreateDirectory(mediaStore.GetMediaLibraryPath(local.Lid));
+            File.WriteAllBytes(Path.Combine(mediaStore.GetMediaLibraryPath(local.Lid), media.CreateMediaEntity(localUrl).FileName), new byte[] { 1, 2 });
 
             Assert.Equal(SyncAction.Upload, await commands.DetermineSyncActionAsync(local));
             Assert.Equal(SyncResult.Success, await SyncAsync(local, SyncAllAsync));
             Assert.True(local.Oid.IsValid() && local.IsLorvinoDescriptorDownloadedFromServer);
-            Assert.Equal("<lorvino>mine</lorvino>", (await xml.DownloadLorvinoXmlAsync(local.Oid, default)).Content);
+            // The media is uploaded and the xml, online and here, points at its online copy.
+            var online = (await xml.DownloadLorvinoXmlAsync(local.Oid, default)).Content;
+            Assert.Equal(online, await store.GetLorvinoXmlContent(local.Lid));
+            var uploadedUrl = new PdomServiceProvider(media).ParseXml(online).MediaAssets.Single().OnlineAssetUrl;
+            Assert.False(media.IsLocalUrl(uploadedUrl));
+            Assert.Equal(new byte[] { 1, 2 }, (await requests.Create(HttpMethod.Get, uploadedUrl).TrySendAsync(default)).Body);
             var preview = await requests.Create(HttpMethod.Get, "api/lorvinos/" + local.Oid.Value + "/previews/data_3").WithAuth().TrySendAsync(default);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, preview.Body);
         }
