@@ -66,6 +66,7 @@ namespace Lorvino.Tests.Sync
     /// <summary>The dialogs the sync shows, answered as a user would: "make a copy", and "close" after a failure.</summary>
     internal class SyncDialogs : IPitchDialogDisplayer
     {
+        private static Exception No => new NotSupportedException();
         private readonly ViewModelFakes translations;
         private readonly Func<PitchConflictResolutionViewModel> createConflictDialog;
 
@@ -103,27 +104,27 @@ namespace Lorvino.Tests.Sync
         public IObservable<Unit> DialogRequested => Observable.Never<Unit>();
         public IObservable<Unit> DialogClosed => Observable.Never<Unit>();
         public bool IsDialogOpened => false;
-        public IFluentMessageBox ShowMessageStripeAsync(I18nString message, I18nString title) => throw new NotSupportedException();
-        public void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid) => throw new NotSupportedException();
-        public ShareDialogResult ShowShareDialogInEditor(LorvinoDescriptor d, ShareSection section) => throw new NotSupportedException();
-        public Task<ShareDialogResult> ShowShareDialogInEditorAsync(LorvinoDescriptor d, ShareSection section) => throw new NotSupportedException();
-        public Task<ShareDialogResult> ShowShareDialogInMainWindowAsync(LorvinoDescriptor d, ShareSection section) => throw new NotSupportedException();
-        public Task<ExportPresentationDialogResult> ShowExportPresentationDialogAsync(LorvinoDescriptor d) => throw new NotSupportedException();
-        public Task<LicenseExpirationDialogResult> ShowLicenseExpirationDialogAsync(UserAccount a, bool other) => throw new NotSupportedException();
-        public IPitchUpdateProgressDialogViewModel ShowUpdateDialog(UpdateProgressDialogState s, Version v = null) => throw new NotSupportedException();
-        public Task<PitchTemplateDialogResult> ShowTemplateSyncInProgressDialogInEditorAsync(LorvinoDescriptor d) => throw new NotSupportedException();
-        public Task<ShareViaLinkDialogResult> ShowShareViaLinkDialogInMainWindowAsync(LorvinoDescriptor d) => throw new NotSupportedException();
-        public ShareViaLinkDialogResult ShowShareViaLinkInEditor(LorvinoDescriptor d) => throw new NotSupportedException();
-        public Task<ShareViaLinkDialogResult> ShowShareViaLinkInEditorAsync(LorvinoDescriptor d) => throw new NotSupportedException();
-        public PitchSaveLorvinoFailedBeforeReloadResult ShowSaveLorvinoFailedBeforeReload(IEditorViewModel e) => throw new NotSupportedException();
-        public Task<DialogResult> ShowTrialExpiredDialogAsync(UserAccount a, bool fromLogin) => throw new NotSupportedException();
-        public Task<DialogResult> ShowLicenseExpiredDialogAsync(UserAccount a, bool fromLogin) => throw new NotSupportedException();
-        public PitchLinkDetailsDialogResult ShowLinkDetailsDialogInEditor(LorvinoDescriptor d, PitchRevocableLink l) => throw new NotSupportedException();
-        public Task<PitchLinkDetailsDialogResult> ShowLinkDetailsDialogAsync(LorvinoDescriptor d, PitchRevocableLink l) => throw new NotSupportedException();
-        public Task<PitchPrivacyDialogResult> ShowPitchPrivacyInMainWindowAsync(LorvinoDescriptor d) => throw new NotSupportedException();
-        public PitchPrivacyDialogResult ShowPitchPrivacyInEditor(LorvinoDescriptor d) => throw new NotSupportedException();
-        public PitchUpsellDialogResult ShowUpsellDialogInEditor(UpsellDialogType t, LorvinoDescriptor d, UpsellDialogSource s) => throw new NotSupportedException();
-        public Task<PitchUpsellDialogResult> ShowUpsellDialogInMainWindowAsync(UpsellDialogType t, UpsellDialogSource s) => throw new NotSupportedException();
+        public IFluentMessageBox ShowMessageStripeAsync(I18nString message, I18nString title) => throw No;
+        public void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid) => throw No;
+        public ShareDialogResult ShowShareDialogInEditor(LorvinoDescriptor d, ShareSection section) => throw No;
+        public Task<ShareDialogResult> ShowShareDialogInEditorAsync(LorvinoDescriptor d, ShareSection section) => throw No;
+        public Task<ShareDialogResult> ShowShareDialogInMainWindowAsync(LorvinoDescriptor d, ShareSection section) => throw No;
+        public Task<ExportPresentationDialogResult> ShowExportPresentationDialogAsync(LorvinoDescriptor d) => throw No;
+        public Task<LicenseExpirationDialogResult> ShowLicenseExpirationDialogAsync(UserAccount a, bool other) => throw No;
+        public IPitchUpdateProgressDialogViewModel ShowUpdateDialog(UpdateProgressDialogState s, Version v = null) => throw No;
+        public Task<PitchTemplateDialogResult> ShowTemplateSyncInProgressDialogInEditorAsync(LorvinoDescriptor d) => throw No;
+        public Task<ShareViaLinkDialogResult> ShowShareViaLinkDialogInMainWindowAsync(LorvinoDescriptor d) => throw No;
+        public ShareViaLinkDialogResult ShowShareViaLinkInEditor(LorvinoDescriptor d) => throw No;
+        public Task<ShareViaLinkDialogResult> ShowShareViaLinkInEditorAsync(LorvinoDescriptor d) => throw No;
+        public PitchSaveLorvinoFailedBeforeReloadResult ShowSaveLorvinoFailedBeforeReload(IEditorViewModel e) => throw No;
+        public Task<DialogResult> ShowTrialExpiredDialogAsync(UserAccount a, bool fromLogin) => throw No;
+        public Task<DialogResult> ShowLicenseExpiredDialogAsync(UserAccount a, bool fromLogin) => throw No;
+        public PitchLinkDetailsDialogResult ShowLinkDetailsDialogInEditor(LorvinoDescriptor d, PitchRevocableLink l) => throw No;
+        public Task<PitchLinkDetailsDialogResult> ShowLinkDetailsDialogAsync(LorvinoDescriptor d, PitchRevocableLink l) => throw No;
+        public Task<PitchPrivacyDialogResult> ShowPitchPrivacyInMainWindowAsync(LorvinoDescriptor d) => throw No;
+        public PitchPrivacyDialogResult ShowPitchPrivacyInEditor(LorvinoDescriptor d) => throw No;
+        public PitchUpsellDialogResult ShowUpsellDialogInEditor(UpsellDialogType t, LorvinoDescriptor d, UpsellDialogSource s) => throw No;
+        public Task<PitchUpsellDialogResult> ShowUpsellDialogInMainWindowAsync(UpsellDialogType t, UpsellDialogSource s) => throw No;
     }
 
     internal class SyncFakes : ILogger, IConnectionHealthChecker, IUserStoragePathProvider, ILorvinoDescriptorFactory, IChildWindowStatusMonitor,
