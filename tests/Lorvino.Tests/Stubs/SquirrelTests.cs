@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Squirrel;
 using Xunit;
 
@@ -7,14 +8,19 @@ namespace Lorvino.Tests.Stubs
     public class SquirrelTests
     {
         [Fact]
-        public void SquirrelArgumentsCallTheirHandlerWithTheVersion()
+        public void EachSquirrelArgumentCallsItsHandler()
         {
-            Version updated = null;
-            var firstRun = false;
-            SquirrelAwareApp.HandleEvents(onAppUpdate: v => updated = v, arguments: new[] { "--squirrel-updated", "2.3.4" });
-            SquirrelAwareApp.HandleEvents(onFirstRun: () => firstRun = true, arguments: new[] { "--squirrel-firstrun" });
-            Assert.Equal(new Version(2, 3, 4, 0), updated);
-            Assert.True(firstRun);
+            var calls = new List<string>();
+            foreach (var argument in new[] { "--squirrel-install", "--squirrel-updated", "--squirrel-obsolete", "--squirrel-uninstall" })
+            {
+                SquirrelAwareApp.HandleEvents(
+                    v => calls.Add("install " + v), v => calls.Add("updated " + v), v => calls.Add("obsolete " + v),
+                    v => calls.Add("uninstall " + v), () => calls.Add("firstrun"), new[] { argument, "2.3.4" });
+            }
+
+            SquirrelAwareApp.HandleEvents(onFirstRun: () => calls.Add("firstrun"), arguments: new[] { "--squirrel-firstrun" });
+            SquirrelAwareApp.HandleEvents(onFirstRun: () => calls.Add("firstrun"), arguments: new[] { "--other" });
+            Assert.Equal(new[] { "install 2.3.4.0", "updated 2.3.4.0", "obsolete 2.3.4.0", "uninstall 2.3.4.0", "firstrun" }, calls);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Reactive.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Logging;
 using JalleRio.Windows.Common.Models;
@@ -89,6 +90,27 @@ namespace Lorvino.Tests.Templates
 
             Assert.Equal("[]", await new TemplateProvider(store).GetRawTemplates());
             Assert.False(File.Exists(Path.Combine(cache.GetTemplatesXmlFolderPath(), "plan.xml")));
+        }
+
+        [Fact]
+        public async Task BackgroundSyncRunsOnlyForASignInWithAValidLicence()
+        {
+            await PutTemplate("plan", "<lorvino/>");
+            await Put("templates.example/templates.json", "[" + Json("plan") + "]");
+            var provider = new TemplateProvider(store);
+
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.Login, false));
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.UserLoggedOut, false));
+            await Task.Delay(200);
+            Assert.Equal("[]", await provider.GetRawTemplates());
+
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.Login, true));
+            for (var i = 0; i < 100 && await provider.GetRawTemplates() == "[]"; i++)
+            {
+                await Task.Delay(20);
+            }
+
+            Assert.Contains("\"Id\":\"plan\"", await provider.GetRawTemplates());
         }
 
         private static string Json(string id) =>
