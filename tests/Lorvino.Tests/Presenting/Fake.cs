@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading.Tasks;
@@ -13,7 +14,7 @@ namespace Lorvino.Tests.Presenting
     /// An interface answered by name ("Connect", "get_UserAccount"); any other member gives its
     /// type's empty value (no value, a completed task, a silent stream). Calls are recorded.
     /// </summary>
-    internal class Fake<T> : RealProxy where T : class
+    internal class Fake<T> : RealProxy, IRemotingTypeInfo where T : class
     {
         private readonly Dictionary<string, Func<object[], object>> answers = new Dictionary<string, Func<object[], object>>();
 
@@ -24,6 +25,11 @@ namespace Lorvino.Tests.Presenting
         public List<string> Calls { get; } = new List<string>();
 
         public T Object => (T)GetTransparentProxy();
+
+        /// <summary>It may also be cast to other interfaces, which it answers the same way.</summary>
+        public string TypeName { get; set; } = typeof(T).FullName;
+
+        public bool CanCastTo(Type fromType, object o) => fromType.IsInterface;
 
         public Fake<T> On(string member, Func<object[], object> answer)
         {

@@ -8,6 +8,7 @@ using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using JalleRio.Windows.Common.Core.Interfaces;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
@@ -34,10 +35,10 @@ using Xunit;
 namespace Lorvino.Tests.Presenting
 {
     /// <summary>
-    /// The editor's clicker: its services and view model with a session of the clicker plug-in over
-    /// the simulated phone (the plug-in's service and characteristics).
+    /// The editor view model with its services: live presenting and the clicker, with a session of the
+    /// clicker plug-in over the simulated phone (the plug-in's service and characteristics).
     /// </summary>
-    public class ClickerTests
+    public class EditorTests
     {
         private static readonly Guid ServiceUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e10");
         private static readonly Guid FromPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e11");
@@ -49,7 +50,7 @@ namespace Lorvino.Tests.Presenting
         private readonly PitchEditorViewModel editor;
         private readonly LorvinoDescriptor lorvino = new LorvinoDescriptor(Lid.Create("l7")) { Oid = Oid.Create("oid7"), SyncedVersion = 3 };
 
-        public ClickerTests()
+        public EditorTests()
         {
             editor = CreateEditor(new BluetoothConnector(new EnvironmentInfoProvider()));
         }
@@ -148,6 +149,18 @@ namespace Lorvino.Tests.Presenting
         }
 
         [Fact]
+        public void ClosingTheEditorEndsTheRemotePresentation()
+        {
+            new MeetingProvider(F<IUserAuthenticator>()) { EditorViewModel = editor, LorvinoDescriptor = lorvino }.SetIsRemoteSessionOngoing(true);
+            var closes = false;
+
+            editor.CanClose(ok => closes = ok);
+
+            Assert.True(closes);
+            Assert.Equal(NativeToJsApi.EndRemotePresentation().Code, NextEditorCall());
+        }
+
+        [Fact]
         public void WithoutSupportNoSessionIsMade()
         {
             var connector = new BluetoothConnector(new EnvironmentInfoProvider());
@@ -163,7 +176,7 @@ namespace Lorvino.Tests.Presenting
         // As the program's BluetoothConnector loads it: Bluetooth/Lorvino.Bluetooth.dll beside the program.
         private static IBluetoothSessionFactory LoadPluginFactory()
         {
-            var folder = Path.GetDirectoryName(typeof(ClickerTests).Assembly.Location);
+            var folder = Path.GetDirectoryName(typeof(EditorTests).Assembly.Location);
             var type = Assembly.LoadFrom(Path.Combine(folder, "Bluetooth", "Lorvino.Bluetooth.dll")).GetTypes()
                 .First(t => t.GetInterface(typeof(IBluetoothSessionFactory).FullName) != null);
             return (IBluetoothSessionFactory)Activator.CreateInstance(type);
