@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Text;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Desktop.Utils.CEF.Factories;
+using Lorvino.Pitch.Utils.Cef;
+using Xilium.CefGlue;
+using Xunit;
+
+namespace Lorvino.Tests.Presenting
+{
+    public class PresenterViewTests
+    {
+        /// <summary>The presenter window's request handler, as its browser asks it for each request.</summary>
+        private class Browser : PresenterViewRequestHandler
+        {
+            public Browser(FileManager files)
+                : base(new PresenterViewResourceHandler(new PresenterViewLoader(new CefRequestResponseFactory(files), null, files)))
+            {
+            }
+
+            public string Load(string url)
+            {
+                var request = new CefRequest { Url = url };
+                var handler = GetResourceHandler(null, null, request);
+                if (handler == null)
+                {
+                    return "network";
+                }
+
+                var (response, body, _) = handler.ServeAsync(request).Result;
+                return response.Status == 200 ? response.MimeType + " " + Encoding.UTF8.GetString(body) : response.Status.ToString();
+            }
+        }
+
+        [Fact]
+        public void ThePresentUrlAndTheEditorsAssetsAreAnsweredFromTheLocalFiles()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "presenter-" + Guid.NewGuid().ToString("N"));
+            var previous = Directory.GetCurrentDirectory();
+            // The program runs in its own folder, which holds the editor's files (editor\...).
+            foreach (var file in new[] { @"editor\pitch-presenterview.html", @"editor\main.js", @"editor\lib\x.js", @"editor\css\a.css", @"editor\fonts\f.woff" })
+            {
+                var path = Path.Combine(folder, file);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, Path.GetFileName(file.Replace('\\', '/')));
+            }
+
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                var browser = new Browser(new FileManager());
+
+                Assert.Equal("text/html pitch-presenterview.html", browser.Load("https://lorvino.com/p/oid7/present/"));
+                Assert.Equal("application/javascript main.js", browser.Load("https://cdn-a.lorvino.com/client-js/main.js"));
+                Assert.Equal("application/javascript x.js", browser.Load("https://cdn-a.lorvino.com/client-js/lib/x.js?v=2"));
+                Assert.Equal("text/css a.css", browser.Load("https://cdn-a.lorvino.com/client-js/css/a.css"));
+                Assert.Equal("font/woff f.woff", browser.Load("https://cdn-a.lorvino.com/assets/common/fonts/f.woff"));
+                Assert.Equal("404", browser.Load("https://cdn-a.lorvino.com/client-js/missing.js"));
+                Assert.Equal("network", browser.Load("https://lorvino.com/p/oid7/edit"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
