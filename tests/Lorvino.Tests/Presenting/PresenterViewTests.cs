@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Desktop.Utils.CEF.Factories;
 using Lorvino.Pitch.Utils.Cef;
@@ -14,7 +15,7 @@ namespace Lorvino.Tests.Presenting
         /// <summary>The presenter window's request handler, as its browser asks it for each request.</summary>
         private class Browser : PresenterViewRequestHandler
         {
-            public Browser(FileManager files)
+            public Browser(IFileManager files)
                 : base(new PresenterViewResourceHandler(new PresenterViewLoader(new CefRequestResponseFactory(files), null, files)))
             {
             }
@@ -36,20 +37,22 @@ namespace Lorvino.Tests.Presenting
         [Fact]
         public void ThePresentUrlAndTheEditorsAssetsAreAnsweredFromTheLocalFiles()
         {
+            // The program's folder, which holds the editor's files; the program names them the
+            // Windows way (editor\lib\x.js) relative to it.
             var folder = Path.Combine(Path.GetTempPath(), "presenter-" + Guid.NewGuid().ToString("N"));
-            var previous = Directory.GetCurrentDirectory();
-            // The program runs in its own folder, which holds the editor's files (editor\...).
+            Func<object, string> local = path => Path.Combine(folder, ((string)path).Replace('\\', Path.DirectorySeparatorChar));
             foreach (var file in new[] { @"editor\pitch-presenterview.html", @"editor\main.js", @"editor\lib\x.js", @"editor\css\a.css", @"editor\fonts\f.woff" })
             {
-                var path = Path.Combine(folder, file);
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, Path.GetFileName(file.Replace('\\', '/')));
+                Directory.CreateDirectory(Path.GetDirectoryName(local(file)));
+                File.WriteAllText(local(file), Path.GetFileName(local(file)));
             }
 
-            Directory.SetCurrentDirectory(folder);
+            var disk = new FileManager();
+            var files = new Fake<IFileManager>().On("FileExists", a => disk.FileExists(local(a[0])))
+                .On("ReadTextFile", a => disk.ReadTextFile(local(a[0]))).On("ReadAllBytes", a => disk.ReadAllBytes(local(a[0])));
             try
             {
-                var browser = new Browser(new FileManager());
+                var browser = new Browser(files.Object);
 
                 Assert.Equal("text/html pitch-presenterview.html", browser.Load("https://lorvino.com/p/oid7/present/"));
                 Assert.Equal("application/javascript main.js", browser.Load("https://cdn-a.lorvino.com/client-js/main.js"));
@@ -61,7 +64,6 @@ namespace Lorvino.Tests.Presenting
             }
             finally
             {
-                Directory.SetCurrentDirectory(previous);
                 Directory.Delete(folder, true);
             }
         }
