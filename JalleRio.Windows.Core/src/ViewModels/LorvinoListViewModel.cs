@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -7,20 +8,22 @@ using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.ViewModels.Factory;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.ViewModels
 {
     /// <summary>
-    /// The home screen's default page: a card for each stored presentation, shown or hidden by the
-    /// current filter and search.
+    /// The home screen's default page: a card for each stored presentation and each of the user's
+    /// online ones, shown or hidden by the current filter and search.
     /// </summary>
     public class LorvinoListViewModel : ConductorItemBase, IDefaultContentViewModel, ILorvinoListViewModel, IDisposable
     {
         private readonly ILorvinoStore lorvinoStore;
         private readonly IObjectFactory<ILorvinoCardViewModel, LorvinoCardViewModelCreationArgs> lorvinoCardFactory;
         private readonly ITranslationManager translationManager;
+        private readonly RemoteLorvinoLoader remoteLorvinoLoader;
         private readonly IDisposable filterSubscription;
 
         public LorvinoListViewModel(
@@ -28,11 +31,13 @@ namespace JalleRio.Windows.Core.ViewModels
             ISynchronizedLorvinoCardViewModelCollection lorvinoCards,
             IObjectFactory<ILorvinoCardViewModel, LorvinoCardViewModelCreationArgs> lorvinoCardFactory,
             ILorvinoFilterProvider lorvinoFilterProvider,
-            ITranslationManager translationManager)
+            ITranslationManager translationManager,
+            RemoteLorvinoLoader remoteLorvinoLoader)
         {
             this.lorvinoStore = lorvinoStore;
             this.lorvinoCardFactory = lorvinoCardFactory;
             this.translationManager = translationManager;
+            this.remoteLorvinoLoader = remoteLorvinoLoader;
             LorvinoThumbnailItems = lorvinoCards;
             filterSubscription = lorvinoFilterProvider.FilterChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(NoResultInAppMessageText)));
         }
@@ -84,6 +89,14 @@ namespace JalleRio.Windows.Core.ViewModels
             var descriptors = lorvinoStore.LorvinoDescriptors.Count > 0
                 ? lorvinoStore.LorvinoDescriptors
                 : await lorvinoStore.LoadLorvinoDescriptorsAsync();
+            AddCards(descriptors);
+
+            // The online list comes later; the stored cards are shown meanwhile.
+            AddCards(await remoteLorvinoLoader.LoadAsync());
+        }
+
+        private void AddCards(IEnumerable<LorvinoDescriptor> descriptors)
+        {
             foreach (var descriptor in descriptors)
             {
                 LorvinoThumbnailItems.AddLorvinoCard(lorvinoCardFactory.Create(new LorvinoCardViewModelCreationArgs(descriptor)));

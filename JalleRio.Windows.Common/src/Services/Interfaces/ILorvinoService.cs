@@ -19,6 +19,11 @@ namespace JalleRio.Windows.Common.Services.Interfaces
         Task<bool> DeleteRemoteLorvinoAsync(Oid oid);
 
         /// <summary>
+        /// The presentations of the user's account (owned and shared); null when the server could not be reached.
+        /// </summary>
+        Task<RemoteLorvinoInFolder[]> GetRemoteLorvinosAsync();
+
+        /// <summary>
         /// Gives the online presentation a new title; false when the server refused or could not be reached.
         /// </summary>
         Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title);

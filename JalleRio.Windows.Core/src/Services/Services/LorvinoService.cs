@@ -34,6 +34,12 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true;
         }
 
+        public async Task<RemoteLorvinoInFolder[]> GetRemoteLorvinosAsync()
+        {
+            var response = await requestFactory.Create(HttpMethod.Get, "api/lorvinos").WithAuth().TrySendAsync();
+            return response?.ReadJson<RemoteLorvinoInFolder[]>();
+        }
+
         public async Task<bool> RenameRemoteLorvinoAsync(Oid oid, string title)
         {
             var response = await requestFactory.Create(new HttpMethod("PATCH"), "api/lorvinos/" + LorvinoPath.Escape(oid))

@@ -67,6 +67,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IClipboard, DesktopClipboard>()
                 .Singleton<ITranslationManager, TranslationManager>()
                 .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
+                .Singleton<RemoteLorvinoLoader, RemoteLorvinoLoader>()
                 .Singleton<LorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<ILorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<IDefaultContentViewModel, LorvinoListViewModel>()

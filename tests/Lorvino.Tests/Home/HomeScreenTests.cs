@@ -1,0 +1,259 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Logging;
+using JalleRio.Windows.Common.Logging.Interfaces;
+using JalleRio.Windows.Common.Logging.Models.Enums;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Logging;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Models.Platform;
+using JalleRio.Windows.Core.Utils.Lorvino;
+using JalleRio.Windows.Core.Utils.Sync;
+using JalleRio.Windows.Core.Utils.Threading;
+using JalleRio.Windows.Core.ViewModels;
+using JalleRio.Windows.Services.Fluent;
+using JalleRio.Windows.Services.Services;
+using Lorvino.Backend;
+using Lorvino.Pitch.Interfaces;
+using Lorvino.Pitch.Models.Enums;
+using Lorvino.Pitch.Utils;
+using Lorvino.Pitch.Utils.Lorvino;
+using Lorvino.Pitch.ViewModels;
+using Lorvino.Pitch.ViewModels.UserControls;
+using Lorvino.Tests.Core;
+using Xunit;
+
+namespace Lorvino.Tests.Home
+{
+    /// <summary>
+    /// The home screen as the program joins it: the Pitch store on a temporary folder, the user's
+    /// online list from the backend stand-in, the Pitch cards, filters and details pane.
+    /// </summary>
+    public class HomeScreenTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "lorvino-home-" + Guid.NewGuid().ToString("N"));
+        private readonly BackendServer server = new BackendServer();
+        private readonly Fakes fakes = new Fakes();
+        private readonly FluentRequestFactory me;
+        private readonly FluentRequestFactory other;
+        private readonly PitchLorvinoStore store;
+        private readonly PitchLorvinoFilterProvider provider;
+        private readonly PitchLorvinoFilterListViewModel filters;
+        private readonly LorvinoListViewModel list;
+        private readonly PitchHomeViewModel home;
+        private readonly StructuredLogging logging;
+
+        public HomeScreenTests()
+        {
+            server.Start();
+            me = SignIn("a@x.example");
+            other = SignIn("b@x.example");
+            fakes.UserAccount = new UserService(me).GetUserAccountAsync(default).Result;
+            var paths = new Paths(root);
+            var folders = new FolderStore();
+            logging = new StructuredLogging(fakes);
+            store = new PitchLorvinoStore(fakes, new FileManager(), new SerializationHelper(), null, null, paths, null, logging, new KeyGenerator(),
+                new RobustFileManager(), null, new LorvinoDescriptorFactory(fakes));
+            var descriptorFilter = new LorvinoDescriptorFilter(store, folders, fakes);
+            provider = new PitchLorvinoFilterProvider(null, null, descriptorFilter, fakes);
+            filters = new PitchLorvinoFilterListViewModel(folders, fakes, fakes, null, null, fakes, fakes, fakes);
+            var onboarding = new PitchOnboardingProvider(new EditorUserSettingsStorage(new UserSettingsService(me), paths, new RobustFileManager()), fakes);
+            var cancellation = new CancellationCoordinator();
+            var cards = new PitchSynchronizedLorvinoCardViewModelCollection(descriptorFilter, provider, cancellation, cancellation,
+                new SlimReaderWriterLock(), onboarding, fakes);
+            var cardFactory = new PitchLorvinoCardViewModelFactory(null, new PitchPermissionHandler(folders, fakes), null, null, fakes, fakes, fakes,
+                fakes, fakes, folders, fakes, fakes, onboarding, logging, cancellation, null, fakes);
+            var loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
+                new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
+            list = new LorvinoListViewModel(store, cards, cardFactory, provider, fakes, loader);
+            var details = new LorvinoDetailsViewModel(new LorvinoDetailsCollaboratorToolbarViewModel(new PitchShareService(me), fakes, fakes.I18n));
+            home = new PitchHomeViewModel(list, fakes, null, null, fakes, store, null, provider, null, filters, new FakePage(), fakes, fakes, fakes,
+                details, fakes.I18n, logging, fakes, descriptorFilter);
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            if (Directory.Exists(root))
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public async Task HomeListsStoredAndOnlineLorvinosAndFiltersAndSearchNarrowThem()
+        {
+            await CreateLocalAsync("Local plan");
+            await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "My plan");
+            await new LorvinoService(me).CreateRemoteLorvinoAsync("1", DesktopPrivacyLevel.Public, default, "Old schema");
+            var shared = await new LorvinoService(other).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Their plan");
+            await new PitchShareService(other).AddViewerAsync(shared.Oid, "a@x.example");
+
+            await ShowHomeAsync(3);
+            Assert.Equal(new[] { "Local plan", "My plan", "Their plan" }, Titles(card => true));
+            Assert.Equal(3, store.LorvinoDescriptors.Count);
+
+            filters.SelectedFilter = filters.LorvinoOwnershipFilters[1];
+            Assert.Equal(new[] { "Local plan", "My plan" }, Titles(card => card.IsVisible));
+            provider.Search("my");
+            Assert.Equal(new[] { "My plan" }, Titles(card => card.IsVisible));
+            provider.Search("nothing like it");
+            Assert.Empty(Titles(card => card.IsVisible));
+            Assert.Equal("NoResultInAppMessage", list.NoResultInAppMessageText);
+        }
+
+        [Fact]
+        public async Task DetailsListTheCollaborators()
+        {
+            var oid = (await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Shared")).Oid;
+            await new PitchShareService(me).AddCollaboratorAsync(oid, "b@x.example");
+            await ShowHomeAsync(1);
+
+            home.ShowDetails(list.LorvinoThumbnailItems.Single());
+            var details = (LorvinoDetailsViewModel)home.ActiveItem;
+            var toolbar = (LorvinoDetailsCollaboratorToolbarViewModel)details.LorvinoDetailsCollaboratorToolbarViewModel;
+            await WaitAsync(() => toolbar.State == LorvinoDetailsCollaboratorToolbarState.Loaded);
+            Assert.Equal(2, toolbar.Collaborators.Count);
+            Assert.Equal("Shared", details.LorvinoDescriptor.Title);
+            home.HideDetails();
+            Assert.Same(list, home.ActiveItem);
+        }
+
+        [Fact]
+        public async Task CopyMakesASecondLorvinoDeleteRemovesOneAndAViewerMayNotCopy()
+        {
+            var original = await CreateLocalAsync("Deck");
+            var shared = await new LorvinoService(other).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Theirs");
+            await new PitchShareService(other).AddViewerAsync(shared.Oid, "a@x.example");
+            var mine = await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Mine");
+            await ShowHomeAsync(3);
+
+            var permissions = new PitchPermissionHandler(null, fakes);
+            var viewed = store.LorvinoDescriptors.Single(d => d.Title == "Theirs");
+            Assert.False(permissions.IsFeatureAllowed(LorvinoFeatureName.Copy, viewed));
+            Assert.True(permissions.IsFeatureAllowed(LorvinoFeatureName.Copy, original));
+
+            var copier = new PitchLorvinoCopier(null, store, provider, list, fakes, fakes, logging);
+            var copy = await copier.MakeACopyAsync(original);
+            Assert.Equal("<deck/>", await store.GetLorvinoXmlContent(copy.Lid));
+            Assert.Equal(4, store.LorvinoDescriptors.Count);
+            Assert.Same(copy, list.LorvinoThumbnailItems.First().LorvinoDescriptor);
+
+            var lorvinos = new LorvinoService(me);
+            var remover = new PitchLorvinoRemover(new LorvinoDescriptorSyncManager(lorvinos, store, fakes, null), null, store, null, list,
+                permissions, fakes, null, fakes, home, home, fakes, home, logging);
+            await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor.Oid == mine.Oid));
+            await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == copy));
+            Assert.Equal(new[] { "Deck", "Theirs" }, Titles(card => true));
+            Assert.Equal(new[] { shared.Oid }, (await lorvinos.GetRemoteLorvinosAsync()).Select(r => r.Oid));
+
+            // A presentation shared with the user cannot be deleted online, so it stays.
+            await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == viewed));
+            Assert.Equal(2, store.LorvinoDescriptors.Count);
+        }
+
+        private FluentRequestFactory SignIn(string email)
+        {
+            var tokens = new ServiceTokenStore();
+            var requests = new FluentRequestFactory(tokens, server.BaseUrl.ToString());
+            requests.Create(HttpMethod.Post, "api/users").WithJson(new { Email = email, Password = "pw", FirstName = email.Substring(0, 1) }).SendAsync().Wait();
+            var session = new UserService(requests).LoginAsync(email, "pw", default).Result;
+            tokens.SessionToken = session.SessionToken;
+            tokens.CsrfToken = session.CsrfToken;
+            return requests;
+        }
+
+        private async Task<LorvinoDescriptor> CreateLocalAsync(string title)
+        {
+            var descriptor = await store.CreateNewLocalLorvino();
+            descriptor.Title = title;
+            await store.SaveLorvinoDescriptorAsync(descriptor);
+            await store.SaveLorvinoXmlAsync(descriptor.Lid, "<deck/>");
+            return descriptor;
+        }
+
+        private async Task ShowHomeAsync(int cardCount)
+        {
+            await ((IActivate)home).ActivateAsync();
+            await WaitAsync(() => list.LorvinoThumbnailItems.Count == cardCount);
+            Assert.Same(list, home.ActiveItem);
+        }
+
+        private string[] Titles(Func<ILorvinoCardViewModel, bool> which)
+        {
+            return list.LorvinoThumbnailItems.Where(which).Select(card => card.LorvinoDescriptor.Title).OrderBy(t => t).ToArray();
+        }
+
+        private static async Task WaitAsync(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                await Task.Delay(25);
+            }
+
+            Assert.True(condition());
+        }
+
+        private class Paths : IUserStoragePathProvider
+        {
+            public Paths(string root) => LorvinoStorageRoot = root;
+            public string LorvinoStorageRoot { get; }
+            public string GetLorvinoFilesRootPath(Lid lid) => Path.Combine(LorvinoStorageRoot, lid.Value);
+            public string GetPrezisContentPath() => LorvinoStorageRoot;
+            public TemporaryFile GetTemporaryFile() => new TemporaryFile(Path.Combine(LorvinoStorageRoot, Guid.NewGuid().ToString("N")));
+        }
+
+        private class Fakes : ViewModelFakes, IPitchPreferencesDataStorage, IConnectionHealthChecker, IChildWindowStatusMonitor, ILogger, ISyncManager
+        {
+            public bool IsSidebarOpened() => false;
+            public void SaveSidebarState(bool isOpened)
+            {
+            }
+
+            public bool IgnoreDeltaUpdates { get; set; }
+            public IObservable<bool> IgnoreDeltaUpdatesInitialized => Observable.Never<bool>();
+            public IDisposable Subscribe(IObserver<SessionData> observer) => Observable.Never<SessionData>().Subscribe(observer);
+            public IDisposable Subscribe(IObserver<UserAccount> observer) => Observable.Never<UserAccount>().Subscribe(observer);
+
+            public bool IsOnline => true;
+            public IObservable<bool> StatusChanged => Observable.Never<bool>();
+
+            public IObservable<WindowId> ChildWindowOpened => Observable.Never<WindowId>();
+            public IObservable<WindowId> ChildWindowClosed => Observable.Never<WindowId>();
+            public bool IsAnyChildWindowOpened => false;
+
+            public void Info(LogType logType, string message)
+            {
+            }
+
+            public void Error(LogType logType, string message)
+            {
+            }
+
+            public void Fatal(LogType logType, string message)
+            {
+            }
+
+            public IObservable<bool> SyncStatusChanged => Observable.Never<bool>();
+            public void AddPriorityCommand(ISyncCommand command)
+            {
+            }
+
+            public void PerformSynchronization()
+            {
+            }
+        }
+    }
+}
