@@ -23,6 +23,7 @@ using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.Utils.Sync;
 using JalleRio.Windows.Core.Utils.Threading;
 using JalleRio.Windows.Core.ViewModels;
+using JalleRio.Windows.Core.ViewModels.Factory;
 using JalleRio.Windows.Services.Fluent;
 using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
@@ -54,6 +55,8 @@ namespace Lorvino.Tests.Home
         private readonly LorvinoListViewModel list;
         private readonly PitchHomeViewModel home;
         private readonly StructuredLogging logging;
+        private readonly PitchOnboardingProvider onboarding;
+        private readonly PitchLorvinoCardViewModelFactory cardFactory;
 
         public HomeScreenTests()
         {
@@ -69,11 +72,11 @@ namespace Lorvino.Tests.Home
             var descriptorFilter = new LorvinoDescriptorFilter(store, folders, fakes);
             provider = new PitchLorvinoFilterProvider(null, null, descriptorFilter, fakes);
             filters = new PitchLorvinoFilterListViewModel(folders, fakes, fakes, null, null, fakes, fakes, fakes);
-            var onboarding = new PitchOnboardingProvider(new EditorUserSettingsStorage(new UserSettingsService(me), paths, new RobustFileManager()), fakes);
+            onboarding = CreateOnboarding(paths);
             var cancellation = new CancellationCoordinator();
             var cards = new PitchSynchronizedLorvinoCardViewModelCollection(descriptorFilter, provider, cancellation, cancellation,
                 new SlimReaderWriterLock(), onboarding, fakes);
-            var cardFactory = new PitchLorvinoCardViewModelFactory(null, new PitchPermissionHandler(folders, fakes), null, null, fakes, fakes, fakes,
+            cardFactory = new PitchLorvinoCardViewModelFactory(null, new PitchPermissionHandler(folders, fakes), null, null, fakes, fakes, fakes,
                 fakes, fakes, folders, fakes, fakes, onboarding, logging, cancellation, null, fakes);
             var loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
                 new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
@@ -162,6 +165,32 @@ namespace Lorvino.Tests.Home
             // A presentation shared with the user cannot be deleted online, so it stays.
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == viewed));
             Assert.Equal(2, store.LorvinoDescriptors.Count);
+        }
+
+        [Fact]
+        public async Task OnboardingPopupShowsUntilClosedAndTheCloseIsKeptLocallyAndOnline()
+        {
+            await onboarding.UpdateOnboardingEnabledAsync();
+            Assert.True(onboarding.IsOnboardingEnabled);
+            var descriptor = new LorvinoDescriptor(Lid.Create("welcome")) { OwnerId = UserId.Create("211651161") };
+            var card = (PitchOnboardingLorvinoCardViewModel)cardFactory.Create(new LorvinoCardViewModelCreationArgs(descriptor));
+            Assert.True(card.IsPopupVisible);
+
+            card.ClosePopup();
+            Assert.False(card.IsPopupVisible);
+            Assert.False(onboarding.IsOnboardingEnabled);
+            var settings = new UserSettingsService(me);
+            await WaitAsync(() => settings.GetUserSettingsAsync().Result.Contains("\"HIDE_DESKTOP_ONBOARDING_POPUP\":true"));
+
+            // On another computer (nothing kept locally) the server's flag keeps it closed.
+            var elsewhere = CreateOnboarding(new Paths(Path.Combine(root, "elsewhere")));
+            await elsewhere.UpdateOnboardingEnabledAsync();
+            Assert.False(elsewhere.IsOnboardingEnabled);
+        }
+
+        private PitchOnboardingProvider CreateOnboarding(IUserStoragePathProvider paths)
+        {
+            return new PitchOnboardingProvider(new EditorUserSettingsStorage(new UserSettingsService(me), paths, new RobustFileManager()), fakes);
         }
 
         private FluentRequestFactory SignIn(string email)
