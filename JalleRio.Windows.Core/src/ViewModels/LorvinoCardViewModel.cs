@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Logging.Models.Enums;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces;
@@ -22,6 +23,7 @@ namespace JalleRio.Windows.Core.ViewModels
     public abstract class LorvinoCardViewModel : ViewModelBase, ILorvinoCardViewModel, IPresentationStatusViewModel, IExportStatusViewModel, IDisposable
     {
         private readonly List<IDisposable> subscriptions;
+        private readonly IPermissionHandler permissionHandler;
         private LorvinoDescriptor lorvinoDescriptor;
         private IDisposable syncEventSubscription;
         private bool isVisible = true;
@@ -48,6 +50,7 @@ namespace JalleRio.Windows.Core.ViewModels
             IProductCapabilities productCapabilities)
         {
             LorvinoDescriptor = lorvinoDescriptor;
+            this.permissionHandler = permissionHandler;
             subscriptions = new List<IDisposable>
             {
                 childWindowStatusMonitor.ChildWindowOpened
@@ -148,6 +151,11 @@ namespace JalleRio.Windows.Core.ViewModels
         /// Export needs the presentation on this computer and its editor closed.
         /// </summary>
         public bool CanExport => LorvinoDescriptor.IsDownloaded && !IsEditorOpened;
+
+        /// <summary>
+        /// Whether the card's menu offers a copy.
+        /// </summary>
+        public bool CanMakeACopy => permissionHandler.IsFeatureAllowed(LorvinoFeatureName.Copy, LorvinoDescriptor);
 
         public bool IsThumbnailBlurred => IsMouseOver || IsContextMenuVisible;
 

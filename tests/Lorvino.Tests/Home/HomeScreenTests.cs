@@ -9,7 +9,6 @@ using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Logging;
 using JalleRio.Windows.Common.Logging.Interfaces;
-using JalleRio.Windows.Common.Logging.Models.Enums;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Utils;
@@ -143,10 +142,10 @@ namespace Lorvino.Tests.Home
             var mine = await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Mine");
             await ShowHomeAsync(3);
 
-            var permissions = new PitchPermissionHandler(null, fakes);
+            // The card's menu offers a copy to the owner and editors only.
+            Assert.Equal(new[] { true, true, false }, list.LorvinoThumbnailItems.OrderBy(card => card.LorvinoDescriptor.Title)
+                .Select(card => ((LorvinoCardViewModel)card).CanMakeACopy));
             var viewed = store.LorvinoDescriptors.Single(d => d.Title == "Theirs");
-            Assert.False(permissions.IsFeatureAllowed(LorvinoFeatureName.Copy, viewed));
-            Assert.True(permissions.IsFeatureAllowed(LorvinoFeatureName.Copy, original));
 
             var copier = new PitchLorvinoCopier(null, store, provider, list, fakes, fakes, logging);
             var copy = await copier.MakeACopyAsync(original);
@@ -156,7 +155,7 @@ namespace Lorvino.Tests.Home
 
             var lorvinos = new LorvinoService(me);
             var remover = new PitchLorvinoRemover(new LorvinoDescriptorSyncManager(lorvinos, store, fakes, null), null, store, null, list,
-                permissions, fakes, null, fakes, home, home, fakes, home, logging);
+                null, fakes, null, fakes, home, home, fakes, home, logging);
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor.Oid == mine.Oid));
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == copy));
             Assert.Equal(new[] { "Deck", "Theirs" }, Titles(card => true));
@@ -247,10 +246,7 @@ namespace Lorvino.Tests.Home
         private class Fakes : ViewModelFakes, IPitchPreferencesDataStorage, IConnectionHealthChecker, IChildWindowStatusMonitor, ILogger, ISyncManager
         {
             public bool IsSidebarOpened() => false;
-            public void SaveSidebarState(bool isOpened)
-            {
-            }
-
+            public void SaveSidebarState(bool isOpened) { }
             public bool IgnoreDeltaUpdates { get; set; }
             public IObservable<bool> IgnoreDeltaUpdatesInitialized => Observable.Never<bool>();
             public IDisposable Subscribe(IObserver<SessionData> observer) => Observable.Never<SessionData>().Subscribe(observer);
@@ -263,26 +259,12 @@ namespace Lorvino.Tests.Home
             public IObservable<WindowId> ChildWindowClosed => Observable.Never<WindowId>();
             public bool IsAnyChildWindowOpened => false;
 
-            public void Info(LogType logType, string message)
-            {
-            }
-
-            public void Error(LogType logType, string message)
-            {
-            }
-
-            public void Fatal(LogType logType, string message)
-            {
-            }
-
+            public void Info(LogType logType, string message) { }
+            public void Error(LogType logType, string message) { }
+            public void Fatal(LogType logType, string message) { }
             public IObservable<bool> SyncStatusChanged => Observable.Never<bool>();
-            public void AddPriorityCommand(ISyncCommand command)
-            {
-            }
-
-            public void PerformSynchronization()
-            {
-            }
+            public void AddPriorityCommand(ISyncCommand command) { }
+            public void PerformSynchronization() { }
         }
     }
 }
