@@ -56,6 +56,7 @@ namespace Lorvino.Tests.Home
         private readonly StructuredLogging logging;
         private readonly PitchOnboardingProvider onboarding;
         private readonly PitchLorvinoCardViewModelFactory cardFactory;
+        private readonly RemoteLorvinoLoader loader;
 
         public HomeScreenTests()
         {
@@ -77,7 +78,7 @@ namespace Lorvino.Tests.Home
                 new SlimReaderWriterLock(), onboarding, fakes);
             cardFactory = new PitchLorvinoCardViewModelFactory(null, new PitchPermissionHandler(folders, fakes), null, null, fakes, fakes, fakes,
                 fakes, fakes, folders, fakes, fakes, onboarding, logging, cancellation, null, fakes);
-            var loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
+            loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
                 new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
             list = new LorvinoListViewModel(store, cards, cardFactory, provider, fakes, loader);
             var details = new LorvinoDetailsViewModel(new LorvinoDetailsCollaboratorToolbarViewModel(new PitchShareService(me), fakes, fakes.I18n));
@@ -98,7 +99,7 @@ namespace Lorvino.Tests.Home
         public async Task HomeListsStoredAndOnlineLorvinosAndFiltersAndSearchNarrowThem()
         {
             await CreateLocalAsync("Local plan");
-            await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "My plan");
+            var mine = await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "My plan");
             await new LorvinoService(me).CreateRemoteLorvinoAsync("1", DesktopPrivacyLevel.Public, default, "Old schema");
             var shared = await new LorvinoService(other).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Their plan");
             await new PitchShareService(other).AddViewerAsync(shared.Oid, "a@x.example");
@@ -107,11 +108,17 @@ namespace Lorvino.Tests.Home
             Assert.Equal(new[] { "Local plan", "My plan", "Their plan" }, Titles(card => true));
             Assert.Equal(3, store.LorvinoDescriptors.Count);
 
+            // Loading again updates what is stored already: a title changed online is taken.
+            await new LorvinoService(me).RenameRemoteLorvinoAsync(mine.Oid, "My new plan");
+            Assert.Empty(await loader.LoadAsync());
+            Assert.Equal("My new plan", store.LorvinoDescriptors.Single(d => d.Oid == mine.Oid).Title);
+
             filters.SelectedFilter = filters.LorvinoOwnershipFilters[1];
-            Assert.Equal(new[] { "Local plan", "My plan" }, Titles(card => card.IsVisible));
-            provider.Search("my");
-            Assert.Equal(new[] { "My plan" }, Titles(card => card.IsVisible));
-            provider.Search("nothing like it");
+            Assert.Equal(new[] { "Local plan", "My new plan" }, Titles(card => card.IsVisible));
+            var header = new PitchHeaderViewModel(fakes, store, null, null, null, provider, fakes);
+            header.SearchText = "my";
+            Assert.Equal(new[] { "My new plan" }, Titles(card => card.IsVisible));
+            header.SearchText = "nothing like it";
             Assert.Empty(Titles(card => card.IsVisible));
             Assert.Equal("NoResultInAppMessage", list.NoResultInAppMessageText);
         }
