@@ -94,10 +94,32 @@ namespace JalleRio.Windows.Core.ViewModels
             set => Set(ref openingMode, value);
         }
 
+        /// <summary>
+        /// Showing the presentation loading (first open, or after a reload cleared the address)
+        /// points the browser at the editor page.
+        /// </summary>
         public virtual EditorDisplayState EditorDisplayState
         {
             get => editorDisplayState;
-            set => Set(ref editorDisplayState, value);
+            set
+            {
+                Set(ref editorDisplayState, value);
+                if ((value == LorvinoLoadingDisplayState || value == EditorDisplayState.Loading)
+                    && string.IsNullOrEmpty(BrowserUrl) && LorvinoDescriptor != null)
+                {
+                    BrowserUrl = GetEditorPageUrl(LorvinoDescriptor);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The editor page's address, answered locally by the program's resource handler; the id is
+        /// the online one when there is one, else the local one.
+        /// </summary>
+        public static string GetEditorPageUrl(LorvinoDescriptor descriptor)
+        {
+            var id = descriptor.Oid.IsValid() ? descriptor.Oid.Value : descriptor.Lid.Value;
+            return $"https://lorvino.com/p/{id}/edit/";
         }
 
         /// <summary>

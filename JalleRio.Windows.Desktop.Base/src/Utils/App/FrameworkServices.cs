@@ -30,6 +30,7 @@ using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Desktop.Interfaces;
 using JalleRio.Windows.Desktop.Utils.CEF.Factories;
 using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
 using JalleRio.Windows.Desktop.Utils.IO;
 using JalleRio.Windows.Desktop.Utils.Platform;
 using JalleRio.Windows.Services.Services;
@@ -67,6 +68,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IClipboard, DesktopClipboard>()
                 .Singleton<ITranslationManager, TranslationManager>()
                 .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
+                .PerRequest<IFontResourceLoader, FontResourceLoader>()
                 .Singleton<LorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<ILorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<IDefaultContentViewModel, LorvinoListViewModel>()

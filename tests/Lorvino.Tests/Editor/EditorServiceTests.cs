@@ -1,0 +1,247 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using JalleRio.Windows.Common.Core.Interfaces;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Common.Factory;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Logging;
+using JalleRio.Windows.Common.Logging.Interfaces;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Utils.Lorvino;
+using JalleRio.Windows.Core.Utils.Platform;
+using JalleRio.Windows.Core.Utils.Sync;
+using JalleRio.Windows.Desktop.Utils.CEF.Factories;
+using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
+using JalleRio.Windows.Services.Fluent;
+using JalleRio.Windows.Services.Services;
+using Lorvino.Backend;
+using Lorvino.Pitch.Interfaces;
+using Lorvino.Pitch.Interfaces.Lorvino;
+using Lorvino.Pitch.Utils;
+using Lorvino.Pitch.Utils.App;
+using Lorvino.Pitch.Utils.Cef.Interfaces;
+using Lorvino.Pitch.Utils.Lorvino;
+using Lorvino.Tests.Core;
+using Newtonsoft.Json.Linq;
+using Xilium.CefGlue;
+using Xunit;
+
+namespace Lorvino.Tests.Editor
+{
+    /// <summary>
+    /// The editor's calls into the program, made as the editor makes them: requests to
+    /// https://js-desktop-service/&lt;Service&gt;/&lt;method&gt; through the resource handler the program
+    /// wires for an editor window, against the backend stand-in.
+    /// </summary>
+    public class EditorServiceTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "lorvino-editor-" + Guid.NewGuid().ToString("N"));
+        private readonly BackendServer server = new BackendServer();
+        private readonly SimpleContainer container = new SimpleContainer();
+        private readonly ViewModelFakes fakes = new ViewModelFakes();
+        private readonly Online online = new Online();
+
+        public EditorServiceTests()
+        {
+            server.Start();
+            fakes.UserAccount = new UserAccount { UserId = UserId.Create("7") };
+            var tokens = new ServiceTokenStore();
+            var requests = new FluentRequestFactory(tokens, server.BaseUrl.ToString());
+            requests.Create(HttpMethod.Post, "api/users").WithJson(new { Email = "a@x.example", Password = "pw", FirstName = "A" }).SendAsync().Wait();
+            var session = new UserService(requests).LoginAsync("a@x.example", "pw", default).Result;
+            tokens.SessionToken = session.SessionToken;
+            tokens.CsrfToken = session.CsrfToken;
+
+            // The program's own registrations for the editor window, then the services they use.
+            typeof(PitchBootstrapperConfigurator).GetMethod("ConfigurePitchEditor", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new PitchBootstrapperConfigurator(container), null);
+            container.Instance<IFluentRequestFactory>(requests);
+            container.Instance<IUserStoragePathProvider>(new Paths(root));
+            container.Instance<IConnectionHealthChecker>(online);
+            container.Instance<IUserAuthenticator>(fakes);
+            container.Instance<IPreferencesDataStorage>(fakes);
+            container.Instance<IAppDependentI18n>(fakes);
+            container.Instance<IProductCapabilities>(fakes);
+            container.Instance<ILogger>(new FileLogger(Path.Combine(root, "log.txt")));
+            container.Singleton<IFileManager, FileManager>().Singleton<IRobustFileManager, RobustFileManager>()
+                .Singleton<ISerializationHelper, SerializationHelper>().Singleton<IKeyGenerator, KeyGenerator>()
+                .Singleton<ICompressionLibrary, CompressionLibrary>().Singleton<IStructuredLogging, StructuredLogging>()
+                .Singleton<IDiagnosticsLoggingHelper, DiagnosticsLoggingHelper>()
+                .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
+                .Singleton<IFontResourceLoader, FontResourceLoader>().Singleton<ILocalResourceManager, LocalResourceManager>()
+                .Singleton<IThumbnailImageCache, ThumbnailImageCache>().Singleton<IHttpContentCreator, HttpContentCreator>()
+                .Singleton<ILorvinoService, LorvinoService>().Singleton<ILorvinoXmlService, LorvinoXmlService>()
+                .Singleton<IUserSettingsService, UserSettingsService>()
+                .Singleton<ILorvinoDescriptorFactory, LorvinoDescriptorFactory>()
+                .Singleton<IPitchLorvinoStore, PitchLorvinoStore>().RegisterImplementation<ILorvinoStore, IPitchLorvinoStore>()
+                .Singleton<IFolderStore, FolderStore>().Singleton<ILorvinoDescriptorFilter, LorvinoDescriptorFilter>()
+                .Singleton<IPitchLorvinoFilterProvider, PitchLorvinoFilterProvider>()
+                .Singleton<ILorvinoDescriptorSyncManager, LorvinoDescriptorSyncManager>();
+            IoC.GetInstance = container.GetInstance;
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            fakes.Dispose();
+            if (Directory.Exists(root))
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public async Task TheEditorCreatesLoadsAndSavesAPresentation()
+        {
+            var store = container.GetInstance<IPitchLorvinoStore>();
+            var editor = OpenEditor(await store.CreateNewLocalLorvino());
+
+            // The template chooser creates it online: the backend gives its id.
+            var created = await editor.CallAsync("LorvinoDataClient/CreateLorvino", new { title = "Plan", description = "d", schemaVersion = "2" });
+            Assert.Equal("Plan", (string) created["title"]);
+            Assert.True(editor.Descriptor.Oid.IsValid());
+
+            // Saving: the xml lands in the store and goes to the backend; the title is stored.
+            var state = new { contentHash = "h1", syncInfo = "s", containsLocalChanges = false };
+            Assert.Equal("0", await editor.CallTextAsync("LorvinoProvider/SaveLorvinoXml", new { lorvinoXml = "<lorvino>1</lorvino>", sessionState = state }));
+            Assert.Equal("true", await editor.CallTextAsync("LorvinoProvider/SaveLorvinoTitle", new { newTitle = "Plan B" }));
+            Assert.Equal("<lorvino>1</lorvino>", await store.GetLorvinoXmlContent(editor.Descriptor.Lid));
+            Assert.Equal("h1", editor.Descriptor.UploadedHash);
+            var reloaded = CreateStore();
+            var stored = Assert.Single(await reloaded.LoadLorvinoDescriptorsAsync());
+            Assert.Equal(("Plan B", editor.Descriptor.Oid), (stored.Title, stored.Oid));
+            Assert.False(stored.IsRenamed);
+
+            // Loading: metadata and xml of the stored presentation come back.
+            var metadata = await editor.CallAsync("LorvinoProvider/GetMetadata");
+            Assert.Equal("Plan B", (string) metadata["title"]);
+            var load = await editor.CallAsync("LorvinoProvider/LoadLorvinoXml");
+            Assert.Equal("<lorvino>1</lorvino>", (string) load["lorvinoXml"]);
+            Assert.Equal("h1", (string) load["locallyStoredSessionState"]["contentHash"]);
+        }
+
+        [Fact]
+        public async Task CreatingWhileTheBackendIsUnreachableKeepsThePresentationLocal()
+        {
+            var editor = OpenEditor(await container.GetInstance<IPitchLorvinoStore>().CreateNewLocalLorvino());
+            server.Dispose();
+            online.IsOnline = false;
+
+            var created = await editor.CallAsync("LorvinoDataClient/CreateLorvino", new { title = "Offline", description = "", schemaVersion = "2" });
+            Assert.Equal("Offline", (string) created["title"]);
+            Assert.False(editor.Descriptor.Oid.IsValid());
+            Assert.Equal("Offline", Assert.Single(await CreateStore().LoadLorvinoDescriptorsAsync()).Title);
+        }
+
+        [Fact]
+        public async Task UnknownCallsGetAnEmptyAnswerAndStoredValuesSurviveAReload()
+        {
+            var editor = OpenEditor(await container.GetInstance<IPitchLorvinoStore>().CreateNewLocalLorvino());
+
+            // An unknown service, an unknown method or missing parameters: empty answers, no crash.
+            Assert.Equal("{}", await editor.CallTextAsync("NoSuchService/Run", new { }));
+            Assert.Equal("", await editor.CallTextAsync("LorvinoProvider/NoSuchMethod", new { }));
+            Assert.Equal("", await editor.CallTextAsync("LorvinoProvider/SaveLorvinoTitle", new { other = 1 }));
+
+            // The editor's local storage is kept in a file: it is gone while signed out and back
+            // after signing in again (GET with the parameters in the query, as the editor sends it).
+            Assert.Equal("dark", await editor.GetTextAsync("ClientKeyValueStore/SetValueInStore/?key=theme&value=dark"));
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.UserLoggedOut, false));
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.UserAuthenticated, false));
+            Assert.Equal("dark", await editor.GetTextAsync("ClientKeyValueStore/GetValueFromStore/?key=theme"));
+            Assert.True(File.Exists(Path.Combine(root, "localstorage.json")));
+        }
+
+        private PitchLorvinoStore CreateStore()
+        {
+            var paths = container.GetInstance<IUserStoragePathProvider>();
+            return new PitchLorvinoStore(fakes, new FileManager(), new SerializationHelper(), null, null, paths, null,
+                container.GetInstance<IStructuredLogging>(), new KeyGenerator(), new RobustFileManager(), null,
+                new LorvinoDescriptorFactory(fakes));
+        }
+
+        private EditorWindow OpenEditor(LorvinoDescriptor descriptor)
+        {
+            var handler = container.GetInstance<IJsResourceHandler>();
+            handler.SetLorvinoDescriptor(descriptor);
+            return new EditorWindow(handler, descriptor);
+        }
+
+        /// <summary>The editor page's side of the calls.</summary>
+        private class EditorWindow
+        {
+            private readonly IJsResourceHandler handler;
+
+            public EditorWindow(IJsResourceHandler handler, LorvinoDescriptor descriptor)
+            {
+                this.handler = handler;
+                Descriptor = descriptor;
+            }
+
+            public LorvinoDescriptor Descriptor { get; }
+
+            public async Task<JObject> CallAsync(string path, object args = null)
+            {
+                return JObject.Parse(await CallTextAsync(path, args ?? new { }));
+            }
+
+            public async Task<string> CallTextAsync(string path, object args)
+            {
+                var body = CefPostDataElement.Create();
+                body.SetToBytes(Encoding.UTF8.GetBytes(JObject.FromObject(args).ToString()));
+                var postData = CefPostData.Create();
+                postData.Add(body);
+                return await SendAsync(new CefRequest { Url = "https://js-desktop-service/" + path, Method = "POST", PostData = postData });
+            }
+
+            public Task<string> GetTextAsync(string pathAndQuery)
+            {
+                return SendAsync(new CefRequest { Url = "https://js-desktop-service/" + pathAndQuery });
+            }
+
+            private async Task<string> SendAsync(CefRequest request)
+            {
+                Assert.True(handler.IsFilteringRequest(request));
+                var (response, body, _) = await ((CefResourceHandler) handler.Clone()).ServeAsync(request);
+                Assert.Equal(200, response.Status);
+                return Encoding.UTF8.GetString(body);
+            }
+        }
+
+        private class Online : IConnectionHealthChecker
+        {
+            public bool IsOnline { get; set; } = true;
+            public IObservable<bool> StatusChanged => Observable.Never<bool>();
+        }
+
+        private class Paths : IUserStoragePathProvider
+        {
+            public Paths(string root)
+            {
+                LorvinoStorageRoot = root;
+            }
+
+            public string LorvinoStorageRoot { get; }
+            public string GetLorvinoFilesRootPath(Lid lid) => Path.Combine(LorvinoStorageRoot, lid.Value);
+            public string GetPrezisContentPath() => LorvinoStorageRoot;
+            public TemporaryFile GetTemporaryFile() => new TemporaryFile(Path.Combine(LorvinoStorageRoot, Guid.NewGuid().ToString("N")));
+        }
+    }
+}
