@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reactive;
 using System.IO;
 using System.Net.Http;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -34,7 +39,13 @@ using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
 using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Interfaces.Lorvino;
+using Lorvino.Pitch.Models;
 using Lorvino.Pitch.Utils;
+using Lorvino.Pitch.Utils.Cef;
+using Lorvino.Pitch.Utils.UI;
+using Lorvino.Pitch.ViewModels;
+using JalleRio.Windows.Core.Models;
+using JalleRio.Windows.Core.ViewModels;
 using Lorvino.Pitch.Utils.App;
 using Lorvino.Pitch.Utils.Cef.Interfaces;
 using Lorvino.Pitch.Utils.Lorvino;
@@ -169,6 +180,44 @@ namespace Lorvino.Tests.Editor
             Assert.True(File.Exists(Path.Combine(root, "localstorage.json")));
         }
 
+        [Fact]
+        public async Task MenuClicksAndTheEditorsNewCallReachTheirActions()
+        {
+            var creator = new Creator();
+            container.Instance<INewLorvinoCreator>(creator);
+            var descriptor = await container.GetInstance<IPitchLorvinoStore>().CreateNewLocalLorvino();
+            var logging = container.GetInstance<IStructuredLogging>();
+            var vm = new PitchEditorViewModel(fakes, new PitchEditorClosingHandler(logging, null, null, null, fakes, online), null, null,
+                online, new PitchDropDownMenuParser(new SerializationHelper(), fakes), new Menus(), creator, new Menus(), fakes, null,
+                fakes, null, new DialogStackViewModel(), null, logging, null, fakes, fakes) { LorvinoDescriptor = descriptor };
+            var calls = new List<string>();
+            vm.Subscribe(Observer.Create<JavascriptCall>(call => calls.Add(call.Code)));
+
+            // Loading points the browser at the editor page, which the window's loader answers.
+            vm.EditorDisplayState = vm.LorvinoLoadingDisplayState;
+            Assert.Equal($"https://lorvino.com/p/{descriptor.Lid.Value}/edit/", vm.BrowserUrl);
+            Assert.True(container.GetInstance<IJsLorvinoLoader>().IsProcessingRequest(new CefRequest { Url = vm.BrowserUrl }));
+
+            // The editor sends its menus; the program adds its New item to File. A click on it runs
+            // natively, a click on an editor item goes back to the editor.
+            var editor = OpenEditor(descriptor, vm);
+            var menus = new[] { new { text = "File", desktopMenuBarId = "fileMenu", items = new[] { new { id = "save", text = "Save" } } } };
+            Assert.Equal("", await editor.CallTextAsync("ExternalDropDownMenuUpdater/UpdateExternalDropDownMenus", new { menus }));
+            var file = vm.TopMenu.Menus.OfType<EditorDropDownMenu>().Single(menu => menu.Text == "File");
+            Assert.Equal(new[] { "additional_new_lorvino", "save" }, file.Items.Select(item => item.Id).Where(id => id != null));
+            foreach (var item in file.Items.Where(item => item.Id != null))
+            {
+                item.Command.Execute(null);
+            }
+
+            Assert.Equal(1, creator.Created);
+            Assert.Contains(calls, code => code.Contains("handleDropDownMenuClick") && code.Contains("save"));
+
+            // The editor's own New call reaches the same creator.
+            await editor.CallTextAsync("NewLorvinoLauncher/LaunchNewLorvino", new { });
+            Assert.Equal(2, creator.Created);
+        }
+
         private PitchLorvinoStore CreateStore()
         {
             var paths = container.GetInstance<IUserStoragePathProvider>();
@@ -177,10 +226,11 @@ namespace Lorvino.Tests.Editor
                 new LorvinoDescriptorFactory(fakes));
         }
 
-        private EditorWindow OpenEditor(LorvinoDescriptor descriptor)
+        private EditorWindow OpenEditor(LorvinoDescriptor descriptor, IPitchEditorViewModel vm = null)
         {
             var handler = container.GetInstance<IJsResourceHandler>();
             handler.SetLorvinoDescriptor(descriptor);
+            handler.SetEditorViewModel(vm);
             return new EditorWindow(handler, descriptor);
         }
 
@@ -223,6 +273,26 @@ namespace Lorvino.Tests.Editor
                 Assert.Equal(200, response.Status);
                 return Encoding.UTF8.GetString(body);
             }
+        }
+
+        private class Creator : INewLorvinoCreator
+        {
+            public int Created { get; private set; }
+            public Task CreateNewLorvinoAsync() => Task.FromResult(++Created);
+            public void LogSelectedFromMenu()
+            {
+            }
+        }
+
+        private class Menus : IEmbeddedResourceManager, IPitchDropDownMenuProvider
+        {
+            public string ReadResourceFile(string path) => new StreamReader(typeof(PitchEditorViewModel).Assembly
+                .GetManifestResourceStream("Lorvino.Pitch." + path)).ReadToEnd();
+            // The Window and Help menus need the WPF window manager; here they are bare objects.
+            public PitchOpenedLorvinoWindowsDropDownMenu CreateOpenLorvinoWindowsMenu(CultureInfo c = null, bool inEditor = false) =>
+                (PitchOpenedLorvinoWindowsDropDownMenu) FormatterServices.GetUninitializedObject(typeof(PitchOpenedLorvinoWindowsDropDownMenu));
+            public PitchDropDownHelpMenu CreateHelpMenu(CultureInfo c = null) =>
+                (PitchDropDownHelpMenu) FormatterServices.GetUninitializedObject(typeof(PitchDropDownHelpMenu));
         }
 
         private class Online : IConnectionHealthChecker
