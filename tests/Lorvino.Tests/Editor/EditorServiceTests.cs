@@ -6,14 +6,12 @@ using System.Reactive;
 using System.IO;
 using System.Net.Http;
 using System.Reactive.Linq;
-using System.Reactive.Subjects;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Core.Interfaces;
-using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Factory;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Logging;
@@ -22,14 +20,15 @@ using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Utils;
-using JalleRio.Windows.Core.Interfaces;
-using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
-using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.Utils.Platform;
+using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.Utils.Sync;
 using JalleRio.Windows.Desktop.Utils.CEF.Factories;
 using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
@@ -178,6 +177,10 @@ namespace Lorvino.Tests.Editor
             fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.UserAuthenticated, false));
             Assert.Equal("dark", await editor.GetTextAsync("ClientKeyValueStore/GetValueFromStore/?key=theme"));
             Assert.True(File.Exists(Path.Combine(root, "localstorage.json")));
+
+            // A downloaded font is served from the fonts folder.
+            File.WriteAllText(Path.Combine(container.GetInstance<ILocalResourceManager>().GetFontsFolderPath(), "a.woff"), "font");
+            Assert.Equal("font", await editor.GetTextAsync("https://cdn-a.lorvino.com/assets/common/fonts/a.woff", ""));
         }
 
         [Fact]
@@ -261,9 +264,9 @@ namespace Lorvino.Tests.Editor
                 return await SendAsync(new CefRequest { Url = "https://js-desktop-service/" + path, Method = "POST", PostData = postData });
             }
 
-            public Task<string> GetTextAsync(string pathAndQuery)
+            public Task<string> GetTextAsync(string path, string service = "https://js-desktop-service/")
             {
-                return SendAsync(new CefRequest { Url = "https://js-desktop-service/" + pathAndQuery });
+                return SendAsync(new CefRequest { Url = service + path });
             }
 
             private async Task<string> SendAsync(CefRequest request)
