@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reactive;
@@ -38,7 +39,12 @@ using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
 using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Interfaces.Lorvino;
+using Lorvino.Pitch.Interfaces.ViewModels;
 using Lorvino.Pitch.Models;
+using Lorvino.Pitch.Models.Enums;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Platform;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.Cef;
 using Lorvino.Pitch.Utils.UI;
@@ -221,6 +227,32 @@ namespace Lorvino.Tests.Editor
             Assert.Equal(2, creator.Created);
         }
 
+        [Fact]
+        public async Task OneNewPresentationAtATimeUntilTheEditorHasCreatedIt()
+        {
+            var shell = new Shell();
+            container.Instance<ISyncedLorvinoCountDisplayer>(shell);
+            var creator = new PitchLorvinoCreator(container.GetInstance<ILorvinoStore>(), container.GetInstance<IPitchLorvinoFilterProvider>(),
+                shell, shell, fakes, container.GetInstance<IStructuredLogging>(), null, new SingleExecutor(), null, shell,
+                new LorvinoCreationFinishedStream());
+
+            // A second New while the first editor still shows the template chooser brings that editor forward.
+            await creator.CreateNewLorvinoAsync();
+            await creator.CreateNewLorvinoAsync();
+            var created = Assert.Single(shell.Listed);
+            Assert.True(created.IsTemplateChooserVisible);
+            Assert.Equal((1, 1), (shell.Opened, shell.ChooserActivations));
+
+            // Once the editor has created and saved it, New starts another one.
+            var editor = OpenEditor(created);
+            await editor.CallAsync("LorvinoDataClient/CreateLorvino", new { title = "T", description = "", schemaVersion = "2" });
+            var state = new { contentHash = "h", syncInfo = "", containsLocalChanges = false };
+            Assert.Equal("0", await editor.CallTextAsync("LorvinoProvider/SaveLorvinoXml", new { lorvinoXml = "<x/>", sessionState = state }));
+            Assert.False(created.IsTemplateChooserVisible);
+            await creator.CreateNewLorvinoAsync();
+            Assert.Equal((2, 2, 1), (shell.Listed.Count, shell.Opened, shell.SyncedLorvinoCount));
+        }
+
         private PitchLorvinoStore CreateStore()
         {
             var paths = container.GetInstance<IUserStoragePathProvider>();
@@ -296,6 +328,44 @@ namespace Lorvino.Tests.Editor
                 (PitchOpenedLorvinoWindowsDropDownMenu) FormatterServices.GetUninitializedObject(typeof(PitchOpenedLorvinoWindowsDropDownMenu));
             public PitchDropDownHelpMenu CreateHelpMenu(CultureInfo c = null) =>
                 (PitchDropDownHelpMenu) FormatterServices.GetUninitializedObject(typeof(PitchDropDownHelpMenu));
+        }
+
+        /// <summary>The home list, opener and window handling around a new presentation.</summary>
+        private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager, ISyncedLorvinoCountDisplayer
+        {
+            public event PropertyChangedEventHandler PropertyChanged;
+            public List<LorvinoDescriptor> Listed { get; } = new List<LorvinoDescriptor>();
+            public int Opened { get; private set; }
+            public int ChooserActivations { get; private set; }
+            public int SyncedLorvinoCount { get; set; }
+            public int OwnedSyncedLorvinoCount { get; set; }
+            public int SharedSyncedLorvinoCount { get; set; }
+
+            public ILorvinoCardViewModel InsertLorvinoDescriptorToBeginning(LorvinoDescriptor descriptor)
+            {
+                Listed.Add(descriptor);
+                return null;
+            }
+
+            public void OpenNewLorvino(ILorvinoCardViewModel card) => Opened++;
+            public void ActivateEditorWithTemplateChooser() => ChooserActivations++;
+            public void RemoveLorvinoDescriptor(LorvinoDescriptor d) => throw new NotSupportedException();
+            public void OpenLorvinoDescriptor(LorvinoDescriptor d) => throw new NotSupportedException();
+            public void OpenLorvinoInPreviewMode(ILorvinoCardViewModel card) => throw new NotSupportedException();
+            public void LogPresenterViewSelectedFromContextMenu(LorvinoDescriptor d) => throw new NotSupportedException();
+            public void LogSelectedFromContextMenu(LorvinoDescriptor d) => throw new NotSupportedException();
+            public void PresentLorvinoWithNotes(ILorvinoCardViewModel card) => throw new NotSupportedException();
+            public Task StartLiveLorvinoAsync(ILorvinoCardViewModel card, UpsellDialogSource source) => throw new NotSupportedException();
+            public void OpenPresenterView(IPresenterViewModel p) => throw new NotSupportedException();
+            public void SwitchPresenterViewScreens(IPitchEditorViewModel e) => throw new NotSupportedException();
+            public void OpenPdfExportWindow(LorvinoDescriptor d) => throw new NotSupportedException();
+            public void ActivateWindowOnTaskbar(IViewAware v) => throw new NotSupportedException();
+            public System.Drawing.Color ShowColorPickerDialog(WindowId w, System.Drawing.Color c) => throw new NotSupportedException();
+            public void RestoreLorvinoEditorWindow(WindowId w) => throw new NotSupportedException();
+            public void CloseAllNonMainWindows() => throw new NotSupportedException();
+            public IEditorViewModel GetOpenedEditor(Lid lid) => throw new NotSupportedException();
+            public IEditorViewModel OpenLorvinoEditor(LorvinoDescriptor d, LorvinoOpeningMode m) => throw new NotSupportedException();
+            public string PromptUserFileSaveSelection(WindowId w, string f, string n) => throw new NotSupportedException();
         }
 
         private class Online : IConnectionHealthChecker
