@@ -30,6 +30,7 @@ using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Desktop.Interfaces;
 using JalleRio.Windows.Desktop.Utils.CEF.Factories;
 using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
 using JalleRio.Windows.Desktop.Utils.IO;
 using JalleRio.Windows.Desktop.Utils.Platform;
 using JalleRio.Windows.Services.Services;
@@ -68,6 +69,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<ITranslationManager, TranslationManager>()
                 .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
                 .Singleton<RemoteLorvinoLoader, RemoteLorvinoLoader>()
+                .PerRequest<IFontResourceLoader, FontResourceLoader>()
                 .Singleton<LorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<ILorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<IDefaultContentViewModel, LorvinoListViewModel>()
