@@ -135,7 +135,14 @@ namespace Lorvino.Tests.Templates
             http.Dispose();
             server.Dispose();
             fakes.Dispose();
-            Directory.Delete(fakes.LorvinoStorageRoot, true);
+            try
+            {
+                Directory.Delete(fakes.LorvinoStorageRoot, true);
+            }
+            catch (IOException)
+            {
+                // A download the failed sync left running may still be writing into the temp folder.
+            }
         }
 
         private class Fakes : ViewModelFakes, IPitchUserAuthenticator, IConnectionHealthChecker, IUserStoragePathProvider
