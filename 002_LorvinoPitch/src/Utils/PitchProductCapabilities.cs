@@ -50,13 +50,11 @@ namespace Lorvino.Pitch.Utils
 
         public virtual void HandleUserAccountChanged(UserAccount newUserAccount)
         {
-            // newUserAccount is dereferenced here, so a null account would fail before the
-            // null-safe Core check further down.
-            CanInviteForComment = newUserAccount.IsShareForCommentingEnabled();
-            IsLiveLorvinoEnabled = newUserAccount.IsLiveLorvinoEnabled();
-            IsPitchAnalyticsAvailable = newUserAccount.IsPitchAnalyticsAvailable();
+            CanInviteForComment = newUserAccount?.IsShareForCommentingEnabled() == true;
+            IsLiveLorvinoEnabled = newUserAccount?.IsLiveLorvinoEnabled() == true;
+            IsPitchAnalyticsAvailable = newUserAccount?.IsPitchAnalyticsAvailable() == true;
             
-            isLorvinoCreationEnabledStream.OnNext(newUserAccount.IsPitchLorvinoCreationEnabled());                
+            isLorvinoCreationEnabledStream.OnNext(newUserAccount?.IsPitchLorvinoCreationEnabled() == true);                
             isMultiLicenseStateStream.OnNext(newUserAccount?.Core?.IsEnabled == true);
         }
     }

@@ -1,8 +1,6 @@
 using System;
 using System.Configuration;
-using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Platform;
 
@@ -20,12 +18,17 @@ namespace JalleRio.Windows.Services.Fluent
 
         private readonly IServiceTokenStore serviceTokenStore;
 
-        /// <param name="baseUrl">Null to read the <c>BackendBaseUrl</c> setting of the running program.</param>
-        public FluentRequestFactory(IServiceTokenStore serviceTokenStore, string baseUrl = null)
+        /// <param name="settings">The program's settings, which hold the <c>BackendBaseUrl</c> setting.</param>
+        public FluentRequestFactory(IServiceTokenStore serviceTokenStore, ApplicationSettingsBase settings)
+            : this(serviceTokenStore, settings?[BaseUrlSettingName] as string
+                                      ?? throw new InvalidOperationException($"The program has no {BaseUrlSettingName} setting."))
+        {
+        }
+
+        public FluentRequestFactory(IServiceTokenStore serviceTokenStore, string baseUrl)
         {
             this.serviceTokenStore = serviceTokenStore;
-            var url = baseUrl ?? ReadBaseUrlSetting();
-            BaseUrl = new Uri(url.EndsWith("/") ? url : url + "/", UriKind.Absolute);
+            BaseUrl = new Uri(baseUrl.EndsWith("/") ? baseUrl : baseUrl + "/", UriKind.Absolute);
         }
 
         public Uri BaseUrl { get; }
@@ -54,29 +57,6 @@ namespace JalleRio.Windows.Services.Fluent
             }
 
             return new Uri(BaseUrl, url.Host + url.PathAndQuery);
-        }
-
-        /// <summary>
-        /// The program keeps its settings in an internal ApplicationSettingsBase class (e.g.
-        /// Lorvino.Pitch.Properties.Settings); it is found in the entry assembly by the setting's name.
-        /// </summary>
-        private static string ReadBaseUrlSetting()
-        {
-            Type[] types;
-            try
-            {
-                types = Assembly.GetEntryAssembly()?.GetTypes() ?? new Type[0];
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(type => type != null).ToArray();
-            }
-
-            var settingsType = types.FirstOrDefault(type =>
-                typeof(ApplicationSettingsBase).IsAssignableFrom(type) && type.GetProperty(BaseUrlSettingName, BindingFlags.Public | BindingFlags.Instance) != null);
-            var settings = settingsType?.GetProperty("Default", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as ApplicationSettingsBase;
-            return settings?[BaseUrlSettingName] as string
-                   ?? throw new InvalidOperationException($"The program has no {BaseUrlSettingName} setting.");
         }
     }
 }

@@ -48,6 +48,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
         {
             Container = new SimpleContainer();
             Container.Instance(Container);
+            Container.Instance((Application.Current as LorvinoApplicationBase)?.ProgramSettings);
             FrameworkServices.Register(Container);
 
             DialogViewBindings.Set(InitializeDialogViewModelViewBindings());

@@ -10,6 +10,7 @@ using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Font;
 using JalleRio.Windows.Core.Interfaces.IO;
+using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -30,6 +31,7 @@ using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Desktop.Interfaces;
 using JalleRio.Windows.Desktop.Utils.CEF.Factories;
 using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
 using JalleRio.Windows.Desktop.Utils.IO;
 using JalleRio.Windows.Desktop.Utils.Platform;
 using JalleRio.Windows.Services.Services;
@@ -66,7 +68,9 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IFluentMessageBoxFactory, FluentMessageBoxFactory>()
                 .Singleton<IClipboard, DesktopClipboard>()
                 .Singleton<ITranslationManager, TranslationManager>()
+                .PerRequest<I18n, I18n>()
                 .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
+                .PerRequest<IFontResourceLoader, FontResourceLoader>()
                 .Singleton<LorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<ILorvinoListViewModel, LorvinoListViewModel>()
                 .RegisterImplementation<IDefaultContentViewModel, LorvinoListViewModel>()
@@ -114,6 +118,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IFontHelper, FontHelper>()
                 .Singleton<IPdomServiceProvider, PdomServiceProvider>()
                 .Singleton<IMediaUploadUtility, MediaUploadUtility>()
+                .Singleton<IMediaUploader, MediaUploader>()
                 .Singleton<IEditorLoadingTimeMonitoring, EditorLoadingTimeMonitoring>()
                 .RegisterImplementation<ISearchTextProvider, IHeaderViewModel>()
                 .PerRequest<IThreadSafeAccess, ThreadSafeAccess>()
@@ -125,6 +130,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .PerRequest<IDialogStackViewModel, DialogStackViewModel>()
                 .Singleton<IFolderStore, FolderStore>()
                 .Singleton<ILorvinoDescriptorFactory, LorvinoDescriptorFactory>()
+                .Singleton<ILorvinoThumbnailLoader, LorvinoThumbnailLoader>()
                 .Singleton<ILorvinoDescriptorFilter, LorvinoDescriptorFilter>()
                 .Singleton<ILorvinoDescriptorSyncManager, LorvinoDescriptorSyncManager>()
                 .Singleton<SyncCommandList, SyncCommandList>()

@@ -26,6 +26,11 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         protected abstract ApplicationSettingsBase Settings { get; }
 
+        /// <summary>
+        /// The program's settings, which the bootstrapper puts in the container.
+        /// </summary>
+        internal ApplicationSettingsBase ProgramSettings => Settings;
+
         protected AppBootstrapper Bootstrapper { get; private set; }
 
         /// <summary>

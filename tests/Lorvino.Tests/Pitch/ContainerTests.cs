@@ -1,0 +1,205 @@
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reflection;
+using System;
+using Caliburn.Micro;
+using JalleRio.Windows.Common.Core.Interfaces;
+using JalleRio.Windows.Common.Factory;
+using JalleRio.Windows.Common.Interfaces.Platform;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Core.Interfaces.Font;
+using JalleRio.Windows.Core.Interfaces.IO;
+using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Utils.Lorvino;
+using JalleRio.Windows.Core.Utils.Sync.CreationArgs;
+using JalleRio.Windows.Core.Utils;
+using JalleRio.Windows.Core.ViewModels.Factory;
+using JalleRio.Windows.Core.ViewModels.Interfaces.LorvinoStatus;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
+using JalleRio.Windows.Desktop.Interfaces;
+using JalleRio.Windows.Desktop.Utils.App;
+using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils;
+using JalleRio.Windows.Services.Fluent;
+using JalleRio.Windows.Services.Services;
+using Lorvino.Desktop.Utils.App;
+using Lorvino.Pitch.Interfaces.IO;
+using Lorvino.Pitch.Interfaces.Lorvino;
+using Lorvino.Pitch.Interfaces.ViewModels;
+using Lorvino.Pitch.Interfaces;
+using JalleRio.Windows.Core.Models.Platform;
+using Lorvino.Pitch.Utils;
+using Lorvino.Pitch.Utils.App;
+using Lorvino.Pitch.Utils.Cef.Generated;
+using Lorvino.Pitch.Utils.Cef.Interfaces;
+using Lorvino.Pitch.Utils.Cef.ServiceProviders;
+using Lorvino.Pitch.Utils.Cef;
+using Lorvino.Pitch.Utils.Font;
+using Lorvino.Pitch.Utils.IO;
+using Lorvino.Pitch.Utils.Interfaces;
+using Lorvino.Pitch.Utils.Localization;
+using Lorvino.Pitch.Utils.Lorvino;
+using Lorvino.Pitch.Utils.Sync;
+using Lorvino.Pitch.Utils.TemplateUpdate;
+using Lorvino.Pitch.Utils.UI;
+using Lorvino.Pitch.Utils.Update;
+using Lorvino.Pitch.ViewModels.Dialogs;
+using Lorvino.Pitch.ViewModels.UserControls;
+using Lorvino.Pitch.ViewModels;
+using Xunit;
+
+namespace Lorvino.Tests.Pitch
+{
+    /// <summary>The container as the program builds it: every registered service is constructible.</summary>
+    public class ContainerTests
+    {
+        /// <summary>The window manager and the application object, which are WPF objects.</summary>
+        private static readonly Type[] WpfServices = { typeof(IPitchLorvinoWindowManager), typeof(ILorvinoWindowManager), typeof(IWindowManager), typeof(IPitchApplication) };
+
+        private static readonly string[] WpfAssemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml", "UIAutomation" };
+
+        [Fact]
+        public void EveryRegisteredServiceIsConstructible()
+        {
+            var container = new CheckingContainer();
+            container.Instance<SimpleContainer>(container);
+            FrameworkServices.Register(container);
+            var configurator = new PitchBootstrapperConfigurator(container);
+            var failures = new List<string>();
+            container.RegisterInstance(typeof(System.Configuration.ApplicationSettingsBase), null,
+                typeof(PitchAppScheme).Assembly.GetType("Lorvino.Pitch.Properties.Settings").GetProperty("Default").GetValue(null));
+            foreach (var step in new[] { "ConfigureLorvinoUtils", "ConfigurePitchEditor", "ConfigureFunctionalities",
+                         "ConfigureViewModels", "ConfigureUpdate", "ConfigureDialogs", "ConfigurePreferences", "ConfigureMenu", "ConfigureServices" })
+            {
+                try
+                {
+                    typeof(PitchBootstrapperConfigurator).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(configurator, null);
+                }
+                catch (TargetInvocationException e) when (IsWpf(e))
+                {
+                    failures.Add(step + " needs WPF");
+                }
+            }
+
+            RegisterApplicationUtilsWithoutWpf(container);
+            container.Instance<IChildWindowStatusMonitor>(new NoChildWindows());
+            if (!UriParser.IsKnownScheme("pack"))
+            {
+                // WPF registers its pack: scheme when it loads; the views' image addresses use it.
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            }
+
+            var entries = (IList)typeof(SimpleContainer).GetField("entries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container);
+            var stopped = new List<string>();
+            foreach (var entry in entries.Cast<object>().ToList())
+            {
+                var service = (Type)entry.GetType().GetField("Service").GetValue(entry);
+                var key = (string)entry.GetType().GetField("Key").GetValue(entry);
+                container.GotWpfNull = false;
+                try
+                {
+                    container.GetInstance(service, key);
+                }
+                catch (Exception e)
+                {
+                    if (IsWpf(e) || container.GotWpfNull) stopped.Add(service.Name);
+                    else failures.Add($"{service.Name}: {Inner(e)}");
+                }
+            }
+
+            failures.AddRange(container.MissingArguments);
+            Console.WriteLine("WPF: " + string.Join(", ", stopped));
+            Assert.True(failures.Count == 0, string.Join("\n", failures.Distinct()));
+        }
+
+        /// <summary>
+        /// ConfigureApplicationUtils less its WPF part (the window manager, Application.Current),
+        /// which Mono cannot load: the method stops before its first registration.
+        /// </summary>
+        private static void RegisterApplicationUtilsWithoutWpf(SimpleContainer container)
+        {
+            container
+                .Singleton<IPitchViewManager, PitchViewManager>()
+                .RegisterImplementation<IViewManager, IPitchViewManager>()
+                .Singleton<IApplicationInitializer, PitchApplicationInitializer>()
+                .Singleton<IApplicationFinalizer, PitchApplicationFinalizer>()
+                .Singleton<IPitchApplicationRestarter, PitchApplicationRestarter>()
+                .Singleton<IPitchApplicationSettingsManager, PitchApplicationSettingsManager>()
+                .RegisterImplementation<IApplicationSettingsManager, IPitchApplicationSettingsManager>()
+                .Singleton<IPitchUserStoragePathProvider, PitchUserStoragePathProvider>()
+                .RegisterImplementation<IUserStoragePathProvider, IPitchUserStoragePathProvider>()
+                .PerRequest<IBaseNamespaceProvider, PitchBaseNamespaceProvider>()
+                .PerRequest<IStorageIdentifierProvider, StorageIdentifierProvider>()
+                .PerRequest<IApplicationDataUpdater, PitchApplicationDataUpdater>()
+                .Singleton<IPitchTemplateUpdater, PitchTemplateUpdater>()
+                .Singleton<IPitchResourceLocator, PitchInstalledResourceLocator>()
+                .RegisterImplementation<IResourceLocator, IPitchResourceLocator>()
+                .Singleton<IPitchCachedResourceLocator, PitchCachedResourceLocator>()
+                .RegisterImplementation<ICachedResourceLocator, IPitchCachedResourceLocator>()
+                .Singleton<IPitchTemplateStore, PitchTemplateStore>()
+                .Singleton<IEditorUserSettingsStorage, EditorUserSettingsStorage>()
+                .Singleton<ISystemInfoProvider, SystemInfoProvider>()
+                .Singleton<IMediaStore, MediaStore>()
+                .PerRequest<ICrashReporting, PitchCrashReporting>()
+                .PerRequest<IPitchAppScheme, PitchAppScheme>()
+                .Singleton<ILorvinoContactListStore, PitchLorvinoContactListStore>()
+                .PerRequest<IAppDependentI18n, PitchI18n>()
+                .PerRequest<IPitchPortableExportCompatibilityChecker, PitchPortableExportCompatibilityChecker>()
+                .Singleton<IPitchDropDownMenuParser, PitchDropDownMenuParser>()
+                .Singleton<IConnectionHealthCheckerUrlProvider, ConnectionHealthCheckerUrlProvider>()
+                .PerRequest<INativeFeatureHelper, NativeFeatureHelper>()
+                .PerRequest<IBluetoothConnector, BluetoothConnector>()
+                .Singleton<IFontUpdater, PitchFontUpdater>();
+        }
+
+        private static string Inner(Exception e)
+        {
+            while (e.InnerException != null) e = e.InnerException;
+            return e.GetType().Name + " " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault();
+        }
+
+        private static bool IsWpf(Exception e)
+        {
+            for (; e != null; e = e.InnerException)
+            {
+                if (e is TypeLoadException || WpfAssemblies.Any(name => e.Message.Contains(name))) return true;
+            }
+            return false;
+        }
+
+        private class NoChildWindows : IChildWindowStatusMonitor
+        {
+            public IObservable<WindowId> ChildWindowOpened => Observable.Never<WindowId>();
+            public IObservable<WindowId> ChildWindowClosed => Observable.Never<WindowId>();
+            public bool IsAnyChildWindowOpened => false;
+        }
+
+        private class CheckingContainer : SimpleContainer
+        {
+            public List<string> MissingArguments { get; } = new List<string>();
+
+            public bool GotWpfNull { get; set; }
+
+            protected override object ActivateInstance(Type type, object[] args)
+            {
+                var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == args.Length);
+                for (var i = 0; i < args.Length; i++)
+                {
+                    var parameterType = constructor?.GetParameters()[i].ParameterType;
+                    if (args[i] != null) continue;
+                    if (WpfServices.Contains(parameterType)) GotWpfNull = true;
+                    else MissingArguments.Add($"{type.Name}({constructor?.GetParameters()[i].ParameterType.Name})");
+                }
+                return base.ActivateInstance(type, args);
+            }
+        }
+    }
+}
