@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Collections;
 using System.Linq;
 using System.Reactive.Linq;
@@ -58,55 +59,31 @@ using Xunit;
 
 namespace Lorvino.Tests.Pitch
 {
-    /// <summary>The container as the program builds it: every registered service is constructible.</summary>
+    /// <summary>
+    /// The container as the program builds it (AppBootstrapper.Configure, then the configurator), less
+    /// what needs WPF: the window manager and Application.Current.
+    /// </summary>
     public class ContainerTests
     {
         /// <summary>The window manager and the application object, which are WPF objects.</summary>
         private static readonly Type[] WpfServices = { typeof(IPitchLorvinoWindowManager), typeof(ILorvinoWindowManager), typeof(IWindowManager), typeof(IPitchApplication) };
 
-        private static readonly string[] WpfAssemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml", "UIAutomation" };
+        private static readonly string[] WpfAssemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
 
         [Fact]
         public void EveryRegisteredServiceIsConstructible()
         {
-            var container = new CheckingContainer();
-            container.Instance<SimpleContainer>(container);
-            FrameworkServices.Register(container);
-            var configurator = new PitchBootstrapperConfigurator(container);
-            var failures = new List<string>();
-            container.RegisterInstance(typeof(System.Configuration.ApplicationSettingsBase), null,
-                typeof(PitchAppScheme).Assembly.GetType("Lorvino.Pitch.Properties.Settings").GetProperty("Default").GetValue(null));
-            foreach (var step in new[] { "ConfigureLorvinoUtils", "ConfigurePitchEditor", "ConfigureFunctionalities",
-                         "ConfigureViewModels", "ConfigureUpdate", "ConfigureDialogs", "ConfigurePreferences", "ConfigureMenu", "ConfigureServices" })
-            {
-                try
-                {
-                    typeof(PitchBootstrapperConfigurator).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(configurator, null);
-                }
-                catch (TargetInvocationException e) when (IsWpf(e))
-                {
-                    failures.Add(step + " needs WPF");
-                }
-            }
-
-            RegisterApplicationUtilsWithoutWpf(container);
-            container.Instance<IChildWindowStatusMonitor>(new NoChildWindows());
-            if (!UriParser.IsKnownScheme("pack"))
-            {
-                // WPF registers its pack: scheme when it loads; the views' image addresses use it.
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-            }
-
+            var container = BuildContainer();
             var entries = (IList)typeof(SimpleContainer).GetField("entries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container);
+            var failures = new List<string>();
             var stopped = new List<string>();
             foreach (var entry in entries.Cast<object>().ToList())
             {
                 var service = (Type)entry.GetType().GetField("Service").GetValue(entry);
-                var key = (string)entry.GetType().GetField("Key").GetValue(entry);
                 container.GotWpfNull = false;
                 try
                 {
-                    container.GetInstance(service, key);
+                    container.GetInstance(service, (string)entry.GetType().GetField("Key").GetValue(entry));
                 }
                 catch (Exception e)
                 {
@@ -116,8 +93,46 @@ namespace Lorvino.Tests.Pitch
             }
 
             failures.AddRange(container.MissingArguments);
-            Console.WriteLine("WPF: " + string.Join(", ", stopped));
+            Console.WriteLine("Stopped by WPF: " + string.Join(", ", stopped));
             Assert.True(failures.Count == 0, string.Join("\n", failures.Distinct()));
+        }
+
+        [Fact]
+        public async Task TheApplicationInitializerRunsToItsEnd()
+        {
+            var container = BuildContainer();
+            var initializer = (PitchApplicationInitializer)container.GetInstance<IApplicationInitializer>();
+
+            initializer.Initialize();
+            initializer.CacheEditorFiles();
+            container.GetInstance<ISystemInfoProvider>().Initialize();
+            await container.GetInstance<IApplicationDataUpdater>().UpdateDataAsync();
+            Assert.Empty(container.MissingArguments);
+        }
+
+        private static CheckingContainer BuildContainer()
+        {
+            var container = new CheckingContainer();
+            container.Instance<SimpleContainer>(container);
+            container.RegisterInstance(typeof(System.Configuration.ApplicationSettingsBase), null,
+                typeof(PitchAppScheme).Assembly.GetType("Lorvino.Pitch.Properties.Settings").GetProperty("Default").GetValue(null));
+            FrameworkServices.Register(container);
+            var configurator = new PitchBootstrapperConfigurator(container);
+            foreach (var step in new[] { "ConfigureLorvinoUtils", null, "ConfigurePitchEditor", "ConfigureFunctionalities", "ConfigureViewModels",
+                         "ConfigureUpdate", "ConfigureDialogs", "ConfigurePreferences", "ConfigureMenu", "ConfigureServices" })
+            {
+                if (step == null) RegisterApplicationUtilsWithoutWpf(container);
+                else typeof(PitchBootstrapperConfigurator).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(configurator, null);
+            }
+
+            container.Instance<IChildWindowStatusMonitor>(new NoChildWindows());
+            if (!UriParser.IsKnownScheme("pack"))
+            {
+                // WPF registers its pack: scheme when it loads; the views' image addresses use it.
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            }
+
+            return container;
         }
 
         /// <summary>
