@@ -110,7 +110,7 @@ namespace Lorvino.Tests.Pitch
             Assert.Empty(container.MissingArguments);
         }
 
-        private static CheckingContainer BuildContainer()
+        internal static CheckingContainer BuildContainer()
         {
             var container = new CheckingContainer();
             container.Instance<SimpleContainer>(container);
@@ -197,7 +197,7 @@ namespace Lorvino.Tests.Pitch
             public bool IsAnyChildWindowOpened => false;
         }
 
-        private class CheckingContainer : SimpleContainer
+        internal class CheckingContainer : SimpleContainer
         {
             public List<string> MissingArguments { get; } = new List<string>();
 
