@@ -292,8 +292,8 @@ namespace Lorvino.Pitch.Utils.App
         {
             var alreadyOpen = base.CheckAndNotify();
 
-            // Sends the link only when no other instance was found, as the base result reports it.
-            // A second launch just returns true without forwarding anything.
+            // The base returns false when another instance runs; this launch then hands its link
+            // to that instance.
             if (!alreadyOpen && argumentParser.HasSchemeArgument)
             {
                 // send lorvino url to the running app

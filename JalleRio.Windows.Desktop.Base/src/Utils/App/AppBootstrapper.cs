@@ -67,6 +67,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
             ViewLocator.AddNamespaceMapping("JalleRio.Windows.Core.ViewModels", FrameworkViewsNamespace, "View");
 
             DisplayRootViewFor<IMainShellViewModel>();
+            Container.GetInstance<IMainShellViewModel>().AfterStartup();
 
             stringDataSubscription = SingleInstance.StringDataReceived
                 .Subscribe(data => Execute.OnUIThread(() =>
