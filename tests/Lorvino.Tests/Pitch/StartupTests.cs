@@ -12,6 +12,7 @@ using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Desktop.Utils.App;
 using Lorvino.Pitch.Utils.App;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -113,6 +114,23 @@ namespace Lorvino.Tests.Pitch
             {
                 await store.DeleteLorvinoAsync(descriptor.Lid);
                 preferences.UpdateUserAccount(null);
+            }
+        }
+
+        [Fact]
+        public void TheSchemeIsRegisteredForTheCurrentUser()
+        {
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Classes")?.Dispose();
+            var container = ContainerTests.BuildContainer();
+
+            new PitchAppScheme(container.GetInstance<IDiagnosticsLoggingHelper>(), null, null).RegisterSchemeIfNotPresent();
+
+            using (var key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes\lorvino"))
+            using (var command = key.OpenSubKey(@"shell\open\command"))
+            {
+                Assert.Equal("URL:Lorvino Business Protocol", key.GetValue(""));
+                Assert.Equal("", key.GetValue("URL Protocol"));
+                Assert.Equal($"\"{typeof(PitchAppScheme).Assembly.Location}\" \"%1\"", command.GetValue(""));
             }
         }
 
