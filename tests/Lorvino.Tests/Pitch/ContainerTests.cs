@@ -6,28 +6,19 @@ using System.Reactive.Linq;
 using System.Reflection;
 using System;
 using Caliburn.Micro;
-using JalleRio.Windows.Common.Core.Interfaces;
 using JalleRio.Windows.Common.Factory;
-using JalleRio.Windows.Common.Interfaces.Platform;
 using JalleRio.Windows.Common.Interfaces;
-using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Font;
-using JalleRio.Windows.Core.Interfaces.IO;
 using JalleRio.Windows.Core.Interfaces.Localization;
-using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
-using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Utils.Lorvino;
-using JalleRio.Windows.Core.Utils.Sync.CreationArgs;
 using JalleRio.Windows.Core.Utils;
-using JalleRio.Windows.Core.ViewModels.Factory;
 using JalleRio.Windows.Core.ViewModels.Interfaces.LorvinoStatus;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 using JalleRio.Windows.Desktop.Interfaces;
 using JalleRio.Windows.Desktop.Utils.App;
-using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
 using JalleRio.Windows.Desktop.Utils;
 using JalleRio.Windows.Services.Fluent;
 using JalleRio.Windows.Services.Services;
@@ -39,7 +30,6 @@ using Lorvino.Pitch.Interfaces;
 using JalleRio.Windows.Core.Models.Platform;
 using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.App;
-using Lorvino.Pitch.Utils.Cef.Generated;
 using Lorvino.Pitch.Utils.Cef.Interfaces;
 using Lorvino.Pitch.Utils.Cef.ServiceProviders;
 using Lorvino.Pitch.Utils.Cef;
@@ -47,11 +37,9 @@ using Lorvino.Pitch.Utils.Font;
 using Lorvino.Pitch.Utils.IO;
 using Lorvino.Pitch.Utils.Interfaces;
 using Lorvino.Pitch.Utils.Localization;
-using Lorvino.Pitch.Utils.Lorvino;
 using Lorvino.Pitch.Utils.Sync;
 using Lorvino.Pitch.Utils.TemplateUpdate;
 using Lorvino.Pitch.Utils.UI;
-using Lorvino.Pitch.Utils.Update;
 using Lorvino.Pitch.ViewModels.Dialogs;
 using Lorvino.Pitch.ViewModels.UserControls;
 using Lorvino.Pitch.ViewModels;
@@ -68,7 +56,11 @@ namespace Lorvino.Tests.Pitch
         /// <summary>The window manager and the application object, which are WPF objects.</summary>
         private static readonly Type[] WpfServices = { typeof(IPitchLorvinoWindowManager), typeof(ILorvinoWindowManager), typeof(IWindowManager), typeof(IPitchApplication) };
 
-        private static readonly string[] WpfAssemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
+        static ContainerTests()
+        {
+            // WPF registers its pack: scheme when it loads; the view models' image addresses use it.
+            if (!UriParser.IsKnownScheme("pack")) UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+        }
 
         [Fact]
         public void EveryRegisteredServiceIsConstructible()
@@ -88,7 +80,7 @@ namespace Lorvino.Tests.Pitch
                 catch (Exception e)
                 {
                     if (IsWpf(e) || container.GotWpfNull) stopped.Add(service.Name);
-                    else failures.Add($"{service.Name}: {Inner(e)}");
+                    else failures.Add($"{service.Name}: {e.GetBaseException()}");
                 }
             }
 
@@ -126,12 +118,6 @@ namespace Lorvino.Tests.Pitch
             }
 
             container.Instance<IChildWindowStatusMonitor>(new NoChildWindows());
-            if (!UriParser.IsKnownScheme("pack"))
-            {
-                // WPF registers its pack: scheme when it loads; the views' image addresses use it.
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-            }
-
             return container;
         }
 
@@ -175,20 +161,8 @@ namespace Lorvino.Tests.Pitch
                 .Singleton<IFontUpdater, PitchFontUpdater>();
         }
 
-        private static string Inner(Exception e)
-        {
-            while (e.InnerException != null) e = e.InnerException;
-            return e.GetType().Name + " " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault();
-        }
-
-        private static bool IsWpf(Exception e)
-        {
-            for (; e != null; e = e.InnerException)
-            {
-                if (e is TypeLoadException || WpfAssemblies.Any(name => e.Message.Contains(name))) return true;
-            }
-            return false;
-        }
+        /// <summary>Mono fails to load a type that names a WPF type, or the WPF assembly itself.</summary>
+        private static bool IsWpf(Exception e) => e.GetBaseException() is TypeLoadException || e.GetBaseException().Message.Contains("PresentationFramework");
 
         private class NoChildWindows : IChildWindowStatusMonitor
         {
@@ -205,14 +179,13 @@ namespace Lorvino.Tests.Pitch
 
             protected override object ActivateInstance(Type type, object[] args)
             {
-                var constructor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == args.Length);
-                for (var i = 0; i < args.Length; i++)
+                var parameters = type.GetConstructors().First(c => c.GetParameters().Length == args.Length).GetParameters();
+                foreach (var parameter in parameters.Where((_, i) => args[i] == null))
                 {
-                    var parameterType = constructor?.GetParameters()[i].ParameterType;
-                    if (args[i] != null) continue;
-                    if (WpfServices.Contains(parameterType)) GotWpfNull = true;
-                    else MissingArguments.Add($"{type.Name}({constructor?.GetParameters()[i].ParameterType.Name})");
+                    if (WpfServices.Contains(parameter.ParameterType)) GotWpfNull = true;
+                    else MissingArguments.Add($"{type.Name}({parameter.ParameterType.Name})");
                 }
+
                 return base.ActivateInstance(type, args);
             }
         }
