@@ -48,6 +48,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
         {
             Container = new SimpleContainer();
             Container.Instance(Container);
+            Container.Instance((Application.Current as LorvinoApplicationBase)?.ProgramSettings);
             FrameworkServices.Register(Container);
 
             DialogViewBindings.Set(InitializeDialogViewModelViewBindings());
@@ -66,6 +67,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
             ViewLocator.AddNamespaceMapping("JalleRio.Windows.Core.ViewModels", FrameworkViewsNamespace, "View");
 
             DisplayRootViewFor<IMainShellViewModel>();
+            Container.GetInstance<IMainShellViewModel>().AfterStartup();
 
             stringDataSubscription = SingleInstance.StringDataReceived
                 .Subscribe(data => Execute.OnUIThread(() =>

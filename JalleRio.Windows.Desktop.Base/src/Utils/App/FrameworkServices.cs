@@ -10,6 +10,7 @@ using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Font;
 using JalleRio.Windows.Core.Interfaces.IO;
+using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -67,6 +68,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IFluentMessageBoxFactory, FluentMessageBoxFactory>()
                 .Singleton<IClipboard, DesktopClipboard>()
                 .Singleton<ITranslationManager, TranslationManager>()
+                .PerRequest<I18n, I18n>()
                 .Singleton<ICefRequestResponseFactory, CefRequestResponseFactory>()
                 .Singleton<RemoteLorvinoLoader, RemoteLorvinoLoader>()
                 .PerRequest<IFontResourceLoader, FontResourceLoader>()
@@ -117,6 +119,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .Singleton<IFontHelper, FontHelper>()
                 .Singleton<IPdomServiceProvider, PdomServiceProvider>()
                 .Singleton<IMediaUploadUtility, MediaUploadUtility>()
+                .Singleton<IMediaUploader, MediaUploader>()
                 .Singleton<IEditorLoadingTimeMonitoring, EditorLoadingTimeMonitoring>()
                 .RegisterImplementation<ISearchTextProvider, IHeaderViewModel>()
                 .PerRequest<IThreadSafeAccess, ThreadSafeAccess>()
@@ -128,6 +131,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .PerRequest<IDialogStackViewModel, DialogStackViewModel>()
                 .Singleton<IFolderStore, FolderStore>()
                 .Singleton<ILorvinoDescriptorFactory, LorvinoDescriptorFactory>()
+                .Singleton<ILorvinoThumbnailLoader, LorvinoThumbnailLoader>()
                 .Singleton<ILorvinoDescriptorFilter, LorvinoDescriptorFilter>()
                 .Singleton<ILorvinoDescriptorSyncManager, LorvinoDescriptorSyncManager>()
                 .Singleton<SyncCommandList, SyncCommandList>()
