@@ -201,7 +201,7 @@ namespace Lorvino.Backend
                 case "lorvinos":
                     return Lorvinos(method, route, json, body, user);
                 case "links":
-                    return Link(method, route[1], json, request.QueryString["disableAnalytics"], user);
+                    return Link(method, route[1], json, user);
                 case "media":
                     return Media(method, route, body, request.ContentType, json, user);
                 case "conversions":
@@ -390,7 +390,7 @@ namespace Lorvino.Backend
             });
         }
 
-        private Reply Link(string method, string id, JObject json, string disableAnalytics, User user)
+        private Reply Link(string method, string id, JObject json, User user)
         {
             if (!links.TryGetValue(id, out var link) || !lorvinos.TryGetValue((string)link["Oid"], out var lorvino) ||
                 !(lorvino.RoleOf(user) == "owner" || lorvino.RoleOf(user) == "editor"))
@@ -466,7 +466,11 @@ namespace Lorvino.Backend
                 return Status(404);
             }
 
-            conversions.Remove(route[2]);
+            if (route[1] != "status")
+            {
+                conversions.Remove(route[2]); // the editor polls the status until its download of the result ends
+            }
+
             switch (route[1])
             {
                 case "start":
