@@ -79,8 +79,6 @@ namespace JalleRio.Windows.Core.ViewModels
 
         public ILorvinoFilterListViewModel Filters { get; }
 
-        public IDefaultContentViewModel DefaultContentViewModel => defaultContentViewModel;
-
         public ISettingsViewModel SettingsViewModel => settingsViewModel;
 
         public bool IsSidebarOpen

@@ -13,10 +13,5 @@ namespace JalleRio.Windows.Core.Models.Dialog
         public bool IsExportSelected { get; set; }
 
         public PortableTargetType TargetTypes { get; set; }
-
-        /// <summary>
-        /// True when the user accepted exporting although some contents could not be included.
-        /// </summary>
-        public bool IgnoreMissingContents { get; set; }
     }
 }

@@ -84,20 +84,6 @@ namespace JalleRio.Windows.Core.Models.Filter
             return folder;
         }
 
-        /// <summary>
-        /// Ends the naming of a folder and puts the folders back in order.
-        /// </summary>
-        public void CompleteRenaming(LorvinoFilterViewModelFolder folder, string folderName)
-        {
-            if (!string.IsNullOrWhiteSpace(folderName))
-            {
-                folder.FolderName = folderName.Trim();
-            }
-
-            folder.IsRenaming = false;
-            SortFilters();
-        }
-
         public void Dispose()
         {
             signOutSubscription.Dispose();

@@ -13,7 +13,6 @@ namespace JalleRio.Windows.Core.Models.Lorvino
     public class LorvinoState
     {
         private readonly Subject<bool> saveNeededStream = new Subject<bool>();
-        private readonly AsyncSubject<Unit> editorLoadingCompleted = new AsyncSubject<Unit>();
         private readonly Subject<SyncEvent> syncEvents = new Subject<SyncEvent>();
         private readonly Subject<Unit> syncStarted = new Subject<Unit>();
         private bool xmlSaveNeeded;
@@ -67,12 +66,6 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         public bool IsEditorLoadingCompleted { get; private set; }
 
         /// <summary>
-        /// Emits once and completes when the editor has finished loading the presentation; a late
-        /// subscriber still receives it.
-        /// </summary>
-        public IObservable<Unit> EditorLoadingCompleted => editorLoadingCompleted.AsObservable();
-
-        /// <summary>
         /// The outcome of each synchronisation (upload, download …) of the presentation.
         /// </summary>
         public IObservable<SyncEvent> SyncEvents => syncEvents.AsObservable();
@@ -96,18 +89,11 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         }
 
         /// <summary>
-        /// Called when the editor reports the presentation loaded; later calls do nothing.
+        /// Called when the editor reports the presentation loaded.
         /// </summary>
         public void SetEditorLoadingCompleted()
         {
-            if (IsEditorLoadingCompleted)
-            {
-                return;
-            }
-
             IsEditorLoadingCompleted = true;
-            editorLoadingCompleted.OnNext(Unit.Default);
-            editorLoadingCompleted.OnCompleted();
         }
 
         private void SetSaveNeeded(ref bool field, bool value)

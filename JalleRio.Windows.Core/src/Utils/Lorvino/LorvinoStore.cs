@@ -91,11 +91,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             return LorvinoDescriptors;
         }
 
-        public virtual LorvinoDescriptor GetLorvinoDescriptor(Lid lid)
-        {
-            return lid != null && descriptors.TryGetValue(lid, out var descriptor) ? descriptor : null;
-        }
-
         /// <summary>
         /// A random Lid that neither a stored descriptor nor a folder on disk uses yet.
         /// </summary>

@@ -21,8 +21,6 @@ namespace JalleRio.Windows.Desktop.Utils.Update
 
         public UpdateStartedFrom? StartedFrom { get; }
 
-        public bool IsBackgroundUpdate => StartedFrom == null;
-
         public CancellationToken CancellationToken { get; }
 
         /// <summary>
