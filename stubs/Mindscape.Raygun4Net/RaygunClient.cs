@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace Mindscape.Raygun4Net
@@ -50,11 +49,6 @@ namespace Mindscape.Raygun4Net
                 Directory.CreateDirectory(Path.GetDirectoryName(ReportFilePath));
                 File.AppendAllText(ReportFilePath, line + Environment.NewLine);
             }
-        }
-
-        public Task SendInBackground(Exception exception, IList<string> tags = null, IDictionary userCustomData = null)
-        {
-            return Task.Run(() => Send(exception, tags, userCustomData));
         }
 
         private static object Describe(Exception e)

@@ -22,8 +22,6 @@ namespace Caliburn.Micro
             Add(new Rule(replacePattern, replaceValueList, globalFilterPattern));
         }
 
-        public IEnumerable<string> Transform(string source) => Transform(source, r => r);
-
         /// <summary>Rules are tried from the last added; a rule applies when its global filter and its pattern match.</summary>
         public IEnumerable<string> Transform(string source, Func<string, string> getReplaceString)
         {
@@ -42,18 +40,12 @@ namespace Caliburn.Micro
         {
             public Rule(string replacePattern, IEnumerable<string> replacementValues, string globalFilterPattern)
             {
-                ReplacePattern = replacePattern;
                 ReplacementValues = replacementValues.ToArray();
-                GlobalFilterPattern = globalFilterPattern;
                 Pattern = new Regex(replacePattern, RegexOptions.Compiled);
                 GlobalFilter = string.IsNullOrEmpty(globalFilterPattern) ? null : new Regex(globalFilterPattern, RegexOptions.Compiled);
             }
 
-            public string ReplacePattern { get; }
-
             public IEnumerable<string> ReplacementValues { get; }
-
-            public string GlobalFilterPattern { get; }
 
             internal Regex Pattern { get; }
 

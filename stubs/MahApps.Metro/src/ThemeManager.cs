@@ -16,10 +16,6 @@ namespace MahApps.Metro
             new AppTheme("BaseDark", CreateBaseTheme(Color.FromRgb(0x25, 0x25, 0x25), Colors.White))
         };
 
-        public static IEnumerable<Accent> Accents => accents;
-
-        public static IEnumerable<AppTheme> AppThemes => appThemes;
-
         /// <summary>Registers an accent; false when one with that name exists already.</summary>
         public static bool AddAccent(string name, Uri resourceAddress)
         {

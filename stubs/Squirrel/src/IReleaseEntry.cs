@@ -11,6 +11,5 @@ namespace Squirrel
         bool IsDelta { get; }
         string EntryAsString { get; }
         SemanticVersion Version { get; }
-        string PackageName { get; }
     }
 }

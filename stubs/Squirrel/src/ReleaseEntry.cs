@@ -24,7 +24,6 @@ namespace Squirrel
             var stem = Regex.Replace(filename, @"(-full|-delta)?\.nupkg$", string.Empty, RegexOptions.IgnoreCase);
             var match = NameVersionRegex.Match(stem);
             if (!match.Success) throw new FormatException("No package name and version in release file name: " + filename);
-            PackageName = match.Groups["name"].Value;
             Version = SemanticVersion.Parse(match.Groups["version"].Value);
         }
 
@@ -34,7 +33,6 @@ namespace Squirrel
         public bool IsDelta { get; }
         public string BaseUrl { get; }
         public SemanticVersion Version { get; }
-        public string PackageName { get; }
 
         public string EntryAsString => string.Format("{0} {1}{2} {3}", SHA1, BaseUrl, Filename, Filesize);
 
@@ -79,14 +77,6 @@ namespace Squirrel
         public static void WriteReleaseFile(IEnumerable<ReleaseEntry> releaseEntries, string path)
         {
             File.WriteAllText(path, string.Join("\n", releaseEntries.OrderBy(x => x.Version).Select(x => x.EntryAsString)), Encoding.UTF8);
-        }
-
-        /// <summary>Writes the RELEASES list of every package in the folder and returns its entries.</summary>
-        public static List<ReleaseEntry> BuildReleasesFile(string releasePackagesDir)
-        {
-            var entries = Directory.GetFiles(releasePackagesDir, "*.nupkg").Select(f => GenerateFromFile(f)).ToList();
-            WriteReleaseFile(entries, Path.Combine(releasePackagesDir, "RELEASES"));
-            return entries;
         }
 
         public override string ToString() => Filename;

@@ -21,8 +21,6 @@ namespace Squirrel
 
         public List<ReleaseEntry> ReleasesToApply { get; }
 
-        public bool IsBootstrapping => CurrentlyInstalledVersion == null;
-
         public string PackageDirectory { get; }
 
         /// <summary>

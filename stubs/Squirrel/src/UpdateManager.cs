@@ -26,16 +26,12 @@ namespace Squirrel
         public UpdateManager(string urlOrPath, string applicationName = null, string rootDirectory = null, IFileDownloader urlDownloader = null)
         {
             updateUrlOrPath = urlOrPath;
-            ApplicationName = applicationName ?? new DirectoryInfo(ThisAppDirectory()).Parent?.Name ?? string.Empty;
-            RootAppDirectory = Path.Combine(rootDirectory ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ApplicationName);
+            RootAppDirectory = Path.Combine(rootDirectory ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                applicationName ?? new DirectoryInfo(ThisAppDirectory()).Parent?.Name ?? string.Empty);
             this.urlDownloader = urlDownloader ?? new FileDownloader();
         }
 
-        public string ApplicationName { get; }
-
         public string RootAppDirectory { get; }
-
-        public bool IsInstalledApp => CurrentlyInstalledVersion() != null;
 
         private string PackageDirectory => Path.Combine(RootAppDirectory, "packages");
 

@@ -15,12 +15,8 @@ namespace Xilium.CefGlue.WindowsForms
         [DefaultValue("about:blank")]
         public string StartUrl { get; set; }
 
-        public CefBrowserSettings BrowserSettings { get; set; } = new CefBrowserSettings();
-
         [Browsable(false)]
         public CefBrowser Browser { get; private set; }
-
-        public event EventHandler BrowserCreated;
 
         /// <summary>The client whose handlers the browser uses; override to give other handlers.</summary>
         protected virtual CefWebClient CreateWebClient() => new CefWebClient(this);
@@ -31,13 +27,12 @@ namespace Xilium.CefGlue.WindowsForms
             if (DesignMode) return;
             var windowInfo = CefWindowInfo.Create();
             windowInfo.SetAsChild(Handle, 0, 0, Width, Height);
-            CefBrowserHost.CreateBrowser(windowInfo, CreateWebClient(), BrowserSettings, StartUrl);
+            CefBrowserHost.CreateBrowser(windowInfo, CreateWebClient(), new CefBrowserSettings(), StartUrl);
         }
 
         protected internal virtual void OnBrowserAfterCreated(CefBrowser browser)
         {
             Browser = browser;
-            BrowserCreated?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void Dispose(bool disposing)

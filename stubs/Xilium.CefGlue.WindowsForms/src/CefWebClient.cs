@@ -7,11 +7,8 @@ namespace Xilium.CefGlue.WindowsForms
 
         public CefWebClient(CefWebBrowser core)
         {
-            Core = core;
             lifeSpanHandler = new CefWebLifeSpanHandler(core);
         }
-
-        protected CefWebBrowser Core { get; }
 
         protected override CefLifeSpanHandler GetLifeSpanHandler() => lifeSpanHandler;
     }

@@ -3,6 +3,5 @@ namespace Xilium.CefGlue
 {
     public sealed class CefBrowserSettings
     {
-        public string DefaultEncoding { get; set; }
     }
 }

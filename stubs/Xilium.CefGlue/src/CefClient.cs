@@ -11,8 +11,6 @@ namespace Xilium.CefGlue
 
         protected internal virtual CefLifeSpanHandler GetLifeSpanHandler() => null;
 
-        protected internal virtual CefLoadHandler GetLoadHandler() => null;
-
         protected internal virtual CefRequestHandler GetRequestHandler() => null;
     }
 }

@@ -8,8 +8,6 @@ namespace Xilium.CefGlue
     {
         private readonly Dictionary<string, string> switches = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        public static CefCommandLine Create() => new CefCommandLine();
-
         /// <summary>Reads the "--name" and "--name=value" arguments.</summary>
         internal static CefCommandLine Parse(string[] args)
         {
@@ -29,7 +27,5 @@ namespace Xilium.CefGlue
         public void AppendSwitch(string name, string value) => switches[name] = value ?? string.Empty;
 
         public bool HasSwitch(string name) => switches.ContainsKey(name);
-
-        public string GetSwitchValue(string name) => switches.TryGetValue(name, out var value) ? value : string.Empty;
     }
 }

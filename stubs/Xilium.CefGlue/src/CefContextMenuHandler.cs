@@ -7,11 +7,5 @@ namespace Xilium.CefGlue
         protected internal virtual void OnBeforeContextMenu(CefBrowser browser, CefFrame frame, CefContextMenuParams state, CefMenuModel model)
         {
         }
-
-        /// <summary>True when the handler ran the command itself.</summary>
-        protected internal virtual bool OnContextMenuCommand(CefBrowser browser, CefFrame frame, CefContextMenuParams state, int commandId, CefEventFlags eventFlags)
-        {
-            return false;
-        }
     }
 }

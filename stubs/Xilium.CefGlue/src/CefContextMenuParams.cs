@@ -5,8 +5,5 @@ namespace Xilium.CefGlue
     {
         public int X { get; set; }
         public int Y { get; set; }
-        public string LinkUrl { get; set; }
-        public string SelectionText { get; set; }
-        public bool IsEditable { get; set; }
     }
 }

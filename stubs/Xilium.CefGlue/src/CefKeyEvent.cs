@@ -7,8 +7,5 @@ namespace Xilium.CefGlue
         public CefEventFlags Modifiers { get; set; }
         /// <summary>The Windows virtual-key code.</summary>
         public int WindowsKeyCode { get; set; }
-        public int NativeKeyCode { get; set; }
-        public bool IsSystemKey { get; set; }
-        public char Character { get; set; }
     }
 }

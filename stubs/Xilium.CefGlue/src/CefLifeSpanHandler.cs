@@ -14,15 +14,5 @@ namespace Xilium.CefGlue
         protected internal virtual void OnAfterCreated(CefBrowser browser)
         {
         }
-
-        /// <summary>False lets the browser close its window.</summary>
-        protected internal virtual bool DoClose(CefBrowser browser)
-        {
-            return false;
-        }
-
-        protected internal virtual void OnBeforeClose(CefBrowser browser)
-        {
-        }
     }
 }

@@ -7,8 +7,6 @@ namespace Xilium.CefGlue
     {
         private NameValueCollection headers = new NameValueCollection();
 
-        public static CefRequest Create() => new CefRequest();
-
         public string Url { get; set; }
 
         public string Method { get; set; } = "GET";

@@ -3,12 +3,6 @@ namespace Xilium.CefGlue
 {
     public abstract class CefRequestHandler
     {
-        /// <summary>Called before a navigation; true cancels it.</summary>
-        protected internal virtual bool OnBeforeBrowse(CefBrowser browser, CefFrame frame, CefRequest request, bool userGesture, bool isRedirect)
-        {
-            return false;
-        }
-
         /// <summary>The handler that serves the request, or null to load it from the network.</summary>
         protected internal virtual CefResourceHandler GetResourceHandler(CefBrowser browser, CefFrame frame, CefRequest request)
         {

@@ -10,7 +10,5 @@ namespace Xilium.CefGlue
         public string LogFile { get; set; }
         public int RemoteDebuggingPort { get; set; }
         public string UserDataPath { get; set; }
-        public string CachePath { get; set; }
-        public string Locale { get; set; }
     }
 }

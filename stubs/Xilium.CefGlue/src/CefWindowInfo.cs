@@ -9,17 +9,9 @@ namespace Xilium.CefGlue
 
         public IntPtr ParentHandle { get; set; }
 
-        public string Name { get; set; }
-
         public void SetAsChild(IntPtr parentHandle, int x, int y, int width, int height)
         {
             ParentHandle = parentHandle;
-        }
-
-        public void SetAsPopup(IntPtr parentHandle, string name)
-        {
-            ParentHandle = parentHandle;
-            Name = name;
         }
     }
 }

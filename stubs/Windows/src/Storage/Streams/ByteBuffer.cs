@@ -10,7 +10,5 @@ namespace Windows.Storage.Streams
         }
 
         public byte[] Bytes { get; }
-
-        public uint Length => (uint)Bytes.Length;
     }
 }
