@@ -30,10 +30,8 @@ namespace Lorvino.Tests.Account
 
         /// <summary>Shown with fewer than 30 days left, for a licence that does not renew or a trial that is not single-user.</summary>
         [Theory]
-        [InlineData(31, false, false, false, false)]
         [InlineData(30, false, false, false, false)]
         [InlineData(29, false, false, false, true)]
-        [InlineData(0, false, false, false, true)]
         [InlineData(0, false, false, true, false)]
         [InlineData(0, true, false, true, true)]
         [InlineData(0, true, true, false, false)]

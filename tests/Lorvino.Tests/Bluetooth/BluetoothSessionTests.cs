@@ -24,10 +24,10 @@ namespace Lorvino.Tests.Bluetooth
     /// </summary>
     public class BluetoothSessionTests
     {
-        private static readonly Guid ServiceUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e10");
-        private static readonly Guid FromPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e11");
-        private static readonly Guid ToPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e12");
-        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(10);
+        internal static readonly Guid ServiceUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e10");
+        internal static readonly Guid FromPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e11");
+        internal static readonly Guid ToPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e12");
+        internal static readonly TimeSpan Patience = TimeSpan.FromSeconds(10);
         private static readonly Lazy<IBluetoothSessionFactory> Factory = new Lazy<IBluetoothSessionFactory>(LoadFactory);
         private static int lastUserId = 1000;
 

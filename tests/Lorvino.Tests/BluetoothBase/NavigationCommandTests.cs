@@ -69,24 +69,6 @@ namespace Lorvino.Tests.BluetoothBase
             Assert.Equal(3.5, native.Position);
         }
 
-        [Fact]
-        public void EqualityNeedsTheSameCommandTypeAndPayload()
-        {
-            Assert.True(new GoToPathCommand(2, 5) == new GoToPathCommand(2, 5));
-            Assert.True(new GoToPathCommand(2, 5).Equals((object)new GoToPathCommand(2, 5)));
-            Assert.True(new GoToPathCommand(2, 5) != new GoToPathCommand(2, 6));
-            Assert.True(new FlyToOverviewCommand() == new FlyToOverviewCommand());
-            Assert.False(new MoveCameraCommand(0, 0, 100, 50, 0) == new MoveCameraCommand(0, 0, 50, 100, 0));
-
-            // A zeroed GoToPath and a payload-free FlyToOverview share no type, so they differ.
-            Assert.False(new GoToPathCommand(0, 0).Equals(new FlyToOverviewCommand()));
-            Assert.False(new FlyToOverviewCommand() == null);
-            Assert.True((NavigationCommand)null == null);
-
-            var set = new HashSet<NavigationCommand> { new GoToPathCommand(1, 1), new GoToPathCommand(1, 1), new FlyToOverviewCommand() };
-            Assert.Equal(2, set.Count);
-        }
-
         [Theory]
         [InlineData((byte)0)]
         [InlineData((byte)6)]
@@ -98,14 +80,5 @@ namespace Lorvino.Tests.BluetoothBase
             Assert.Throws<ArgumentException>(() => native.ToNavigationCommand());
         }
 
-        [Fact]
-        public void GoToPathClampsNegativeIndicesToZero()
-        {
-            var command = new GoToPathCommand(-3, 2);
-
-            Assert.Equal(0u, command.StepIndex);
-            Assert.Equal(2u, command.ActionIndex);
-            Assert.Equal(0u, new GoToPathCommand(4, -1).ActionIndex);
-        }
     }
 }

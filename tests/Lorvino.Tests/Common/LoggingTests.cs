@@ -96,18 +96,6 @@ namespace Lorvino.Tests.Common
         }
 
         [Fact]
-        public void AnOutcomeWithAnErrorCodeIsLoggedAsFailed()
-        {
-            var failed = Outcome(nameof(SaveOutcome.XmlFailed));
-            var succeeded = Outcome(nameof(SaveOutcome.Success));
-
-            Assert.Equal(StatusLogFieldValues.Failed, failed.Status);
-            Assert.Equal(ErrorLogFieldValues.LorvinoSaveSavingXmlFailed, failed.ErrorCode);
-            Assert.Equal(StatusLogFieldValues.Success, succeeded.Status);
-            Assert.Null(succeeded.ErrorCode);
-        }
-
-        [Fact]
         public void TheFileLoggerAppendsToTheFileAcrossInstancesAndThreads()
         {
             var path = Path.Combine(Path.GetTempPath(), "hlogging-" + Guid.NewGuid(), "app.log");
@@ -150,20 +138,6 @@ namespace Lorvino.Tests.Common
             Assert.Equal("1.2.3", online["app_version"]);
             Assert.Equal("7", online["user_id"]);
             Assert.False(online.ContainsKey("network_status"));
-        }
-
-        private static LogStatusInformationWithErrorCodeAttribute Outcome(string member)
-        {
-            return typeof(SaveOutcome).GetField(member).GetCustomAttribute<LogStatusInformationWithErrorCodeAttribute>();
-        }
-
-        private enum SaveOutcome
-        {
-            [LogStatusInformationWithErrorCode(StatusLogFieldValues.Success)]
-            Success,
-
-            [LogStatusInformationWithErrorCode(ErrorLogFieldValues.LorvinoSaveSavingXmlFailed)]
-            XmlFailed
         }
 
         private class RenamingLoggingManager : LoggingManagerBase

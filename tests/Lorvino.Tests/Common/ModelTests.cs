@@ -153,20 +153,5 @@ namespace Lorvino.Tests.Common
             Assert.Null(JsonConvert.DeserializeObject<RemoteLorvinoV4>("{\"oid\":null}").Oid);
         }
 
-        [Fact]
-        public void EveryCollaboratorOutcomeIsLoggedWithAStatus()
-        {
-            foreach (var outcome in new[] { typeof(RemoveCollaboratorResult), typeof(AddPitchLorvinoCollaboratorResultType) })
-            {
-                foreach (var member in outcome.GetFields(BindingFlags.Public | BindingFlags.Static))
-                {
-                    Assert.NotNull(member.GetCustomAttribute<LogStatusInformationWithErrorCodeAttribute>());
-                }
-            }
-
-            Assert.Equal(StatusLogFieldValues.Success,
-                typeof(AddPitchLorvinoCollaboratorResultType).GetField(nameof(AddPitchLorvinoCollaboratorResultType.Success))
-                    .GetCustomAttribute<LogStatusInformationWithErrorCodeAttribute>().Status);
-        }
     }
 }

@@ -30,6 +30,7 @@ using Lorvino.Pitch.Utils.Cef.ServiceProviders;
 using Lorvino.Pitch.ViewModels;
 using Microsoft.Reactive.Testing;
 using Windows.Devices.Bluetooth.Simulation;
+using Lorvino.Tests.Bluetooth;
 using Xunit;
 
 namespace Lorvino.Tests.Presenting
@@ -40,11 +41,6 @@ namespace Lorvino.Tests.Presenting
     /// </summary>
     public class EditorTests
     {
-        private static readonly Guid ServiceUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e10");
-        private static readonly Guid FromPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e11");
-        private static readonly Guid ToPhoneUuid = Guid.Parse("6c9e0d2a-5b71-4f0e-9a43-2f1d8c7b5e12");
-        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(10);
-
         private readonly TestScheduler timer = new TestScheduler();
         private readonly BlockingCollection<string> editorCalls = new BlockingCollection<string>();
         private readonly PitchEditorViewModel editor;
@@ -98,13 +94,13 @@ namespace Lorvino.Tests.Presenting
             var image = ImageOf(command);
             for (var offset = 0; offset < image.Length; offset += 20)
             {
-                phone.Notify(FromPhoneUuid, image.Skip(offset).Take(20).ToArray());
+                phone.Notify(BluetoothSessionTests.FromPhoneUuid, image.Skip(offset).Take(20).ToArray());
             }
         }
 
         private string NextEditorCall()
         {
-            Assert.True(editorCalls.TryTake(out var call, Patience), "the editor got no call");
+            Assert.True(editorCalls.TryTake(out var call, BluetoothSessionTests.Patience), "the editor got no call");
             return call;
         }
 
@@ -116,13 +112,13 @@ namespace Lorvino.Tests.Presenting
             var connector = new Fake<IBluetoothConnector>().On("get_IsSupported", _ => true)
                 .On("Connect", args => session = factory.CreateSession((UserId)args[0], (Oid)args[1], (uint)args[2])).Object;
             var clickerEditor = CreateEditor(connector);
-            var phone = new SimulatedPhone(4711, "LV-4711-oid7-3", ServiceUuid, FromPhoneUuid, ToPhoneUuid);
+            var phone = new SimulatedPhone(4711, "LV-4711-oid7-3", BluetoothSessionTests.ServiceUuid, BluetoothSessionTests.FromPhoneUuid, BluetoothSessionTests.ToPhoneUuid);
             var toPhone = new BlockingCollection<byte>();
             phone.WriteReceived += (uuid, chunk) => Array.ForEach(chunk, toPhone.Add);
             var provider = Provider(clickerEditor, connector);
 
             Assert.True(provider.ConnectFirstMobileClicker(4, 2).Result);
-            var connected = session.StateChanged.FirstAsync(s => s == BluetoothSessionState.Connected).Timeout(Patience).ToTask();
+            var connected = session.StateChanged.FirstAsync(s => s == BluetoothSessionState.Connected).Timeout(BluetoothSessionTests.Patience).ToTask();
             phone.Advertise();
             connected.Wait();
 
