@@ -266,6 +266,11 @@ namespace Lorvino.Backend
                     })));
                 }
 
+                if (method != "POST")
+                {
+                    return Status(405);
+                }
+
                 var created = new Lorvino
                 {
                     Oid = NewId().Substring(0, 12), Owner = user, Title = (string)json["Title"], Schema = (string)json["SchemaVersion"],

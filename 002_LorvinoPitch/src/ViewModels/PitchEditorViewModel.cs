@@ -350,6 +350,10 @@ namespace Lorvino.Pitch.ViewModels
             base.SignalConnectionStateChangesToEditor(state);
 
             OnNext(NativeToJsApi.SetIsOnline(state));
+            TopMenu.UpdateAdditionalMenuItemState(new[]
+            {
+                new TopMenuAdditionalItemStateSetter(PitchEditorExtendableMenuBarIds.FileMenu.Description(), "additional_new_lorvino", state)
+            });
         }
 
         public virtual void ReloadEditorWhenGoingOnline()

@@ -97,6 +97,8 @@ namespace JalleRio.Windows.Desktop.UserControls
                 new Binding(nameof(IEditorViewModel.BrowserUrl)) { Source = editorViewModel, Mode = BindingMode.OneWay });
             BrowserHost.LorvinoCefBrowser = CreateBrowser(editorViewModel);
             subscriptions.Add(editorViewModel.Subscribe(javascriptCall => ExecuteJavascript(javascriptCall.Code)));
+            subscriptions.Add(editorViewModel.LorvinoDescriptor.LorvinoState.MediaUploaded
+                .Subscribe(uploaded => Execute.OnUIThread(() => UpdateUploadedMediaEntityReferences(uploaded))));
         }
 
         private void ReleaseBrowser()

@@ -63,7 +63,7 @@ namespace Lorvino.Tests.Templates
         }
 
         [Fact]
-        public async Task OrganisationTemplatesAreStoredWithTheirAssetsAndServedToTheEditor()
+        public async Task OrganisationTemplatesAreStoredWithTheirAssetsServedToTheEditorAndKeptByTheNextSync()
         {
             await Put("desktopassets.example/fonts/font-information/font-information-1.4.json", "{\"brand.woff\":\"https://fonts.example/brand.woff\"}");
             await Put("fonts.example/brand.woff", "font");
@@ -77,6 +77,13 @@ namespace Lorvino.Tests.Templates
             Assert.Equal("<lorvino><font file=\"brand.woff\"/></lorvino>", await provider.LoadTemplateXml("plan.xml"));
             Assert.Equal("thumb-plan", Encoding.UTF8.GetString(await provider.LoadThumbnail("plan.png")));
             Assert.Equal("font", File.ReadAllText(Path.Combine(fakes.LorvinoStorageRoot, "Fonts", "brand.woff")));
+
+            // The next sync brings a new template and keeps the one stored before.
+            await PutTemplate("deck", "<lorvino/>");
+            await Put("templates.example/templates.json", "[" + Json("plan") + "," + Json("deck") + "]");
+            await updater.StartManualOrgOnlyTemplateSync(new CancellationTokenSource()).DefaultIfEmpty().LastAsync();
+            Assert.Contains("\"Id\":\"plan\"", await provider.GetRawTemplates());
+            Assert.Contains("\"Id\":\"deck\"", await provider.GetRawTemplates());
         }
 
         [Fact]

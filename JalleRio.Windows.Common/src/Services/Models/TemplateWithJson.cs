@@ -21,5 +21,18 @@ namespace JalleRio.Windows.Common.Services.Models
 
         [JsonIgnore]
         public JToken OriginalJson { get; set; }
+
+        /// <summary>
+        /// Two templates are the same when their id and version are.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is TemplateWithJson other && Id == other.Id && Version == other.Version;
+        }
+
+        public override int GetHashCode()
+        {
+            return (Id?.GetHashCode() ?? 0) ^ Version;
+        }
     }
 }

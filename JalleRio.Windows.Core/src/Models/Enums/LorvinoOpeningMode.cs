@@ -9,14 +9,14 @@ namespace JalleRio.Windows.Core.Models.Enums
         New,
         Edit,
         CreateLorvino,
-        CreateFromTemplate,
         Preview,
         Present,
         PresentAndLorvinoEntranceAnimAllowed,
-        Presentation,
         Presenter,
         NewTabInPresenterMode,
         Live,
-        Purchased
+        Purchased,
+        CreateFromTemplate = New,
+        Presentation = Presenter
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -15,6 +16,7 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         private readonly Subject<bool> saveNeededStream = new Subject<bool>();
         private readonly Subject<SyncEvent> syncEvents = new Subject<SyncEvent>();
         private readonly Subject<Unit> syncStarted = new Subject<Unit>();
+        private readonly Subject<IDictionary<string, UploadMediaEntity>> mediaUploaded = new Subject<IDictionary<string, UploadMediaEntity>>();
         private bool xmlSaveNeeded;
         private bool previewSaveNeeded;
 
@@ -74,6 +76,17 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         /// Emits when a synchronisation of the presentation starts running.
         /// </summary>
         public IObservable<Unit> SyncStarted => syncStarted.AsObservable();
+
+        /// <summary>
+        /// The local media a synchronisation uploaded, keyed by their local url, once the saved xml
+        /// points at them.
+        /// </summary>
+        public IObservable<IDictionary<string, UploadMediaEntity>> MediaUploaded => mediaUploaded.AsObservable();
+
+        public void NotifyMediaUploaded(IDictionary<string, UploadMediaEntity> uploadedMediaEntities)
+        {
+            mediaUploaded.OnNext(uploadedMediaEntities);
+        }
 
         public void NotifySyncStarted()
         {

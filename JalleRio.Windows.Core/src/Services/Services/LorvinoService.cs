@@ -30,6 +30,11 @@ namespace JalleRio.Windows.Services.Services
 
         public async Task<bool> DeleteRemoteLorvinoAsync(Oid oid)
         {
+            if (!oid.IsValid())
+            {
+                return true;
+            }
+
             var response = await requestFactory.Create(HttpMethod.Delete, "api/lorvinos/" + LorvinoPath.Escape(oid)).WithAuth().TrySendAsync();
             return response?.IsSuccess == true;
         }

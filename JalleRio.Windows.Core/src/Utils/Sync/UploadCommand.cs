@@ -148,7 +148,8 @@ namespace JalleRio.Windows.Core.Utils.Sync
         }
 
         /// <summary>
-        /// Writes the uploaded media's addresses into the xml and saves it locally.
+        /// Writes the uploaded media's addresses into the xml, saves it locally and tells the open
+        /// editor.
         /// </summary>
         public virtual async Task UpdateLocalLorvinoXmlAsync()
         {
@@ -162,6 +163,8 @@ namespace JalleRio.Windows.Core.Utils.Sync
             {
                 throw ThrowsCancelledOrCreateSyncFailedException();
             }
+
+            LorvinoDescriptor.LorvinoState.NotifyMediaUploaded(State.UploadedMediaEntities);
         }
 
         /// <summary>
