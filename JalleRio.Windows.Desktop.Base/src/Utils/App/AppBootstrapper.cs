@@ -66,8 +66,13 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
             ViewLocator.AddNamespaceMapping("JalleRio.Windows.Core.ViewModels", FrameworkViewsNamespace, "View");
 
-            DisplayRootViewFor<IMainShellViewModel>();
-            Container.GetInstance<IMainShellViewModel>().AfterStartup();
+            // A program adds its own naming rules after this method, so the main shell is shown
+            // once the program's OnStartup has returned.
+            Execute.BeginOnUIThread(() =>
+            {
+                DisplayRootViewFor<IMainShellViewModel>();
+                Container.GetInstance<IMainShellViewModel>().AfterStartup();
+            });
 
             stringDataSubscription = SingleInstance.StringDataReceived
                 .Subscribe(data => Execute.OnUIThread(() =>
