@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using Caliburn.Micro;
+using Lorvino.Pitch.Interfaces;
 
 namespace Lorvino.Pitch.Views
 {
@@ -7,6 +10,14 @@ namespace Lorvino.Pitch.Views
         public LorvinoDetailsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The home screen shows the details pane; going back is its action.
+        /// </summary>
+        private void BackButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((DataContext as IChild)?.Parent as IPitchHomeViewModel)?.HideDetails();
         }
     }
 }

@@ -68,6 +68,7 @@ namespace JalleRio.Windows.Core.ViewModels
             this.preferencesDataStorage = preferencesDataStorage;
             this.productCapabilities = productCapabilities;
             Filters = lorvinoFilterListViewModel;
+            Header = searchTextProvider;
 
             subscriptions = new List<IDisposable>
             {
@@ -78,6 +79,11 @@ namespace JalleRio.Windows.Core.ViewModels
         }
 
         public ILorvinoFilterListViewModel Filters { get; }
+
+        /// <summary>
+        /// The header above the page: what is listed, the search box and the sync status.
+        /// </summary>
+        public ISearchTextProvider Header { get; }
 
         public ISettingsViewModel SettingsViewModel => settingsViewModel;
 

@@ -82,7 +82,8 @@ namespace Lorvino.Tests.Home
                 new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
             list = new LorvinoListViewModel(store, cards, cardFactory, provider, fakes, loader);
             var details = new LorvinoDetailsViewModel(new LorvinoDetailsCollaboratorToolbarViewModel(new PitchShareService(me), fakes, fakes.I18n));
-            home = new PitchHomeViewModel(list, fakes, null, null, fakes, store, null, provider, null, filters, new FakePage(), fakes, fakes, fakes,
+            var header = new PitchHeaderViewModel(fakes, store, null, null, null, provider, fakes);
+            home = new PitchHomeViewModel(list, fakes, null, null, fakes, store, null, provider, header, filters, new FakePage(), fakes, fakes, fakes,
                 details, fakes.I18n, logging, fakes, descriptorFilter);
         }
 
@@ -115,7 +116,8 @@ namespace Lorvino.Tests.Home
 
             filters.SelectedFilter = filters.LorvinoOwnershipFilters[1];
             Assert.Equal(new[] { "Local plan", "My new plan" }, Titles(card => card.IsVisible));
-            var header = new PitchHeaderViewModel(fakes, store, null, null, null, provider, fakes);
+            // The home screen's header is where the search is typed.
+            var header = (PitchHeaderViewModel)home.Header;
             header.SearchText = "my";
             Assert.Equal(new[] { "My new plan" }, Titles(card => card.IsVisible));
             header.SearchText = "nothing like it";
@@ -136,7 +138,8 @@ namespace Lorvino.Tests.Home
             await WaitAsync(() => toolbar.State == LorvinoDetailsCollaboratorToolbarState.Loaded);
             Assert.Equal(2, toolbar.Collaborators.Count);
             Assert.Equal("Shared", details.LorvinoDescriptor.Title);
-            home.HideDetails();
+            // The pane's back button goes back through the pane's parent.
+            ((IPitchHomeViewModel)details.Parent).HideDetails();
             Assert.Same(list, home.ActiveItem);
         }
 
