@@ -25,6 +25,7 @@ namespace JalleRio.Windows.Core.ViewModels
     /// </summary>
     public abstract class EditorViewModel : ScreenBase, IEditorViewModel
     {
+        private readonly ITranslationManager translationManager;
         private readonly IEditorClosingHandler editorClosingHandler;
         private readonly IThumbnailImageCache thumbnailImageCache;
         private readonly ISchedulerHelper schedulerHelper;
@@ -50,6 +51,7 @@ namespace JalleRio.Windows.Core.ViewModels
             IDialogStackViewModel dialogStackViewModel,
             ISchedulerHelper schedulerHelper)
         {
+            this.translationManager = translationManager;
             this.editorClosingHandler = editorClosingHandler;
             this.thumbnailImageCache = thumbnailImageCache;
             this.schedulerHelper = schedulerHelper;
@@ -82,6 +84,7 @@ namespace JalleRio.Windows.Core.ViewModels
                 lorvinoDescriptor = value;
                 NotifyOfPropertyChange();
                 NotifyOfPropertyChange(nameof(WindowId));
+                NotifyOfPropertyChange(nameof(LorvinoTitle));
                 AfterLorvinoDescriptorChanged();
             }
         }
@@ -104,6 +107,7 @@ namespace JalleRio.Windows.Core.ViewModels
             set
             {
                 Set(ref editorDisplayState, value);
+                NotifyOfPropertyChange(nameof(DownloadText));
                 if ((value == LorvinoLoadingDisplayState || value == EditorDisplayState.Loading)
                     && string.IsNullOrEmpty(BrowserUrl) && LorvinoDescriptor != null)
                 {
@@ -128,6 +132,18 @@ namespace JalleRio.Windows.Core.ViewModels
         public abstract EditorDisplayState LorvinoLoadingDisplayState { get; }
 
         public abstract bool IsStartedInPresentMode { get; }
+
+        /// <summary>
+        /// The presentation's title, shown on the loading screen.
+        /// </summary>
+        public string LorvinoTitle => LorvinoDescriptor?.Title;
+
+        /// <summary>
+        /// Shown on the loading screen while the presentation is downloaded; empty otherwise.
+        /// </summary>
+        public string DownloadText => EditorDisplayState == EditorDisplayState.Download || EditorDisplayState == EditorDisplayState.DownloadFromPreview
+            ? translationManager.GetTranslation("EditorDownloadingLorvinoText")
+            : null;
 
         /// <summary>
         /// The editor page's address; the view's browser follows it.

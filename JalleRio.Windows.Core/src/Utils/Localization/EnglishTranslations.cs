@@ -122,6 +122,9 @@ namespace JalleRio.Windows.Core.Utils.Localization
             ["TemplateDialogTitleOnError"] = "Templates could not be downloaded",
             ["TemplateDialogDescriptionOnError"] = "Check your connection and try again.",
 
+            // Editor window
+            ["EditorDownloadingLorvinoText"] = "Downloading the presentation…",
+
             // Updates
             ["PitchCheckingForUpdates"] = "Checking for updates",
             ["PitchCheckingForUpdatesFailed"] = "Checking for updates failed",
