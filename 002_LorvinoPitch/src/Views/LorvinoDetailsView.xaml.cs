@@ -13,7 +13,7 @@ namespace Lorvino.Pitch.Views
         }
 
         /// <summary>
-        /// The home screen shows the details pane; going back is its action.
+        /// Back to the list: the home screen, which shows this pane, hides it.
         /// </summary>
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
