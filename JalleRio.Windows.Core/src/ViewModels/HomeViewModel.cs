@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -21,28 +20,21 @@ namespace JalleRio.Windows.Core.ViewModels
     /// <summary>
     /// The home screen: one page at a time (the list of presentations by default, the settings,
     /// details of a presentation) beside a sidebar with the filter list. Selecting a filter lists
-    /// the presentations it lets through; no selection lists the synced presentations. Also counts
-    /// the stored presentations.
+    /// the presentations it lets through; no selection lists the synced presentations.
     /// </summary>
     public abstract class HomeViewModel : Conductor<IConductorItemViewModel>.Collection.OneActive,
-        IHomeViewModel, IUploadBlocked, ISyncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer, IFilterViewModel
+        IHomeViewModel, IUploadBlocked, IFilterViewModel
     {
         private readonly IDefaultContentViewModel defaultContentViewModel;
         private readonly IUserAuthenticator userAuthenticator;
-        private readonly ILorvinoStore lorvinoStore;
         private readonly ILorvinoFilterProvider lorvinoFilterProvider;
         private readonly ISettingsViewModel settingsViewModel;
-        private readonly IPreferencesDataStorage preferencesDataStorage;
         private readonly IProductCapabilities productCapabilities;
         private readonly List<IDisposable> subscriptions;
         private bool isSidebarOpen;
         private bool isCreatingLorvinoEnabled;
         private bool isWaitingForLogout;
         private bool isResettingFilter;
-        private int syncedLorvinoCount;
-        private int ownedSyncedLorvinoCount;
-        private int sharedSyncedLorvinoCount;
-        private int localLorvinoCount;
 
         protected HomeViewModel(
             IDefaultContentViewModel defaultContentViewModel,
@@ -62,17 +54,15 @@ namespace JalleRio.Windows.Core.ViewModels
         {
             this.defaultContentViewModel = defaultContentViewModel;
             this.userAuthenticator = userAuthenticator;
-            this.lorvinoStore = lorvinoStore;
             this.lorvinoFilterProvider = lorvinoFilterProvider;
             this.settingsViewModel = settingsViewModel;
-            this.preferencesDataStorage = preferencesDataStorage;
             this.productCapabilities = productCapabilities;
             Filters = lorvinoFilterListViewModel;
 
             subscriptions = new List<IDisposable>
             {
                 Filters.OnPropertyChanges(filters => filters.SelectedFilter).DistinctUntilChanged().Subscribe(HandleSelectedFilterChanged),
-                lorvinoFilterProvider.FilterChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected))),
+                lorvinoFilterProvider.FilterChanged.Subscribe(HandleFilterChanged),
                 productCapabilities.IsUploadBlockedChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(IsUploadBlocked)))
             };
         }
@@ -110,30 +100,6 @@ namespace JalleRio.Windows.Core.ViewModels
                                                           && IsDefaultViewModel(ActiveItem);
 
         public bool IsUploadBlocked => productCapabilities.IsUploadBlocked;
-
-        public int SyncedLorvinoCount
-        {
-            get => syncedLorvinoCount;
-            set => Set(ref syncedLorvinoCount, value);
-        }
-
-        public int OwnedSyncedLorvinoCount
-        {
-            get => ownedSyncedLorvinoCount;
-            set => Set(ref ownedSyncedLorvinoCount, value);
-        }
-
-        public int SharedSyncedLorvinoCount
-        {
-            get => sharedSyncedLorvinoCount;
-            set => Set(ref sharedSyncedLorvinoCount, value);
-        }
-
-        public int LocalLorvinoCount
-        {
-            get => localLorvinoCount;
-            set => Set(ref localLorvinoCount, value);
-        }
 
         public void ToggleSidebar()
         {
@@ -198,22 +164,6 @@ namespace JalleRio.Windows.Core.ViewModels
             NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected));
         }
 
-        /// <summary>
-        /// Recounts the stored presentations: synced ones (owned by the user or shared with them)
-        /// and local ones.
-        /// </summary>
-        public void UpdateLorvinoCounts(IEnumerable<LorvinoDescriptor> lorvinoDescriptors)
-        {
-            var descriptors = lorvinoDescriptors.ToList();
-            var userId = preferencesDataStorage.UserAccount?.UserId;
-            var synced = descriptors.Where(descriptor => !descriptor.IsCurrentlyLocal()).ToList();
-
-            SyncedLorvinoCount = synced.Count;
-            OwnedSyncedLorvinoCount = synced.Count(descriptor => userId != null && descriptor.OwnerId == userId);
-            SharedSyncedLorvinoCount = SyncedLorvinoCount - OwnedSyncedLorvinoCount;
-            LocalLorvinoCount = descriptors.Count - synced.Count;
-        }
-
         public virtual void Dispose()
         {
             subscriptions.DisposeAll();
@@ -258,6 +208,20 @@ namespace JalleRio.Windows.Core.ViewModels
         }
 
         /// <summary>
+        /// A filter the selected entry did not set (a fallback to the synced list) clears the
+        /// selection; a search keeps it.
+        /// </summary>
+        private void HandleFilterChanged(LorvinoFilter filter)
+        {
+            if (!filter.IsSearching && Filters.SelectedFilter != null && filter != Filters.SelectedFilter.Filter)
+            {
+                ResetFilter();
+            }
+
+            NotifyOfPropertyChange(nameof(IsSyncedPrezisNodeSelected));
+        }
+
+        /// <summary>
         /// Runs after a page has been shown.
         /// </summary>
         protected virtual void AfterActivationProcessed(IConductorItemViewModel item)
@@ -277,10 +241,6 @@ namespace JalleRio.Windows.Core.ViewModels
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             await base.OnInitializeAsync(cancellationToken);
-            var descriptors = lorvinoStore.LorvinoDescriptors.Count > 0
-                ? lorvinoStore.LorvinoDescriptors
-                : await lorvinoStore.LoadLorvinoDescriptorsAsync();
-            UpdateLorvinoCounts(descriptors);
             ActivateDefaultContentViewModel();
         }
     }

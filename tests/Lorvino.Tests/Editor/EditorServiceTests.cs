@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reactive;
@@ -231,7 +230,6 @@ namespace Lorvino.Tests.Editor
         public async Task OneNewPresentationAtATimeUntilTheEditorHasCreatedIt()
         {
             var shell = new Shell();
-            container.Instance<ISyncedLorvinoCountDisplayer>(shell);
             var creator = new PitchLorvinoCreator(container.GetInstance<ILorvinoStore>(), container.GetInstance<IPitchLorvinoFilterProvider>(),
                 shell, shell, fakes, container.GetInstance<IStructuredLogging>(), null, new SingleExecutor(), null, shell,
                 new LorvinoCreationFinishedStream());
@@ -250,7 +248,7 @@ namespace Lorvino.Tests.Editor
             Assert.Equal("0", await editor.CallTextAsync("LorvinoProvider/SaveLorvinoXml", new { lorvinoXml = "<x/>", sessionState = state }));
             Assert.False(created.IsTemplateChooserVisible);
             await creator.CreateNewLorvinoAsync();
-            Assert.Equal((2, 2, 1), (shell.Listed.Count, shell.Opened, shell.SyncedLorvinoCount));
+            Assert.Equal((2, 2), (shell.Listed.Count, shell.Opened));
         }
 
         private PitchLorvinoStore CreateStore()
@@ -331,15 +329,11 @@ namespace Lorvino.Tests.Editor
         }
 
         /// <summary>The home list, opener and window handling around a new presentation.</summary>
-        private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager, ISyncedLorvinoCountDisplayer
+        private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager
         {
-            public event PropertyChangedEventHandler PropertyChanged;
             public List<LorvinoDescriptor> Listed { get; } = new List<LorvinoDescriptor>();
             public int Opened { get; private set; }
             public int ChooserActivations { get; private set; }
-            public int SyncedLorvinoCount { get; set; }
-            public int OwnedSyncedLorvinoCount { get; set; }
-            public int SharedSyncedLorvinoCount { get; set; }
 
             public ILorvinoCardViewModel InsertLorvinoDescriptorToBeginning(LorvinoDescriptor descriptor)
             {

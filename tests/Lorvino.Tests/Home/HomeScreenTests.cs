@@ -18,11 +18,13 @@ using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Platform;
+using JalleRio.Windows.Core.Utils.Localization;
 using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.Utils.Sync;
 using JalleRio.Windows.Core.Utils.Threading;
 using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Core.ViewModels.Factory;
+using JalleRio.Windows.Core.ViewModels.Filter;
 using JalleRio.Windows.Services.Fluent;
 using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
@@ -65,7 +67,7 @@ namespace Lorvino.Tests.Home
             other = SignIn("b@x.example");
             fakes.UserAccount = new UserService(me).GetUserAccountAsync(default).Result;
             var paths = new Paths(root);
-            var folders = new FolderStore();
+            var folders = new FolderStore(paths, new RobustFileManager());
             logging = new StructuredLogging(fakes);
             store = new PitchLorvinoStore(fakes, new FileManager(), new SerializationHelper(), null, null, paths, null, logging, new KeyGenerator(),
                 new RobustFileManager(), null, new LorvinoDescriptorFactory(fakes));
@@ -80,7 +82,7 @@ namespace Lorvino.Tests.Home
                 fakes, fakes, folders, fakes, fakes, onboarding, logging, cancellation, null, fakes);
             loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
                 new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
-            list = new LorvinoListViewModel(store, cards, cardFactory, provider, fakes, loader);
+            list = new LorvinoListViewModel(store, cards, cardFactory, provider, new TranslationManager(fakes), loader);
             var details = new LorvinoDetailsViewModel(new LorvinoDetailsCollaboratorToolbarViewModel(new PitchShareService(me), fakes, fakes.I18n));
             home = new PitchHomeViewModel(list, fakes, null, null, fakes, store, null, provider, null, filters, new FakePage(), fakes, fakes, fakes,
                 details, fakes.I18n, logging, fakes, descriptorFilter);
@@ -120,7 +122,7 @@ namespace Lorvino.Tests.Home
             Assert.Equal(new[] { "My new plan" }, Titles(card => card.IsVisible));
             header.SearchText = "nothing like it";
             Assert.Empty(Titles(card => card.IsVisible));
-            Assert.Equal("NoResultInAppMessage", list.NoResultInAppMessageText);
+            Assert.Equal("No presentations found", list.NoResultInAppMessageText);
         }
 
         [Fact]
@@ -154,15 +156,18 @@ namespace Lorvino.Tests.Home
                 .Select(card => ((LorvinoCardViewModel)card).CanMakeACopy));
             var viewed = store.LorvinoDescriptors.Single(d => d.Title == "Theirs");
 
+            // A copy made while "My presentations" is selected lists every presentation, and the sidebar selects none.
+            filters.SelectedFilter = filters.LorvinoOwnershipFilters[1];
             var copier = new PitchLorvinoCopier(null, store, provider, list, fakes, fakes, logging);
             var copy = await copier.MakeACopyAsync(original);
+            Assert.Null(filters.SelectedFilter);
             Assert.Equal("<deck/>", await store.GetLorvinoXmlContent(copy.Lid));
             Assert.Equal(4, store.LorvinoDescriptors.Count);
             Assert.Same(copy, list.LorvinoThumbnailItems.First().LorvinoDescriptor);
 
             var lorvinos = new LorvinoService(me);
             var remover = new PitchLorvinoRemover(new LorvinoDescriptorSyncManager(lorvinos, store, fakes, null), null, store, null, list,
-                null, fakes, null, fakes, home, home, fakes, home, logging);
+                null, fakes, null, fakes, fakes, home, logging);
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor.Oid == mine.Oid));
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == copy));
             Assert.Equal(new[] { "Deck", "Theirs" }, Titles(card => true));
@@ -171,6 +176,24 @@ namespace Lorvino.Tests.Home
             // A presentation shared with the user cannot be deleted online, so it stays.
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == viewed));
             Assert.Equal(2, store.LorvinoDescriptors.Count);
+        }
+
+        [Fact]
+        public async Task ANewFolderStartsInRenameModeAndIsListedAfterARestart()
+        {
+            filters.NewFolder();
+            var folder = filters.OfType<LorvinoFilterViewModelFolder>().Single();
+            Assert.True(folder.IsRenaming && home.IsSidebarOpen);
+            await filters.CompleteRenamingAsync(folder, " Plans ");
+            Assert.False(folder.IsRenaming);
+
+            // After a restart, signing in lists the folder kept on this computer.
+            var restarted = new PitchLorvinoFilterListViewModel(new FolderStore(new Paths(root), new RobustFileManager()), fakes, fakes, null, null,
+                fakes, fakes, fakes);
+            fakes.Authentication.OnNext(new AuthenticationResult(AuthenticationEvent.UserAuthenticated, true));
+            await WaitAsync(() => restarted.OfType<LorvinoFilterViewModelFolder>().Any());
+            var listed = restarted.OfType<LorvinoFilterViewModelFolder>().Single();
+            Assert.Equal((folder.Fid, "Plans"), (listed.Fid, listed.FolderName));
         }
 
         [Fact]

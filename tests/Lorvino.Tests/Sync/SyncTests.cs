@@ -22,6 +22,7 @@ using JalleRio.Windows.Core.Utils.Pdom;
 using JalleRio.Windows.Core.Utils.Platform;
 using JalleRio.Windows.Core.Utils.Sync;
 using JalleRio.Windows.Core.Utils.Threading;
+using JalleRio.Windows.Core.ViewModels.Dialogs;
 using JalleRio.Windows.Services.Fluent;
 using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
@@ -75,10 +76,11 @@ namespace Lorvino.Tests.Sync
             lorvinos = new LorvinoService(requests);
             store = new PitchLorvinoStore(null, files, new SerializationHelper(), pdom, media, fakes, thumbnails, logging, new KeyGenerator(),
                 new RobustFileManager(), diagnostics, fakes);
+            var folders = new FolderStore(fakes, new RobustFileManager());
             var utility = new PitchLorvinoSyncUtility(media, null, mediaStore, files, diagnostics, thumbnails, new PdfToSwfMediaHelper(media),
                 new CompressionLibrary(), xml);
             var factory = new PitchSyncCommandFactory(xml, store, diagnostics, pdom, media, thumbnails, logging, mediaStore, new CompressionLibrary(),
-                new PreviewUploaderService(requests), new MediaUploaderService(requests), files, lorvinos, null, new FolderStore(), new KeyGenerator(),
+                new PreviewUploaderService(requests), new MediaUploaderService(requests), files, lorvinos, null, folders, new KeyGenerator(),
                 utility, new PitchCoeditService(requests), new UnneededRemoteLorvinoRemover(lorvinos, fakes, diagnostics), null);
             var list = new SyncCommandList();
             commands = new PitchSyncCommandManager(list, null, logging, fakes, store, factory, factory);
@@ -86,7 +88,7 @@ namespace Lorvino.Tests.Sync
             var account = new ViewModelFakes { UserAccount = new UserAccount { FirstName = "Ann" } };
             var copier = new PitchLorvinoCopier(null, store, fakes, fakes, syncManager, account, logging);
             var dialogs = new SyncDialogs(account, () => new PitchConflictResolutionViewModel(account, logging, copier, new KeyGenerator(),
-                new LorvinoDescriptorFilter(store, new FolderStore(), account), account));
+                new LorvinoDescriptorFilter(store, folders, account), account));
             machine = new SyncMachine(new PitchInitialEditorStateLookup(fakes, commands), syncManager, factory, fakes, dialogs,
                 new PitchConflictResolver(dialogs, syncManager, factory, store));
         }
@@ -94,9 +96,13 @@ namespace Lorvino.Tests.Sync
         public void Dispose()
         {
             server.Dispose();
-            if (Directory.Exists(fakes.LorvinoStorageRoot))
+            try
             {
                 Directory.Delete(fakes.LorvinoStorageRoot, true);
+            }
+            catch (IOException)
+            {
+                // A sync asked for during another one runs after it, and may still be writing here.
             }
         }
 
@@ -181,6 +187,47 @@ namespace Lorvino.Tests.Sync
             Assert.Equal(new[] { EditorDisplayState.UploadForCopy, EditorDisplayState.LorvinoCreation, EditorDisplayState.Unknown,
                 EditorDisplayState.SyncLorvinoError, EditorDisplayState.EditorLoaded }, editor.Shown.ToArray());
             Assert.Equal(gone, local.Oid);
+        }
+
+        [Fact]
+        public async Task TheSyncLoadsAStoreNotLoadedYetAndALaterLoadKeepsItsDescriptors()
+        {
+            // Kept by an earlier run: this run's store has not loaded it yet.
+            var earlier = new PitchLorvinoStore(null, new FileManager(), new SerializationHelper(), null, null, fakes, null, null,
+                new KeyGenerator(), new RobustFileManager(), null, fakes);
+            await earlier.SaveLorvinoXmlAsync((await earlier.CreateNewLocalLorvino()).Lid, "<lorvino>kept</lorvino>");
+            Assert.Empty(store.LorvinoDescriptors);
+
+            await SyncAllAsync();
+            await WaitUntil(() => store.LorvinoDescriptors.Any(d => d.Oid.IsValid() && d.IsLorvinoDescriptorDownloadedFromServer));
+            Assert.Same(store.LorvinoDescriptors.Single(), Assert.Single(await store.LoadLorvinoDescriptorsAsync()));
+        }
+
+        [Fact]
+        public async Task TheRetryButtonRetriesWhenClickedOrByEnterInBothFailureDialogs()
+        {
+            var editor = new SyncEditor(fakes) { LorvinoDescriptor = new LorvinoDescriptor(Lid.Create("l1")) };
+            var texts = new ViewModelFakes();
+            foreach (var byEnter in new[] { false, true })
+            {
+                Assert.True(await RetriesAsync(new PitchSyncLorvinoFailedViewModel(texts, texts, editor), byEnter, result => result.IsRetrying));
+                Assert.True(await RetriesAsync(new PitchSaveLorvinoFailedBeforeReloadDialogViewModel(texts, texts, editor), byEnter,
+                    result => result.IsRetrying));
+            }
+        }
+
+        private static async Task<bool> RetriesAsync<T>(CommonDialogViewModel<T> dialog, bool byEnter, Func<T, bool> isRetrying)
+        {
+            if (byEnter)
+            {
+                dialog.Accept();
+            }
+            else
+            {
+                dialog.DefaultButtonClick();
+            }
+
+            return isRetrying(await dialog.WaitForResultAsync());
         }
 
         private async Task<LorvinoDescriptor> CreateLocalAsync(string lorvinoXml)

@@ -30,8 +30,6 @@ namespace Lorvino.Pitch.Utils.Lorvino
             IConnectionHealthChecker connectionHealthChecker,
             IDialogDisplayer dialogDisplayer,
             ISyncManager syncManager,
-            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
-            ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
             IPreferencesDataStorage preferencesDataStorage,
             IPitchHomeViewModel pitchHomeViewModel,
             IStructuredLogging structuredLogging)
@@ -45,8 +43,6 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 connectionHealthChecker,
                 dialogDisplayer,
                 syncManager,
-                syncedLorvinoCountDisplayer,
-                localLorvinoCountDisplayer,
                 preferencesDataStorage,
                 structuredLogging)
         {

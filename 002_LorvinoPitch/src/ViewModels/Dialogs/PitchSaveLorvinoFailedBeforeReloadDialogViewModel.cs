@@ -28,11 +28,11 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 
         public override PitchSaveLorvinoFailedBeforeReloadResult CreateNewResult(CommonUserAction userAction)
         {
-            // Only Accept counts as a retry; any other action, including closing, counts as not
+            // The retry button, clicked or by Enter, counts as a retry; closing counts as not
             // retrying.
             return new PitchSaveLorvinoFailedBeforeReloadResult
             {
-                IsRetrying = userAction == CommonUserAction.Accept,
+                IsRetrying = userAction == CommonUserAction.Button1Click || userAction == CommonUserAction.Accept,
                 IsDialogClosedUsingTheKeyboard = IsDialogClosedUsingTheKeyboard
             };
         }

@@ -28,7 +28,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         {
             return new LorvinoSyncFailureDialogResult
             {
-                IsRetrying = userAction == CommonUserAction.Button1Click,
+                IsRetrying = userAction == CommonUserAction.Button1Click || userAction == CommonUserAction.Accept,
                 IsDialogClosedUsingTheKeyboard = IsDialogClosedUsingTheKeyboard
             };
         }

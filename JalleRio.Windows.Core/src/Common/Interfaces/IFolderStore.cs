@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -14,5 +15,15 @@ namespace JalleRio.Windows.Common.Interfaces
 
         /// <summary>Whether the presentation was created in or added to the folder.</summary>
         bool IsLorvinoInFolder(LorvinoDescriptor lorvinoDescriptor, string fid);
+
+        /// <summary>
+        /// The user's folders kept on this computer: the name by folder id.
+        /// </summary>
+        Task<IReadOnlyDictionary<string, string>> LoadFoldersAsync();
+
+        /// <summary>
+        /// Keeps a folder (a new one, or a new name) on this computer.
+        /// </summary>
+        Task SaveFolderAsync(string fid, string folderName);
     }
 }

@@ -32,7 +32,8 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
         public I18nString UpgradeNowButton => Text();
         public I18nString SearchResults => Text();
         public I18nString AllPrezisFilter => Text();
-        public I18nString MyPrezisFilter => Text();
+        public I18nString MyLorvinosFilter => Text();
+        public I18nString NewFolderName => Text();
         public I18nString UpdatingTemplatesStatusText => Text();
         public I18nString OfflineStatusText => Text();
         public I18nString LoadingPresentationsStatusText => Text();

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Core.Interfaces;
 using JalleRio.Windows.Common.Core.Models;
 using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -18,12 +20,14 @@ namespace JalleRio.Windows.Core.Models.Filter
 {
     /// <summary>
     /// The filter list of the home screen's sidebar: the fixed filters first, then the folders.
-    /// No selection means the synced presentations. Signing out removes the folders and the
-    /// selection.
+    /// No selection means the synced presentations. Signing in lists the folders kept on this
+    /// computer; signing out removes the folders and the selection.
     /// </summary>
     public abstract class LorvinoFilterListViewModel : BindableCollection<ILorvinoFilterViewModel>, ILorvinoFilterListViewModel, IDisposable
     {
-        private readonly IDisposable signOutSubscription;
+        private readonly IFolderStore folderStore;
+        private readonly I18n i18n;
+        private readonly IDisposable authenticationSubscription;
         private ILorvinoFilterViewModel selectedFilter;
 
         protected LorvinoFilterListViewModel(
@@ -36,17 +40,28 @@ namespace JalleRio.Windows.Core.Models.Filter
             IUserAuthenticator userAuthenticator,
             ISchedulerHelper schedulerHelper)
         {
+            this.folderStore = folderStore;
+            i18n = appDependentI18n.I18n;
             PredefinedFilters = new ILorvinoFilterViewModel[]
             {
                 new LorvinoFilterViewModel(appDependentI18n.I18n.AllPrezisFilter, new LorvinoFilter { LorvinoListView = LorvinoListView.SyncedLorvinoList }),
-                new LorvinoFilterViewModel(appDependentI18n.I18n.MyPrezisFilter, new LorvinoFilter { LorvinoListView = LorvinoListView.MyOwnLorvinoList })
+                new LorvinoFilterViewModel(appDependentI18n.I18n.MyLorvinosFilter, new LorvinoFilter { LorvinoListView = LorvinoListView.MyOwnLorvinoList })
             };
             AddRange(BaseFilters);
 
-            signOutSubscription = userAuthenticator.AuthenticationResultCachedStream
-                .Where(result => result.AuthenticationEvent == AuthenticationEvent.UserLoggedOut)
+            authenticationSubscription = userAuthenticator.AuthenticationResultCachedStream
                 .ObserveOn(schedulerHelper.UIScheduler)
-                .Subscribe(_ => RemoveFolders());
+                .Subscribe(result =>
+                {
+                    if (result.AuthenticationEvent == AuthenticationEvent.UserLoggedOut)
+                    {
+                        RemoveFolders();
+                    }
+                    else
+                    {
+                        AddStoredFoldersAsync().Forget();
+                    }
+                });
         }
 
         /// <summary>
@@ -84,9 +99,34 @@ namespace JalleRio.Windows.Core.Models.Filter
             return folder;
         }
 
+        /// <summary>
+        /// The sidebar's new-folder action: the folder is added in rename mode and kept on this
+        /// computer.
+        /// </summary>
+        public void NewFolder()
+        {
+            var folder = AddFolder(Guid.NewGuid().ToString("N"), i18n.NewFolderName, true);
+            folderStore.SaveFolderAsync(folder.Fid, folder.FolderName).Forget();
+        }
+
+        /// <summary>
+        /// Ends the naming of a folder, puts the folders back in order and keeps the name.
+        /// </summary>
+        public Task CompleteRenamingAsync(LorvinoFilterViewModelFolder folder, string folderName)
+        {
+            if (!string.IsNullOrWhiteSpace(folderName))
+            {
+                folder.FolderName = folderName.Trim();
+            }
+
+            folder.IsRenaming = false;
+            SortFilters();
+            return folderStore.SaveFolderAsync(folder.Fid, folder.FolderName);
+        }
+
         public void Dispose()
         {
-            signOutSubscription.Dispose();
+            authenticationSubscription.Dispose();
         }
 
         /// <summary>
@@ -123,6 +163,19 @@ namespace JalleRio.Windows.Core.Models.Filter
                     Move(current, target);
                 }
             }
+        }
+
+        private async Task AddStoredFoldersAsync()
+        {
+            foreach (var folder in await folderStore.LoadFoldersAsync())
+            {
+                if (!this.OfType<LorvinoFilterViewModelFolder>().Any(listed => listed.Fid == folder.Key))
+                {
+                    AddFolder(folder.Key, folder.Value, false);
+                }
+            }
+
+            SortFilters();
         }
 
         private void RemoveFolders()

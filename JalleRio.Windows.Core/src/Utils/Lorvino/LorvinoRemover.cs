@@ -14,7 +14,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 {
     /// <summary>
     /// Deletes a presentation: online first for a synced one (which needs a connection), then
-    /// from the list, the store and the disk, and finally from the home screen's counts.
+    /// from the list, the store and the disk.
     /// </summary>
     public abstract class LorvinoRemover : ILorvinoRemover
     {
@@ -22,9 +22,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly ILorvinoStore lorvinoStore;
         private readonly ILorvinoListViewModel lorvinoListViewModel;
         private readonly IConnectionHealthChecker connectionHealthChecker;
-        private readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
-        private readonly ILocalLorvinoCountDisplayer localLorvinoCountDisplayer;
-        private readonly IPreferencesDataStorage preferencesDataStorage;
         private readonly IStructuredLogging structuredLogging;
 
         protected LorvinoRemover(
@@ -37,8 +34,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             IConnectionHealthChecker connectionHealthChecker,
             IDialogDisplayer dialogDisplayer,
             ISyncManager syncManager,
-            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
-            ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
             IPreferencesDataStorage preferencesDataStorage,
             IStructuredLogging structuredLogging)
         {
@@ -46,9 +41,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             this.lorvinoStore = lorvinoStore;
             this.lorvinoListViewModel = lorvinoListViewModel;
             this.connectionHealthChecker = connectionHealthChecker;
-            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
-            this.localLorvinoCountDisplayer = localLorvinoCountDisplayer;
-            this.preferencesDataStorage = preferencesDataStorage;
             this.structuredLogging = structuredLogging;
         }
 
@@ -69,31 +61,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
             lorvinoListViewModel.RemoveLorvinoDescriptor(lorvinoDescriptor);
             var deleted = await lorvinoStore.DeleteLorvinoAsync(lorvinoDescriptor.Lid);
-
-            if (isSynced)
-            {
-                syncedLorvinoCountDisplayer.SyncedLorvinoCount--;
-                if (IsOwnedByUser(lorvinoDescriptor))
-                {
-                    syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount--;
-                }
-                else
-                {
-                    syncedLorvinoCountDisplayer.SharedSyncedLorvinoCount--;
-                }
-            }
-            else
-            {
-                localLorvinoCountDisplayer.LocalLorvinoCount--;
-            }
-
             LogDelete(lorvinoDescriptor, deleted);
-        }
-
-        private bool IsOwnedByUser(LorvinoDescriptor lorvinoDescriptor)
-        {
-            var userId = preferencesDataStorage.UserAccount?.UserId;
-            return userId != null && lorvinoDescriptor.OwnerId == userId;
         }
 
         private void LogDelete(LorvinoDescriptor lorvinoDescriptor, bool succeeded)

@@ -70,7 +70,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         /// <summary>
         /// Reads every presentation folder of the content folder. A folder whose descriptor is
-        /// missing or unreadable is skipped.
+        /// missing or unreadable is skipped; a presentation already in the store keeps its
+        /// descriptor.
         /// </summary>
         public virtual async Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync()
         {
@@ -79,13 +80,13 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             foreach (var folder in folders)
             {
                 var descriptor = await ReadLorvinoDescriptorAsync(Path.Combine(folder, DescriptorFileName));
-                if (descriptor?.Lid == null)
+                if (descriptor?.Lid == null || descriptors.ContainsKey(descriptor.Lid))
                 {
                     continue;
                 }
 
                 await BeforeLoadingLorvinoDescriptor(descriptor, folder);
-                descriptors[descriptor.Lid] = descriptor;
+                descriptors.TryAdd(descriptor.Lid, descriptor);
             }
 
             return LorvinoDescriptors;

@@ -20,9 +20,11 @@ namespace JalleRio.Windows.Core.Utils.Sync
     /// <summary>
     /// Runs the sync commands one at a time, priority commands first. A synchronization of all
     /// presentations queues the command the sync command manager builds for each stored one; it
-    /// runs when asked, on sign-in and when the connection comes back. Sign-out drops the waiting
-    /// commands and cancels the running one. Each finished command is reported to its
-    /// presentation's <see cref="Models.Lorvino.LorvinoState.SyncEvents"/>.
+    /// runs when asked, on sign-in and when the connection comes back, loading the store first when
+    /// it has not been loaded; one asked for while the presentations are being collected runs once
+    /// that collection ends. Sign-out drops the waiting commands and cancels the running one. Each
+    /// finished command is reported to its presentation's
+    /// <see cref="Models.Lorvino.LorvinoState.SyncEvents"/>.
     /// </summary>
     public class SyncManager : ISyncManager, IDisposable
     {
@@ -37,6 +39,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
         private readonly Subject<bool> syncStatusChanged = new Subject<bool>();
         private readonly List<IDisposable> subscriptions;
         private bool isCollecting;
+        private bool isCollectionRequested;
         private bool isRunning;
         private bool isInProgress;
         private volatile bool isLoggedOut;
@@ -86,6 +89,11 @@ namespace JalleRio.Windows.Core.Utils.Sync
         {
             lock (gate)
             {
+                if (isCollecting)
+                {
+                    isCollectionRequested = true;
+                }
+
                 if (isCollecting || isLoggedOut || !connectionHealthChecker.IsOnline)
                 {
                     return;
@@ -97,7 +105,10 @@ namespace JalleRio.Windows.Core.Utils.Sync
             UpdateStatus();
             try
             {
-                foreach (var lorvinoDescriptor in lorvinoStore.LorvinoDescriptors)
+                var lorvinoDescriptors = lorvinoStore.LorvinoDescriptors.Count > 0
+                    ? lorvinoStore.LorvinoDescriptors
+                    : await lorvinoStore.LoadLorvinoDescriptorsAsync();
+                foreach (var lorvinoDescriptor in lorvinoDescriptors)
                 {
                     var command = await syncCommandManager.CreateSyncCommandAsync(lorvinoDescriptor);
                     if (command != null && syncCommandList.Add(command))
@@ -112,12 +123,19 @@ namespace JalleRio.Windows.Core.Utils.Sync
             }
             finally
             {
+                bool collectAgain;
                 lock (gate)
                 {
                     isCollecting = false;
+                    collectAgain = isCollectionRequested;
+                    isCollectionRequested = false;
                 }
 
                 UpdateStatus();
+                if (collectAgain)
+                {
+                    PerformSynchronization();
+                }
             }
         }
 

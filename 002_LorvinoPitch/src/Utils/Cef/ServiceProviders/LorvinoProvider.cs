@@ -33,7 +33,6 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         readonly ICompressionLibrary compressionLibrary;
         readonly ILorvinoXmlService lorvinoXmlService;
         readonly IPreviewUploaderService previewUploaderService;
-        readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
         readonly IFolderStore folderStore;
         readonly ILorvinoService lorvinoService;
         readonly IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover;
@@ -47,7 +46,6 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         ICompressionLibrary compressionLibrary,
         ILorvinoXmlService lorvinoXmlService,
         IPreviewUploaderService previewUploaderService,
-        ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
         IFolderStore folderStore,
         ILorvinoService lorvinoService,
         IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover,
@@ -61,7 +59,6 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             this.compressionLibrary = compressionLibrary;
             this.lorvinoXmlService = lorvinoXmlService;
             this.previewUploaderService = previewUploaderService;
-            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
             this.folderStore = folderStore;
             this.lorvinoService = lorvinoService;
             this.unneededRemoteLorvinoRemover = unneededRemoteLorvinoRemover;
@@ -226,8 +223,6 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             if (this.LorvinoDescriptor.IsTemplateChooserVisible)
             {
                 this.LorvinoDescriptor.IsTemplateChooserVisible = false;
-                syncedLorvinoCountDisplayer.SyncedLorvinoCount++;
-                syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount++;
             }
         }
 
