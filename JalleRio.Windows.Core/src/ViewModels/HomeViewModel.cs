@@ -23,7 +23,7 @@ namespace JalleRio.Windows.Core.ViewModels
     /// the presentations it lets through; no selection lists the synced presentations.
     /// </summary>
     public abstract class HomeViewModel : Conductor<IConductorItemViewModel>.Collection.OneActive,
-        IHomeViewModel, IUploadBlocked, IFilterViewModel
+        IHomeViewModel, IUploadBlocked, ISyncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer, IFilterViewModel
     {
         private readonly IDefaultContentViewModel defaultContentViewModel;
         private readonly IUserAuthenticator userAuthenticator;
@@ -106,6 +106,12 @@ namespace JalleRio.Windows.Core.ViewModels
                                                           && IsDefaultViewModel(ActiveItem);
 
         public bool IsUploadBlocked => productCapabilities.IsUploadBlocked;
+
+        public int SyncedLorvinoCount { get; set; }
+
+        public int OwnedSyncedLorvinoCount { get; set; }
+
+        public int SharedSyncedLorvinoCount { get; set; }
 
         public void ToggleSidebar()
         {

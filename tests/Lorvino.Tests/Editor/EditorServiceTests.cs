@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reactive;
@@ -230,6 +231,7 @@ namespace Lorvino.Tests.Editor
         public async Task OneNewPresentationAtATimeUntilTheEditorHasCreatedIt()
         {
             var shell = new Shell();
+            container.Instance<ISyncedLorvinoCountDisplayer>(shell);
             var creator = new PitchLorvinoCreator(container.GetInstance<ILorvinoStore>(), container.GetInstance<IPitchLorvinoFilterProvider>(),
                 shell, shell, fakes, container.GetInstance<IStructuredLogging>(), null, new SingleExecutor(), null, shell,
                 new LorvinoCreationFinishedStream());
@@ -329,11 +331,15 @@ namespace Lorvino.Tests.Editor
         }
 
         /// <summary>The home list, opener and window handling around a new presentation.</summary>
-        private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager
+        private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager, ISyncedLorvinoCountDisplayer
         {
+            public event PropertyChangedEventHandler PropertyChanged;
             public List<LorvinoDescriptor> Listed { get; } = new List<LorvinoDescriptor>();
             public int Opened { get; private set; }
             public int ChooserActivations { get; private set; }
+            public int SyncedLorvinoCount { get; set; }
+            public int OwnedSyncedLorvinoCount { get; set; }
+            public int SharedSyncedLorvinoCount { get; set; }
 
             public ILorvinoCardViewModel InsertLorvinoDescriptorToBeginning(LorvinoDescriptor descriptor)
             {

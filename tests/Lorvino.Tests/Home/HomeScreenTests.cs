@@ -170,7 +170,7 @@ namespace Lorvino.Tests.Home
 
             var lorvinos = new LorvinoService(me);
             var remover = new PitchLorvinoRemover(new LorvinoDescriptorSyncManager(lorvinos, store, fakes, null), null, store, null, list,
-                null, fakes, null, fakes, fakes, home, logging);
+                null, fakes, null, fakes, home, home, fakes, home, logging);
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor.Oid == mine.Oid));
             await remover.DeleteLorvinoAsync(list.LorvinoThumbnailItems.Single(card => card.LorvinoDescriptor == copy));
             Assert.Equal(new[] { "Deck", "Theirs" }, Titles(card => true));

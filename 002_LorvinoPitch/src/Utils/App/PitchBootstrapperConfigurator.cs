@@ -256,6 +256,8 @@ namespace Lorvino.Pitch.Utils.App
                 .RegisterImplementation<IHomeViewModel, IPitchHomeViewModel>()
                 .RegisterImplementation<IFilterViewModel, IHomeViewModel>()
                 .Singleton<IHeaderViewModel, PitchHeaderViewModel>()
+                .RegisterImplementation<ISyncedLorvinoCountDisplayer, IHomeViewModel>()
+                .RegisterImplementation<ILocalLorvinoCountDisplayer, IHomeViewModel>()
                 .Singleton<IPitchLorvinoFilterListViewModel, PitchLorvinoFilterListViewModel>("ILorvinoFilterListViewModel")
                 .RegisterImplementation<ILorvinoFilterListViewModel, IPitchLorvinoFilterListViewModel>()
                 .Singleton<ISyncStatusViewModel, PitchSyncStatusViewModel>()

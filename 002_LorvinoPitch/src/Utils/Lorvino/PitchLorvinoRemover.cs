@@ -30,6 +30,8 @@ namespace Lorvino.Pitch.Utils.Lorvino
             IConnectionHealthChecker connectionHealthChecker,
             IDialogDisplayer dialogDisplayer,
             ISyncManager syncManager,
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
+            ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
             IPreferencesDataStorage preferencesDataStorage,
             IPitchHomeViewModel pitchHomeViewModel,
             IStructuredLogging structuredLogging)
@@ -43,6 +45,8 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 connectionHealthChecker,
                 dialogDisplayer,
                 syncManager,
+                syncedLorvinoCountDisplayer,
+                localLorvinoCountDisplayer,
                 preferencesDataStorage,
                 structuredLogging)
         {

@@ -27,6 +27,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
         private readonly IDialogDisplayer dialogDisplayer;
         private readonly ILorvinoListViewModel lorvinoListViewModel;
         private readonly IPitchLorvinoWindowManager pitchLorvinoWindowManager;
+        private readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
         private readonly ILorvinoDetailsViewModel lorvinoDetailsViewModel;
         private readonly IPitchHomeViewModel pitchHomeViewModel;
 
@@ -35,6 +36,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
             IDialogDisplayer dialogDisplayer,
             ILorvinoListViewModel lorvinoListViewModel,
             IPitchLorvinoWindowManager pitchLorvinoWindowManager,
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
             ILorvinoDetailsViewModel lorvinoDetailsViewModel,
             IPitchHomeViewModel pitchHomeViewModel)
             : base(homeScreenLoggingHelper, dialogDisplayer, pitchLorvinoWindowManager)
@@ -42,6 +44,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
             this.dialogDisplayer = dialogDisplayer;
             this.lorvinoListViewModel = lorvinoListViewModel;
             this.pitchLorvinoWindowManager = pitchLorvinoWindowManager;
+            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
             this.lorvinoDetailsViewModel = lorvinoDetailsViewModel;
             this.pitchHomeViewModel = pitchHomeViewModel;
         }
@@ -97,9 +100,15 @@ namespace Lorvino.Pitch.Utils.Lorvino
             return Task.Delay(0);
         }
 
+        /// <summary>
+        /// Both counters drop by one on the assumption that the removed card was a shared, synced
+        /// presentation. If the card is removed twice, both counts fall twice.
+        /// </summary>
         private void RemoveLorvinoFromDashBoard(LorvinoDescriptor lorvinoDescriptor)
         {
             lorvinoListViewModel.RemoveLorvinoDescriptor(lorvinoDescriptor);
+            syncedLorvinoCountDisplayer.SharedSyncedLorvinoCount--;
+            syncedLorvinoCountDisplayer.SyncedLorvinoCount--;
         }
 
         private void ForceCloseEditorWindow(Lid lid)

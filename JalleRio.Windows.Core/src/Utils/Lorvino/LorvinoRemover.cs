@@ -34,6 +34,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             IConnectionHealthChecker connectionHealthChecker,
             IDialogDisplayer dialogDisplayer,
             ISyncManager syncManager,
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
+            ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
             IPreferencesDataStorage preferencesDataStorage,
             IStructuredLogging structuredLogging)
         {

@@ -4,9 +4,9 @@ using Caliburn.Micro;
 namespace JalleRio.Windows.Core.ViewModels.Interfaces
 {
     /// <summary>
-    /// The home screen shown after sign-in; it also filters the list.
+    /// The home screen shown after sign-in; it also filters the list and shows its counts.
     /// </summary>
-    public interface IHomeViewModel : IScreen, IDisposable, IFilterViewModel
+    public interface IHomeViewModel : IScreen, IDisposable, IFilterViewModel, ISyncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer
     {
         bool IsSidebarOpen { get; set; }
 

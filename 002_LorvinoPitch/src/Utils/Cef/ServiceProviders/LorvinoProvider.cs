@@ -33,6 +33,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         readonly ICompressionLibrary compressionLibrary;
         readonly ILorvinoXmlService lorvinoXmlService;
         readonly IPreviewUploaderService previewUploaderService;
+        readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
         readonly IFolderStore folderStore;
         readonly ILorvinoService lorvinoService;
         readonly IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover;
@@ -46,6 +47,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         ICompressionLibrary compressionLibrary,
         ILorvinoXmlService lorvinoXmlService,
         IPreviewUploaderService previewUploaderService,
+        ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer,
         IFolderStore folderStore,
         ILorvinoService lorvinoService,
         IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover,
@@ -59,6 +61,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             this.compressionLibrary = compressionLibrary;
             this.lorvinoXmlService = lorvinoXmlService;
             this.previewUploaderService = previewUploaderService;
+            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
             this.folderStore = folderStore;
             this.lorvinoService = lorvinoService;
             this.unneededRemoteLorvinoRemover = unneededRemoteLorvinoRemover;
@@ -223,6 +226,8 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             if (this.LorvinoDescriptor.IsTemplateChooserVisible)
             {
                 this.LorvinoDescriptor.IsTemplateChooserVisible = false;
+                syncedLorvinoCountDisplayer.SyncedLorvinoCount++;
+                syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount++;
             }
         }
 
