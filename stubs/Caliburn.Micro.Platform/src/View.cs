@@ -22,6 +22,10 @@ namespace Caliburn.Micro
 
         public static bool InDesignMode => inDesignMode.Value;
 
+        public static object GetModel(DependencyObject d) => d.GetValue(ModelProperty);
+
+        public static void SetModel(DependencyObject d, object value) => d.SetValue(ModelProperty, value);
+
         public static bool GetIsGenerated(DependencyObject d) => (bool) d.GetValue(IsGeneratedProperty);
 
         public static void SetIsGenerated(DependencyObject d, bool value) => d.SetValue(IsGeneratedProperty, value);

@@ -95,6 +95,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
                 if (Set(ref privacySetting, value))
                 {
                     NotifyOfPropertyChange(() => PrivateLorvinoRadioButton);
+                    NotifyOfPropertyChange(() => PublicLorvinoRadioButton);
                 }
             }
         }
@@ -107,6 +108,12 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
             get => PrivacySetting == OnlinePrivacyLevels.Private;
             set => ApplyNewPrivacyAsync(value ? OnlinePrivacyLevels.Private : OnlinePrivacyLevels.Public).Forget();
         }
+
+        /// <summary>
+        /// Bound by name to the view's other radio button; checking it unchecks the private one,
+        /// whose setter applies the change.
+        /// </summary>
+        public bool PublicLorvinoRadioButton => PrivacySetting == OnlinePrivacyLevels.Public;
 
         /// <summary>
         /// The level is read from the descriptor, which the sync keeps in step with the online

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Lorvino.Pitch.Interfaces.ViewModels;
 using Lorvino.Pitch.Models;
 
 namespace Lorvino.Pitch.Views.Dialogs
@@ -45,27 +46,36 @@ namespace Lorvino.Pitch.Views.Dialogs
                 new System.Windows.Data.Binding("IsDialogClosedUsingTheKeyboard");
             isDialogClosedUsingTheKeyboardBinding.Mode = System.Windows.Data.BindingMode.TwoWay;
             this.SetBinding(IsDialogClosedUsingTheKeyboardProperty, isDialogClosedUsingTheKeyboardBinding);
+
+            this.DialogTitleTextBlock.Text = "This presentation was changed elsewhere";
+            this.LorvinoTitleTextBlock.SetBinding(TextBlock.TextProperty, "LorvinoTitle");
+            this.DescriptionTextBlock.Text = "Your changes conflict with the online version. Keep them in a copy, or discard them.";
+            this.ErrorTextBlock.Text = "The copy could not be made.";
+            var visibleWhenTrue = new BooleanToVisibilityConverter();
+            this.ErrorTextBlock.SetBinding(VisibilityProperty, new System.Windows.Data.Binding("IsMakeACopyFailed") { Converter = visibleWhenTrue });
+            this.CancelButton.SetBinding(VisibilityProperty, new System.Windows.Data.Binding("IsCancellable") { Converter = visibleWhenTrue });
         }
 
+        /// <summary>
+        /// The two choices only select the strategy; OK carries it out.
+        /// </summary>
         private void MakeACopyButton_Click(object sender, RoutedEventArgs e)
         {
-            this.SetIsDialogClosedUsingTheKeyboard(e);
-            this.Result = PitchConflictResolutionStrategy.MakeACopy;
+            ((IPitchConflictResolutionViewModel)this.DataContext).IsCopyRequired = true;
         }
 
         private void DiscardChangesButton_Click(object sender, RoutedEventArgs e)
         {
-            this.SetIsDialogClosedUsingTheKeyboard(e);
-            this.Result = PitchConflictResolutionStrategy.DiscardLocalChanges;
+            ((IPitchConflictResolutionViewModel)this.DataContext).IsCopyRequired = false;
         }
 
         /// <summary>
-        /// Leaves Result unchanged, so the dialog result is whatever the view model already holds.
+        /// The view model makes the copy or discards the changes, as chosen, and sets the result.
         /// </summary>
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            //There is nothing special to do here, just need to notify the dialog if it is closed using the keyboard or not
             this.SetIsDialogClosedUsingTheKeyboard(e);
+            ((IPitchConflictResolutionViewModel)this.DataContext).AcceptAndClose();
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

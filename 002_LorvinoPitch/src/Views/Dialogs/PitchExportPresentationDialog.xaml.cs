@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace Lorvino.Pitch.Views.Dialogs
 {
@@ -11,6 +12,11 @@ namespace Lorvino.Pitch.Views.Dialogs
 		public PitchExportPresentationDialog()
 		{
 			InitializeComponent();
+		}
+
+		private void DefaultButton_Click(object sender, RoutedEventArgs e)
+		{
+			((IExportPresentationDialogViewModel)DataContext).Export();
 		}
 	}
 }

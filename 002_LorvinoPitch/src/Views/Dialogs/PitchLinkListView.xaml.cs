@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using Lorvino.Pitch.Interfaces.ViewModels;
+using Lorvino.Pitch.ViewModels.Dialogs;
 
 namespace Lorvino.Pitch.Views.Dialogs
 {
@@ -19,6 +21,12 @@ namespace Lorvino.Pitch.Views.Dialogs
         private void CopyUrlTextbox_GotFocus(object sender, RoutedEventArgs e)
         {
             (sender as TextBox).SelectAll();
+        }
+
+        private async void RevokeButton_Click(object sender, RoutedEventArgs e)
+        {
+            var link = (IPitchLinkDetailsViewModel)((FrameworkElement)sender).DataContext;
+            await ((PitchLinkListViewModel)DataContext).RevokeAsync(link);
         }
     }
 }

@@ -74,6 +74,12 @@ namespace JalleRio.Windows.Core.Utils.Localization
             ["ConfirmCancelPdfExportTitle"] = "Cancel PDF export?",
             ["ConfirmCancelPdfExport"] = "The PDF export is not finished yet. Do you want to cancel it?",
 
+            // Portable export dialog
+            ["ExportPresentationDescription"] = "Choose the systems the portable presentation will run on.",
+            ["ExportPresentationWarning"] = "The presentation could not be fully checked, so some of its content may not work in the portable file.",
+            ["ExportPresentationErrorTitle"] = "This presentation cannot be exported",
+            ["ExportPresentationErrorDescription"] = "It contains content that portable files do not support.",
+
             // Sharing
             ["PitchEditor"] = "Editor",
             ["PitchCommenter"] = "Commenter",

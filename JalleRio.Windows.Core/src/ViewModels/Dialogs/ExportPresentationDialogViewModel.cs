@@ -53,6 +53,19 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
 
         public bool CanExport => IsWindowsSelected || IsMacSelected;
 
+        /// <summary>
+        /// The texts of the dialog's elements of the same name.
+        /// </summary>
+        public string DescriptionTextBlock => translationManager.GetTranslation("ExportPresentationDescription");
+
+        public string WarningTextBlock => translationManager.GetTranslation("ExportPresentationWarning");
+
+        public string ErrorTitleTextBlock => translationManager.GetTranslation("ExportPresentationErrorTitle");
+
+        public string ErrorDescriptionTextBlock => translationManager.GetTranslation("ExportPresentationErrorDescription");
+
+        public string CancelButton => translationManager.GetTranslation("CancelButton");
+
         public void Export()
         {
             if (CanExport)
