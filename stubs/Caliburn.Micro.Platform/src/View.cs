@@ -22,8 +22,6 @@ namespace Caliburn.Micro
 
         public static bool InDesignMode => inDesignMode.Value;
 
-        public static object GetModel(DependencyObject d) => d.GetValue(ModelProperty);
-
         public static void SetModel(DependencyObject d, object value) => d.SetValue(ModelProperty, value);
 
         public static bool GetIsGenerated(DependencyObject d) => (bool) d.GetValue(IsGeneratedProperty);
