@@ -49,9 +49,10 @@ namespace Lorvino.Pitch.Utils
 			IShareLoggingHelper shareLoggingHelper,
 			IStructuredLogging structuredLogging,
 			IFluentMessageBoxFactory fluentMessageBoxFactory,
-			IPreferencesDataStorage preferencesDataStorage)
+			IPreferencesDataStorage preferencesDataStorage,
+			IDialogStackViewModel dialogStackViewModel)
 			: base(translationManager, localizationManager, pitchViewModelFactory,
-				fluentMessageBoxFactory)
+				fluentMessageBoxFactory, dialogStackViewModel)
 		{
 			this.translationManager = translationManager;
 			this.localizationManager = localizationManager;

@@ -42,6 +42,7 @@ namespace Lorvino.Pitch.ViewModels
 		private readonly I18n i18n;
 		private readonly ISchedulerHelper schedulerHelper;
 		private readonly IUriNavigator uriNavigator;
+		private readonly IPreferencesDataStorage preferencesDataStorage;
 		/// <summary>
 		/// Upper bound of the simulated editor loading phase; the fake progress stops after 15000 /
 		/// 100 = 150 ticks.
@@ -79,7 +80,8 @@ namespace Lorvino.Pitch.ViewModels
 			ILocalCancellationCoordinatorFactory localCancellationCoordinatorFactory,
 			I18n i18n,
 			ISchedulerHelper schedulerHelper,
-			IUriNavigator uriNavigator)
+			IUriNavigator uriNavigator,
+			IPreferencesDataStorage preferencesDataStorage)
 		{
 			this.structuredLogging = structuredLogging;
 			this.viewManager = viewManager;
@@ -90,6 +92,7 @@ namespace Lorvino.Pitch.ViewModels
 			this.i18n = i18n;
 			this.schedulerHelper = schedulerHelper;
 			this.uriNavigator = uriNavigator;
+			this.preferencesDataStorage = preferencesDataStorage;
 
 			localCancellationCoordinator = localCancellationCoordinatorFactory.GetLocalCancellationCoordinator(CancellationReason.ViewClosing);
 			exportCancellationTokenSource = new CancellationTokenSource();
@@ -257,15 +260,20 @@ namespace Lorvino.Pitch.ViewModels
 		public IDialogStackViewModel DialogStackViewModel => dialogStackViewModel;
 
 		/// <summary>
-		/// The export renders the presentation in an editor of its own, opened in Purchased mode,
-		/// the one mode in which the editor allows a PDF export.
+		/// The export renders the presentation in an editor of its own. It is opened in Purchased
+		/// mode, the one mode in which the editor allows a PDF export, only when the signed-in
+		/// account's licence is held, not expired and not a trial; otherwise the editor refuses.
 		/// </summary>
 		public void Initialize(LorvinoDescriptor lorvinoDescriptor)
 		{
 			LorvinoDescriptor = lorvinoDescriptor;
 			var exportEditorViewModel = (IPitchEditorViewModel)viewModelFactory.Create<IEditorViewModel>();
 			exportEditorViewModel.LorvinoDescriptor = lorvinoDescriptor;
-			exportEditorViewModel.OpeningMode = JalleRio.Windows.Core.Models.Enums.LorvinoOpeningMode.Purchased;
+			var licence = preferencesDataStorage.UserAccount?.EffectiveLicenseInformation;
+			if (licence != null && licence.IsEnabled && !licence.IsExpired && !licence.IsInTrial)
+			{
+				exportEditorViewModel.OpeningMode = JalleRio.Windows.Core.Models.Enums.LorvinoOpeningMode.Purchased;
+			}
 			EditorViewModel = exportEditorViewModel;
 		}
 
@@ -372,7 +380,8 @@ namespace Lorvino.Pitch.ViewModels
 			var exportedPdfStream = Observable
 				.Concat(
 					EditorViewModel.IsPdfEngineInitialized.TakeFirst(initialized => initialized).Select(_ => new PdfExportProgress(isInitializing: false)),
-					EditorViewModel.StartPdfExport(AreLinesVisible)
+					// Deferred, so the editor's refusal ends the export with an error instead of throwing.
+					Observable.Defer(() => EditorViewModel.StartPdfExport(AreLinesVisible))
 				).Publish();
 
 			exportedPdfStream

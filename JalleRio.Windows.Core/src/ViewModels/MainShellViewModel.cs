@@ -24,6 +24,7 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly object splashScreenViewModel;
         private readonly IStartViewModel startViewModel;
         private readonly IApplicationInitializer applicationInitializer;
+        private readonly IAutoUpdateManager autoUpdateManager;
         private readonly IUserAuthenticator userAuthenticator;
         private readonly IViewManager viewManager;
         private readonly IHomeViewModel homeViewModel;
@@ -53,6 +54,7 @@ namespace JalleRio.Windows.Core.ViewModels
             this.splashScreenViewModel = splashScreenViewModel;
             this.startViewModel = startViewModel;
             this.applicationInitializer = applicationInitializer;
+            this.autoUpdateManager = autoUpdateManager;
             this.userAuthenticator = userAuthenticator;
             this.viewManager = viewManager;
             this.homeViewModel = homeViewModel;
@@ -125,6 +127,7 @@ namespace JalleRio.Windows.Core.ViewModels
         {
             await base.OnInitializeAsync(cancellationToken);
             applicationInitializer.Initialize();
+            autoUpdateManager.Initialize();
 
             subscriptions.Add(userAuthenticator.LicenseStateUpdated
                 .ObserveOn(schedulerHelper.UIScheduler)

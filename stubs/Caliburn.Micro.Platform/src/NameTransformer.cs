@@ -9,7 +9,7 @@ namespace Caliburn.Micro
 {
     public class NameTransformer : Collection<NameTransformer.Rule>
     {
-        /// <summary>When true (default) only the first matching rule (the last added) gives names.</summary>
+        /// <summary>When true (default) every matching rule gives names, the last added first; when false only the first matching rule.</summary>
         public bool UseEagerRuleSelection { get; set; } = true;
 
         public void AddRule(string replacePattern, string replaceValue, string globalFilterPattern = null)
@@ -31,7 +31,7 @@ namespace Caliburn.Micro
                 if (rule.GlobalFilter != null && !rule.GlobalFilter.IsMatch(source)) continue;
                 if (!rule.Pattern.IsMatch(source)) continue;
                 names.AddRange(rule.ReplacementValues.Select(value => rule.Pattern.Replace(source, getReplaceString(value))));
-                if (UseEagerRuleSelection) break;
+                if (!UseEagerRuleSelection) break;
             }
             return names;
         }

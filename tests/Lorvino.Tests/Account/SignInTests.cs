@@ -15,6 +15,7 @@ using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Logging;
 using JalleRio.Windows.Core.Models.Dialog;
+using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Utils.Preferences;
 using JalleRio.Windows.Core.Utils.Threading;
 using JalleRio.Windows.Core.ViewModels;
@@ -24,17 +25,20 @@ using Lorvino.Backend;
 using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.Cef.ServiceProviders;
+using Lorvino.Pitch.Utils.Update;
 using Lorvino.Pitch.ViewModels;
 using Lorvino.Pitch.ViewModels.Dialogs;
 using Lorvino.Tests.Core;
 using Microsoft.Reactive.Testing;
+using Squirrel;
 using Xunit;
 
 namespace Lorvino.Tests.Account
 {
     /// <summary>
     /// The start page's sign-in through the authenticator and the stored preferences against the backend
-    /// stand-in (whose licence is always expired), with the main shell showing the expiry dialog.
+    /// stand-in (whose licence is always expired), with the main shell showing the expiry dialog and
+    /// starting the background update.
     /// </summary>
     public class SignInTests : IDisposable
     {
@@ -50,6 +54,7 @@ namespace Lorvino.Tests.Account
         private readonly PitchMainShellViewModel shell;
         private readonly ClientKeyValueStore keyValues;
         private readonly Displayer displayer;
+        private readonly PitchAutoUpdaterManager updates;
 
         public SignInTests()
         {
@@ -63,9 +68,12 @@ namespace Lorvino.Tests.Account
                 new CancellationCoordinator(), null, null, tokens, fakes, fakes);
             login = new PitchLoginViewModel(texts, null, fakes, null, authenticator, null, null, null, null);
             keyValues = new ClientKeyValueStore(new FileManager(), null, new SerializationHelper(), fakes, authenticator, null);
-            displayer = new Displayer(texts, authenticator);
+            var dialogs = new DialogStackViewModel();
+            displayer = new Displayer(texts, authenticator, dialogs);
+            updates = new PitchAutoUpdaterManager(new CancellationCoordinator(), new PitchApplicationUpdater(new Releases(), null, new FileManager(), fakes),
+                displayer, preferences, fakes, null, fakes, fakes, null, null, null);
             shell = new PitchMainShellViewModel(null, new StartViewModel(login), null, fakes, authenticator, null, fakes, null, null,
-                displayer, null, fakes, null, new DialogStackViewModel(), null, preferences, null, null, fakes, null, null, null, null);
+                displayer, updates, fakes, null, dialogs, null, preferences, null, null, fakes, null, null, null, null);
         }
 
         public void Dispose()
@@ -94,23 +102,29 @@ namespace Lorvino.Tests.Account
             Assert.Equal(preferences.SessionData.SessionToken, tokens.SessionToken);
             Assert.Equal("v", await keyValues.GetValueFromStore("k"));
             var dialog = Assert.Single(displayer.Shown);
-            Assert.True(dialog.IsDisplayedAtLogin && dialog.IsSingleUserLicense);
+            Assert.True(dialog.IsDisplayedAtLogin && dialog.IsSingleUserLicense && dialog.IsContinueEnabled && dialog.IsUpgradeSingleUserLicenseEnabled);
             Assert.False(shell.IsLoggedIn);
             Assert.IsType<StartViewModel>(shell.ActiveItem);
 
-            // Refreshed after 30 minutes, and by Check again: still expired.
-            fakes.Timer.AdvanceBy(TimeSpan.FromMinutes(29).Ticks);
-            Assert.Single(displayer.Shown);
-            fakes.Timer.AdvanceBy(TimeSpan.FromMinutes(1).Ticks);
+            // Refreshed after 30 minutes: still expired, and the open dialog is not shown again.
+            fakes.Timer.AdvanceBy(TimeSpan.FromMinutes(30).Ticks);
             await fakes.LastTask;
-            Assert.Equal(2, displayer.Shown.Count);
+            Assert.Single(displayer.Shown);
+
+            // Once it is closed, Check again shows it anew.
+            dialog.Close();
+            for (var i = 0; i < 100 && shell.DialogStackViewModel.IsAnyDialogVisible; i++)
+            {
+                await Task.Delay(20);
+            }
+
             dialog.CheckLicense();
-            for (var i = 0; i < 100 && displayer.Shown.Count < 3; i++)
+            for (var i = 0; i < 100 && displayer.Shown.Count < 2; i++)
             {
                 await Task.Delay(50);
             }
 
-            Assert.Equal(3, displayer.Shown.Count);
+            Assert.Equal(2, displayer.Shown.Count);
 
             await authenticator.LogoutAsync();
             Assert.Null(preferences.UserAccount);
@@ -158,14 +172,25 @@ namespace Lorvino.Tests.Account
             Assert.Null((string)storage.GetSecureValue(PreferencesStorageKeys.OldPitchIsInTrial));
         }
 
-        /// <summary>Builds the expired-licence dialog as the program's factory does; no window.</summary>
+        [Fact]
+        public async Task TheShellStartsTheBackgroundUpdateAndTheWindowDoesNotCloseWhileItRuns()
+        {
+            await ((IActivate)shell).ActivateAsync(CancellationToken.None);
+            Assert.True(shell.IsMainShellClosable());
+
+            fakes.Timer.AdvanceBy(TimeSpan.FromMinutes(1).Ticks);
+            Assert.True(updates.IsUpdateInProgress);
+            Assert.False(shell.IsMainShellClosable());
+        }
+
+        /// <summary>Builds the expired-licence dialog as the program's factory does; it stays open, without a window, until it is closed.</summary>
         private class Displayer : PitchDialogDisplayer
         {
             private readonly ViewModelFakes texts;
             private readonly IPitchUserAuthenticator authenticator;
 
-            public Displayer(ViewModelFakes texts, IPitchUserAuthenticator authenticator)
-                : base(texts, texts, null, null, null, null, null)
+            public Displayer(ViewModelFakes texts, IPitchUserAuthenticator authenticator, DialogStackViewModel dialogs)
+                : base(texts, texts, null, null, null, null, null, dialogs)
             {
                 this.texts = texts;
                 this.authenticator = authenticator;
@@ -186,8 +211,28 @@ namespace Lorvino.Tests.Account
                 var viewModel = new PitchLicenseExpiredDialogViewModel(texts, texts, null, new StructuredLogging(new Fakes()), authenticator);
                 viewModel.Initialize(userAccount, fromLogin);
                 Shown.Add(viewModel);
-                return Task.FromResult(new DialogResult());
+                return DisplayDialogAsync(viewModel);
             }
+
+            protected override void ShowModal(object viewModel, WindowId parentWindowId)
+            {
+            }
+        }
+
+        /// <summary>An update source with one newer release, whose download does not end.</summary>
+        private class Releases : ISquirrelUpdateManagerFactory, IUpdateManager
+        {
+            public string ReleaseNotesUrl => null;
+            public IUpdateManager Create(CancellationToken cancellationToken) => this;
+            public Task<Squirrel.UpdateInfo> CheckForUpdate(bool ignoreDeltaUpdates = false, Action<int> progress = null) =>
+                Task.FromResult(Squirrel.UpdateInfo.Create(null, ReleaseEntry.ParseReleaseFile(new string('A', 40) + " LorvinoPitch-9.0.0-full.nupkg 10"), null));
+            public Task DownloadReleases(IEnumerable<ReleaseEntry> releasesToDownload, Action<int> progress = null) => new TaskCompletionSource<bool>().Task;
+            public Task<string> ApplyReleases(Squirrel.UpdateInfo updateInfo, Action<int> progress = null) => throw new NotSupportedException();
+            public NuGet.SemanticVersion CurrentlyInstalledVersion(string executable = null) => null;
+            public void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly, string programArguments = null, string icon = null) =>
+                throw new NotSupportedException();
+            public void RemoveShortcutsForExecutable(string exeName, ShortcutLocation locations) => throw new NotSupportedException();
+            public void Dispose() { }
         }
 
         internal class Fakes : ISchedulerHelper, IConnectionHealthChecker, IApplicationInitializer, IPitchAppScheme, ILogger, IRegistryStorage,

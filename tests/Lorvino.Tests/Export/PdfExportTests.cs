@@ -36,19 +36,13 @@ namespace Lorvino.Tests.Export
     public class PdfExportTests
     {
         [Fact]
-        public async Task ThePdfTheEditorReportsIsWrittenToTheChosenFileOnlyInPurchasedMode()
+        public async Task ThePdfTheEditorReportsIsWrittenToTheChosenFileOnlyForAPaidLicence()
         {
             using (var folder = new ExportTestFolder())
             {
                 var fakes = new Fakes { SavePath = Path.Combine(folder.LorvinoStorageRoot, "Plan.pdf") };
-                var logging = folder.Logging;
-                var editor = new PitchEditorViewModel(fakes, new PitchEditorClosingHandler(logging, null, null, null, fakes, fakes), null, fakes,
-                    fakes, fakes, new EmbeddedResourceManager(), null, fakes, fakes, null, fakes, null, new DialogStackViewModel(), null, logging,
-                    null, fakes, fakes);
-                fakes.Editor = editor;
-                var export = new PitchPdfExportViewModel(logging, fakes, new FileManager(), null, fakes, new DialogStackViewModel(),
-                    new CancellationCoordinator(), fakes.I18n, fakes, null);
-                export.Initialize(new LorvinoDescriptor(Lid.Create("l1")) { Title = "Plan" });
+                fakes.UserAccount = new UserAccount { EffectiveLicenseInformation = new LicenseInformation { IsEnabled = true } };
+                var (editor, export) = Open(fakes, folder);
                 Assert.Same(editor, export.EditorViewModel);
 
                 var pdf = new byte[] { 37, 80, 68, 70 };
@@ -68,9 +62,27 @@ namespace Lorvino.Tests.Export
                 Assert.True(export.IsExportFinished);
                 Assert.Equal(pdf, File.ReadAllBytes(fakes.SavePath));
 
-                editor.OpeningMode = LorvinoOpeningMode.Edit;
-                Assert.Throws<InvalidOperationException>(() => editor.StartPdfExport(false));
+                // The backend stand-in's licence is expired: the editor keeps its mode and refuses, and the window shows the error.
+                fakes.UserAccount.EffectiveLicenseInformation.IsExpired = true;
+                (editor, export) = Open(fakes, folder);
+                export.Export();
+                await new PdfProvider { EditorViewModel = editor }.PdfExportInitialized();
+                Assert.Equal(PdfExportErrorType.ExportFailed, export.ErrorMessage);
+                Assert.False(export.IsExporting);
             }
+        }
+
+        private static (PitchEditorViewModel, PitchPdfExportViewModel) Open(Fakes fakes, ExportTestFolder folder)
+        {
+            var logging = folder.Logging;
+            var editor = new PitchEditorViewModel(fakes, new PitchEditorClosingHandler(logging, null, null, null, fakes, fakes), null, fakes,
+                fakes, fakes, new EmbeddedResourceManager(), null, fakes, fakes, null, fakes, null, new DialogStackViewModel(), null, logging,
+                null, fakes, fakes);
+            fakes.Editor = editor;
+            var export = new PitchPdfExportViewModel(logging, fakes, new FileManager(), null, fakes, new DialogStackViewModel(),
+                new CancellationCoordinator(), fakes.I18n, fakes, null, fakes);
+            export.Initialize(new LorvinoDescriptor(Lid.Create("l1")) { Title = "Plan" });
+            return (editor, export);
         }
 
         private class Fakes : ViewModelFakes, IConnectionHealthChecker, IPitchDropDownMenuParser, IPitchDropDownMenuProvider, IPitchViewManager,

@@ -23,6 +23,7 @@ using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Utils.Logging;
+using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Core.ViewModels.Dialogs;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 using JalleRio.Windows.Desktop.Utils.App;
@@ -251,7 +252,7 @@ namespace Lorvino.Tests.Sharing
         private class UserDisplayer : PitchDialogDisplayer
         {
             public UserDisplayer(Host host, IPitchViewModelFactory factory, IShareLoggingHelper shareLogging, IStructuredLogging logging, IFluentMessageBoxFactory boxes)
-                : base(host, host, factory, shareLogging, logging, boxes, host)
+                : base(host, host, factory, shareLogging, logging, boxes, host, new DialogStackViewModel())
             {
             }
 

@@ -8,6 +8,6 @@ namespace Lorvino.Pitch.Models.Enums
         Default,
         Online,
         Upgrade,
-        Offline
+        Offline = Default
     }
 }

@@ -32,7 +32,7 @@ namespace Lorvino.Pitch.Utils.Update
         private readonly IBinaryDownloaderService binaryDownloaderService;
         private readonly IFileManager fileManager;
         private readonly IUserStoragePathProvider userStoragePathProvider;
-        private readonly Subject<PitchUpdateInfo> updateAvailable = new Subject<PitchUpdateInfo>();
+        private readonly ReplaySubject<PitchUpdateInfo> updateAvailable = new ReplaySubject<PitchUpdateInfo>(1);
 
         public PitchApplicationUpdater(ISquirrelUpdateManagerFactory updateManagerFactory,
             IBinaryDownloaderService binaryDownloaderService, IFileManager fileManager,
@@ -44,6 +44,9 @@ namespace Lorvino.Pitch.Utils.Update
             this.userStoragePathProvider = userStoragePathProvider;
         }
 
+        /// <summary>
+        /// The update each check found; a late subscriber gets the latest one first.
+        /// </summary>
         public IObservable<PitchUpdateInfo> UpdateAvailableStream => updateAvailable;
 
         public bool IgnoreDeltaUpdates { get; set; }

@@ -14,6 +14,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// <summary>The progress of the update being downloaded and installed.</summary>
         IObservable<ApplicationUpdateProgress> UpdateProgressChanged { get; }
 
+        /// <summary>Starts the background updates when they are enabled.</summary>
+        void Initialize();
+
         /// <summary>Checks for an update on the user's request and installs it with a dialog.</summary>
         Task StartManualUpdateProcessAsync(UpdateStartedFrom startedFrom, CancellationToken cancellationToken = default(CancellationToken));
     }

@@ -122,8 +122,16 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
             callback(IsClosed);
         }
 
+        /// <summary>
+        /// Ends a dialog that is still open with <see cref="CloseAction"/>, which closes its window.
+        /// </summary>
         public virtual void Dispose()
         {
+            if (!IsClosed)
+            {
+                End(CloseAction);
+            }
+
             cultureSubscription.Dispose();
         }
 

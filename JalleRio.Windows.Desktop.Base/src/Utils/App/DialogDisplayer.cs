@@ -23,7 +23,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
     /// <summary>
     /// Shows dialog view models as modal windows over their parent window
     /// (<see cref="IDialogViewModelBaseWithResult{TResult}.ParentWindowId"/>) and reports when
-    /// dialogs open and close.
+    /// dialogs open and close; each shown dialog stands on the shared dialog stack until it closes.
     /// </summary>
     public abstract class DialogDisplayer : IDialogDisplayer
     {
@@ -31,14 +31,16 @@ namespace JalleRio.Windows.Desktop.Utils.App
         public const string InsertMediaOfflineMessageKey = "InsertMediaWithConversionOfflineErrorMessage";
 
         private readonly IFluentMessageBoxFactory fluentMessageBoxFactory;
+        private readonly IDialogStackViewModel dialogStackViewModel;
         private readonly Subject<Unit> dialogRequested = new Subject<Unit>();
         private readonly Subject<Unit> dialogClosed = new Subject<Unit>();
         private int openedDialogCount;
 
         protected DialogDisplayer(ITranslationManager translationManager, ILocalizationManager localizationManager,
-            IViewModelFactory viewModelFactory, IFluentMessageBoxFactory fluentMessageBoxFactory)
+            IViewModelFactory viewModelFactory, IFluentMessageBoxFactory fluentMessageBoxFactory, IDialogStackViewModel dialogStackViewModel)
         {
             this.fluentMessageBoxFactory = fluentMessageBoxFactory;
+            this.dialogStackViewModel = dialogStackViewModel;
             TranslationManager = translationManager;
             LocalizationManager = localizationManager;
             ViewModelFactory = viewModelFactory;
@@ -86,7 +88,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected internal Task<TResult> DisplayDialogAsync<TResult>(IDialogViewModelBaseWithResult<TResult> viewModel)
         {
-            OnDialogOpening();
+            OnDialogOpening(viewModel);
             Execute.BeginOnUIThread(() => ShowModal(viewModel, viewModel.ParentWindowId));
             return WaitForCloseAsync(viewModel);
         }
@@ -96,7 +98,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected TResult DisplayDialog<TResult>(IDialogViewModelBaseWithResult<TResult> viewModel)
         {
-            OnDialogOpening();
+            OnDialogOpening(viewModel);
             try
             {
                 Execute.OnUIThread(() => ShowModal(viewModel, viewModel.ParentWindowId));
@@ -104,7 +106,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
             }
             finally
             {
-                OnDialogClosed();
+                OnDialogClosed(viewModel);
             }
         }
 
@@ -135,7 +137,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
             }
             finally
             {
-                OnDialogClosed();
+                OnDialogClosed(viewModel);
             }
         }
 
@@ -150,14 +152,16 @@ namespace JalleRio.Windows.Desktop.Utils.App
             return new I18nString(() => TranslationManager.GetTranslation(key));
         }
 
-        private void OnDialogOpening()
+        private void OnDialogOpening(object viewModel)
         {
+            dialogStackViewModel.Push(viewModel);
             Interlocked.Increment(ref openedDialogCount);
             dialogRequested.OnNext(Unit.Default);
         }
 
-        private void OnDialogClosed()
+        private void OnDialogClosed(object viewModel)
         {
+            dialogStackViewModel.Remove(viewModel);
             Interlocked.Decrement(ref openedDialogCount);
             dialogClosed.OnNext(Unit.Default);
         }

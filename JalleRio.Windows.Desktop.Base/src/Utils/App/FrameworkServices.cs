@@ -128,7 +128,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 .RegisterImplementation<IGlobalCancellationCoordinator, CancellationCoordinator>()
                 .RegisterImplementation<ILocalCancellationCoordinatorFactory, CancellationCoordinator>()
                 .Singleton<IFacebookLoginDialogViewModel, FacebookLoginDialogViewModel>()
-                .PerRequest<IDialogStackViewModel, DialogStackViewModel>()
+                .Singleton<IDialogStackViewModel, DialogStackViewModel>()
                 .Singleton<IFolderStore, FolderStore>()
                 .Singleton<ILorvinoDescriptorFactory, LorvinoDescriptorFactory>()
                 .Singleton<ILorvinoThumbnailLoader, LorvinoThumbnailLoader>()

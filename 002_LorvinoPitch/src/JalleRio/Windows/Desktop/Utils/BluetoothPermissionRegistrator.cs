@@ -129,7 +129,7 @@ namespace JalleRio.Windows.Desktop.Utils
                     return true;
                 }
             }
-            catch (Exception e) when (e is UnauthorizedAccessException || e is System.Security.SecurityException || e is IOException)
+            catch (Exception e) when (e is UnauthorizedAccessException || e is System.Security.SecurityException || e is IOException || e is ArgumentException)
             {
                 return false;
             }
