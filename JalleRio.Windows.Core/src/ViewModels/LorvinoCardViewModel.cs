@@ -156,9 +156,9 @@ namespace JalleRio.Windows.Core.ViewModels
         public bool CanExport => LorvinoDescriptor.IsDownloaded && !IsEditorOpened;
 
         /// <summary>
-        /// Whether the card's menu offers a copy.
+        /// A copy needs the presentation on this computer and the user's permission to copy it.
         /// </summary>
-        public bool CanMakeACopy => permissionHandler.IsFeatureAllowed(LorvinoFeatureName.Copy, LorvinoDescriptor);
+        public bool CanMakeACopy => LorvinoDescriptor.IsDownloaded && permissionHandler.IsFeatureAllowed(LorvinoFeatureName.Copy, LorvinoDescriptor);
 
         public bool IsThumbnailBlurred => IsMouseOver || IsContextMenuVisible;
 

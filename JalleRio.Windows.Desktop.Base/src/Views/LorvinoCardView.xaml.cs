@@ -1,9 +1,5 @@
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Caliburn.Micro;
-using JalleRio.Windows.Common.Utils;
-using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.ViewModels;
 
 namespace JalleRio.Windows.Desktop.Views
@@ -35,25 +31,11 @@ namespace JalleRio.Windows.Desktop.Views
             SetContextMenuVisible(false);
         }
 
-        /// <summary>
-        /// The copy goes first in the list and is uploaded by the next sync.
-        /// </summary>
-        private void MakeACopy_Click(object sender, RoutedEventArgs e)
+        private void ContextMenu_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (DataContext is LorvinoCardViewModel viewModel && viewModel.CanMakeACopy)
+            if ((e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl) && !e.IsRepeat)
             {
-                IoC.Get<ILorvinoCopier>().MakeACopyAsync(viewModel.LorvinoDescriptor).Forget();
-            }
-        }
-
-        /// <summary>
-        /// Deletes the presentation here and, for a synced one, online.
-        /// </summary>
-        private void Delete_Click(object sender, RoutedEventArgs e)
-        {
-            if (DataContext is LorvinoCardViewModel viewModel)
-            {
-                IoC.Get<ILorvinoRemover>().DeleteLorvinoAsync(viewModel).Forget();
+                (((ContextMenu)sender).Tag as ICommand)?.Execute(null);
             }
         }
 

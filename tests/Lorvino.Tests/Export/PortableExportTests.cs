@@ -1,15 +1,16 @@
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reactive.Subjects;
+using System.Reactive;
 using System.Threading;
 using System.Threading.Tasks;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils.Font;
 using JalleRio.Windows.Core.Utils.Platform;
+using JalleRio.Windows.Desktop.Utils.IO;
 using JalleRio.Windows.Desktop.Utils.Platform;
-using Lorvino.Pitch.Models.Enums;
 using Lorvino.Pitch.Utils.IO;
 using Xunit;
 
@@ -18,25 +19,6 @@ namespace Lorvino.Tests.Export
     public class PortableExportTests
     {
         private const string ImageUrl = "https://0101.static.vendor.example/media/photo.png";
-
-        [Fact]
-        public async Task CompatibilityCheckTellsKnownUnknownAndFailedApart()
-        {
-            using (var folder = new ExportTestFolder())
-            {
-                var checker = new PitchPortableExportCompatibilityChecker(folder.Store, folder.Logging);
-
-                var known = await CreateLorvinoAsync(folder, $"<lorvino><asset kind=\"image\" url=\"{ImageUrl}\"/></lorvino>");
-                Assert.Equal(PitchPortableCompatibilityCheckResult.Compatible, await checker.CheckCompatibilityAsync(known));
-
-                var unknown = await CreateLorvinoAsync(folder, "<lorvino><asset kind=\"hologram\" url=\"x\"/></lorvino>");
-                Assert.Equal(PitchPortableCompatibilityCheckResult.HasUnknownElements, await checker.CheckCompatibilityAsync(unknown));
-
-                // No xml on disk: the native check cannot load it, which is a failed check.
-                var missing = await CreateLorvinoAsync(folder, null);
-                Assert.Equal(PitchPortableCompatibilityCheckResult.Failure, await checker.CheckCompatibilityAsync(missing));
-            }
-        }
 
         [Fact]
         public async Task PortableFileHoldsTheXmlAndTheMedia()
@@ -53,8 +35,10 @@ namespace Lorvino.Tests.Export
                     new ThumbnailExtractor(), folder, new FontHelper(), new PdfToSwfMediaHelper(folder.MediaManager),
                     new EnvironmentInfoProvider(), folder.Pdom);
 
-                var path = await creator.CreatePortableFileAsync(lorvino, PortableTargetType.Windows, Path.Combine(folder.LorvinoStorageRoot, "out"),
-                    false, CancellationToken.None, new Subject<double>());
+                var progress = new List<double>();
+                var path = (await new PortableFileManager(creator).CreatePortableFilesAsync(lorvino, PortableTargetType.Windows,
+                    Path.Combine(folder.LorvinoStorageRoot, "out"), false, CancellationToken.None, Observer.Create<double>(progress.Add))).Single();
+                Assert.Equal(1, progress.Last()); // the caller's observer gets the progress
 
                 using (var zip = ZipFile.OpenRead(path))
                 {

@@ -149,10 +149,11 @@ namespace Lorvino.Tests.Home
             var mine = await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Mine");
             await ShowHomeAsync(3);
 
-            // The card's menu offers a copy to the owner and editors only.
-            Assert.Equal(new[] { true, true, false }, list.LorvinoThumbnailItems.OrderBy(card => card.LorvinoDescriptor.Title)
-                .Select(card => ((LorvinoCardViewModel)card).CanMakeACopy));
+            // The card's menu offers a copy of a downloaded presentation (not "Mine") to the owner and editors only.
             var viewed = store.LorvinoDescriptors.Single(d => d.Title == "Theirs");
+            viewed.IsDownloaded = true;
+            Assert.Equal(new[] { true, false, false }, list.LorvinoThumbnailItems.OrderBy(card => card.LorvinoDescriptor.Title)
+                .Select(card => ((LorvinoCardViewModel)card).CanMakeACopy));
 
             var copier = new PitchLorvinoCopier(null, store, provider, list, fakes, fakes, logging);
             var copy = await copier.MakeACopyAsync(original);

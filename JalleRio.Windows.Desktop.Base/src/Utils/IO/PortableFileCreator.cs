@@ -89,7 +89,11 @@ namespace JalleRio.Windows.Desktop.Utils.IO
                 File.WriteAllText(Path.Combine(packageFolder, ManifestFileName), serializationHelper.Serialize(
                     new { Product = ProductName, Title = lorvinoDescriptor.Title, Target = targetType.ToString() }), Encoding.UTF8);
 
-                var assets = converted.PdomObject.MediaAssets;
+                // External and unknown assets are not the presentation's own files, so they are
+                // left out, as the sync leaves them out.
+                var assets = converted.PdomObject.MediaAssets
+                    .Where(asset => asset.Kind != MediaAssetKind.ExternalAsset && asset.Kind != MediaAssetKind.Unknown)
+                    .ToList();
                 var fonts = converted.PdomObject.FontFileNames;
                 var stepCount = assets.Sum(asset => (asset as PdfMediaAsset)?.PageNumbers.Count ?? 1) + fonts.Length;
                 var stepper = new Stepper(progressObserver, stepCount, ConvertedProgress, CopiedProgress);

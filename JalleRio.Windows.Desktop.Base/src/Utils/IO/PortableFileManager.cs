@@ -35,9 +35,7 @@ namespace JalleRio.Windows.Desktop.Utils.IO
             {
                 var start = (double)i / targets.Count;
                 var share = 1.0 / targets.Count;
-                var targetProgress = progressObserver == null
-                    ? null
-                    : System.Reactive.Observer.Create<double>(value => progressObserver.OnNext(start + value * share));
+                var targetProgress = System.Reactive.Observer.Create<double>(value => progressObserver?.OnNext(start + value * share));
                 paths.Add(await portableFileCreator.CreatePortableFileAsync(lorvinoDescriptor, targets[i], targetFolder,
                     ignoreMissingContents, cancellationToken, targetProgress));
             }
