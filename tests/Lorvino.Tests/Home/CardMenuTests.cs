@@ -216,8 +216,9 @@ namespace Lorvino.Tests.Home
         private class UserDialogs : PitchDialogDisplayer
         {
             public UserDialogs(ITranslationManager translations, ILocalizationManager localization, IPitchViewModelFactory factory,
-                IShareLoggingHelper shareLogging, IStructuredLogging logging, IFluentMessageBoxFactory boxes, IPreferencesDataStorage preferences)
-                : base(translations, localization, factory, shareLogging, logging, boxes, preferences)
+                IShareLoggingHelper shareLogging, IStructuredLogging logging, IFluentMessageBoxFactory boxes, IPreferencesDataStorage preferences,
+                IDialogStackViewModel dialogs)
+                : base(translations, localization, factory, shareLogging, logging, boxes, preferences, dialogs)
             {
             }
 
