@@ -1,7 +1,13 @@
 using System;
+using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media.Animation;
+using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Core.Models.Filter;
+using JalleRio.Windows.Core.ViewModels.Filter;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 using JalleRio.Windows.Desktop.Utils.Behaviors;
 using JalleRio.Windows.Desktop.Views;
@@ -20,6 +26,14 @@ namespace Lorvino.Pitch.Views
         public PitchHomeView()
         {
             InitializeComponent();
+
+            // The filter list is itself the list of every filter; the folder list shows its folders.
+            FilterLists.DataContextChanged += (s, e) =>
+            {
+                folderList.ItemsSource = e.NewValue is IList filters
+                    ? new ListCollectionView(filters) { Filter = filter => filter is LorvinoFilterViewModelFolder }
+                    : null;
+            };
             DataContextChanged += (s, e) =>
             {
                 // Any DataContext that is not an IHomeViewModel leaves the sidebar untouched and
@@ -48,6 +62,37 @@ namespace Lorvino.Pitch.Views
                     }
                 });
             };
+        }
+
+        private void FolderName_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                var textBox = (TextBox)sender;
+                textBox.Focus();
+                textBox.SelectAll();
+            }
+        }
+
+        private void FolderName_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                CompleteRenaming((TextBox)sender);
+            }
+        }
+
+        private void FolderName_LostFocus(object sender, RoutedEventArgs e)
+        {
+            CompleteRenaming((TextBox)sender);
+        }
+
+        private void CompleteRenaming(TextBox textBox)
+        {
+            if (textBox.DataContext is LorvinoFilterViewModelFolder folder && folder.IsRenaming)
+            {
+                (FilterLists.DataContext as LorvinoFilterListViewModel)?.CompleteRenamingAsync(folder, textBox.Text).Forget();
+            }
         }
 
         private void CloseSidebarWithAnimation()
