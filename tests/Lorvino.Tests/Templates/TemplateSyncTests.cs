@@ -38,6 +38,7 @@ namespace Lorvino.Tests.Templates
         private readonly PitchTemplateStore store;
         private readonly PitchTemplateUpdater updater;
         private readonly PitchCachedResourceLocator cache;
+        private readonly ThreadSafeAccess access = new ThreadSafeAccess();
 
         public TemplateSyncTests()
         {
@@ -55,7 +56,7 @@ namespace Lorvino.Tests.Templates
                 diagnostics, new RobustFileManager());
             var fonts = new PitchFontUpdater(new SerializationHelper(), downloader, null, cancellation, new LocalResourceManager(fakes));
             updater = new PitchTemplateUpdater(store, new TemplateService(requests), cancellation, fakes, diagnostics,
-                new StructuredLogging(new FileLogger(Path.Combine(root, "log.txt"))), fakes, fakes, new ThreadSafeAccess(), cache,
+                new StructuredLogging(new FileLogger(Path.Combine(root, "log.txt"))), fakes, fakes, access, cache,
                 downloader, new PdomServiceProvider(mediaManager), mediaManager, files, fonts);
             // Synced before: the cached list exists, so the installed one (beside the editor) is not needed.
             Directory.CreateDirectory(Path.GetDirectoryName(cache.GetTemplatesJsonPath()));
@@ -78,7 +79,21 @@ namespace Lorvino.Tests.Templates
             Assert.Equal("thumb-plan", Encoding.UTF8.GetString(await provider.LoadThumbnail("plan.png")));
             Assert.Equal("font", File.ReadAllText(Path.Combine(fakes.LorvinoStorageRoot, "Fonts", "brand.woff")));
 
-            // The next sync brings a new template and keeps the one stored before.
+            // The next sync brings a new template and keeps the one stored before. It starts once the
+            // first has let go of its right, which happens just after the first reports its end.
+            while (true)
+            {
+                using (var right = access.RequestStateChange())
+                {
+                    if (right.CanChangeState)
+                    {
+                        break;
+                    }
+                }
+
+                await Task.Delay(10);
+            }
+
             await PutTemplate("deck", "<lorvino/>");
             await Put("templates.example/templates.json", "[" + Json("plan") + "," + Json("deck") + "]");
             await updater.StartManualOrgOnlyTemplateSync(new CancellationTokenSource()).DefaultIfEmpty().LastAsync();
