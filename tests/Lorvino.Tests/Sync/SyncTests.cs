@@ -163,9 +163,10 @@ namespace Lorvino.Tests.Sync
             Assert.Equal(SyncResult.Success, await SyncAsync(mine, () => machine.RunAsync(args, state)));
 
             // The original now holds the server's version, the copy holds the local one, online too.
-            Assert.Equal("<lorvino>theirs</lorvino>", await store.GetLorvinoXmlContent(mine.Lid));
+            // The sync that uploads the copy runs after any command for the original.
             var copy = store.LorvinoDescriptors.Single(d => d.Title == "Deck - Ann v1");
             await WaitUntil(() => copy.Oid.IsValid() && copy.IsLorvinoDescriptorDownloadedFromServer);
+            Assert.Equal("<lorvino>theirs</lorvino>", await store.GetLorvinoXmlContent(mine.Lid));
             Assert.Equal("<lorvino>mine</lorvino>", (await xml.DownloadLorvinoXmlAsync(copy.Oid, default)).Content);
             Assert.Equal("<lorvino>theirs</lorvino>", (await xml.DownloadLorvinoXmlAsync(oid, default)).Content);
         }
