@@ -8,16 +8,6 @@ namespace JalleRio.Windows.Common.Interfaces
     /// </summary>
     public interface IProductCapabilities
     {
-        bool IsUploadBlocked { get; }
-
-        IObservable<bool> IsUploadBlockedChanged { get; }
-
-        bool IsLorvinoCreationEnabled { get; }
-
         IObservable<bool> IsLorvinoCreationEnabledChanged { get; }
-
-        bool IsMultiLicenseUser { get; }
-
-        IObservable<bool> IsMultiLicenseStateChanged { get; }
     }
 }

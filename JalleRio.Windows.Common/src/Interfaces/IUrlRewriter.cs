@@ -5,8 +5,6 @@ namespace JalleRio.Windows.Common.Interfaces
     /// </summary>
     public interface IUrlRewriter
     {
-        string RewriteToCloudFrontUrl(string url);
-
         string UniformS3Url(string url);
     }
 }

@@ -3,7 +3,7 @@ using JalleRio.Windows.Common.Models;
 namespace JalleRio.Windows.Core.Models
 {
     /// <summary>
-    /// Whether an export file was written, and if not, why.
+    /// Whether an export file was written.
     /// </summary>
     public class ExportFileCreationResult
     {
@@ -15,14 +15,8 @@ namespace JalleRio.Windows.Core.Models
         public ExportFileCreationResult(ExportFileCreationError error)
         {
             IsSuccessful = false;
-            Error = error;
         }
 
         public bool IsSuccessful { get; }
-
-        /// <summary>
-        /// Null when the file was written.
-        /// </summary>
-        public ExportFileCreationError? Error { get; }
     }
 }

@@ -28,7 +28,6 @@ namespace JalleRio.Windows.Core.Utils
         {
             this.structuredLogging = structuredLogging;
             this.schedulerHelper = schedulerHelper;
-            DialogDisplayer = dialogDisplayer;
         }
 
         public IEditorViewModel EditorViewModel { get; set; }
@@ -40,8 +39,6 @@ namespace JalleRio.Windows.Core.Utils
         public abstract TimeSpan TimeToWaitForSaving { get; }
 
         public abstract bool SaveNeeded { get; }
-
-        protected IDialogDisplayer DialogDisplayer { get; }
 
         /// <summary>
         /// Asks the editor to save its changes now.

@@ -12,18 +12,12 @@ namespace JalleRio.Windows.Core.ViewModels
     public abstract class ConductorOneActivateBase<TKey> : Conductor<IConductorItemViewModel>.Collection.OneActive
     {
         /// <summary>
-        /// The key of the page shown; default until a page is shown.
-        /// </summary>
-        public TKey ActiveKey { get; private set; }
-
-        /// <summary>
         /// Shows the page registered under <paramref name="key"/>; throws KeyNotFoundException for an
         /// unknown key.
         /// </summary>
         public virtual void ShowViewModel(TKey key)
         {
             var viewModel = GetViewModels()[key];
-            ActiveKey = key;
             ActivateItemAsync(viewModel).Forget();
         }
 

@@ -29,7 +29,6 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly IUserAuthenticator userAuthenticator;
         private readonly ILorvinoFilterProvider lorvinoFilterProvider;
         private readonly ISettingsViewModel settingsViewModel;
-        private readonly IProductCapabilities productCapabilities;
         private readonly List<IDisposable> subscriptions;
         private bool isSidebarOpen;
         private bool isCreatingLorvinoEnabled;
@@ -56,15 +55,13 @@ namespace JalleRio.Windows.Core.ViewModels
             this.userAuthenticator = userAuthenticator;
             this.lorvinoFilterProvider = lorvinoFilterProvider;
             this.settingsViewModel = settingsViewModel;
-            this.productCapabilities = productCapabilities;
             Filters = lorvinoFilterListViewModel;
             Header = searchTextProvider;
 
             subscriptions = new List<IDisposable>
             {
                 Filters.OnPropertyChanges(filters => filters.SelectedFilter).DistinctUntilChanged().Subscribe(HandleSelectedFilterChanged),
-                lorvinoFilterProvider.FilterChanged.Subscribe(HandleFilterChanged),
-                productCapabilities.IsUploadBlockedChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(IsUploadBlocked)))
+                lorvinoFilterProvider.FilterChanged.Subscribe(HandleFilterChanged)
             };
         }
 
@@ -104,8 +101,6 @@ namespace JalleRio.Windows.Core.ViewModels
         public virtual bool IsSyncedPrezisNodeSelected => Filters.SelectedFilter == null
                                                           && !lorvinoFilterProvider.CurrentFilter.IsSearching
                                                           && IsDefaultViewModel(ActiveItem);
-
-        public bool IsUploadBlocked => productCapabilities.IsUploadBlocked;
 
         public int SyncedLorvinoCount { get; set; }
 

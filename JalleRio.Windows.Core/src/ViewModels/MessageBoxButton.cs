@@ -13,7 +13,6 @@ namespace JalleRio.Windows.Core.ViewModels
             Text = text;
             IsDefault = isDefault;
             IsCancel = isCancel;
-            IsAccent = isAccent;
         }
 
         public I18nString Text { get; }
@@ -21,11 +20,6 @@ namespace JalleRio.Windows.Core.ViewModels
         public bool IsDefault { get; }
 
         public bool IsCancel { get; }
-
-        /// <summary>
-        /// Drawn in the accent colour.
-        /// </summary>
-        public bool IsAccent { get; }
 
         /// <summary>
         /// Placed on the left side of the button row instead of the right.

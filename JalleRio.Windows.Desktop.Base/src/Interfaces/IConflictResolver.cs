@@ -1,6 +1,3 @@
-using System.Threading.Tasks;
-using JalleRio.Windows.Core.Models.Lorvino;
-
 namespace JalleRio.Windows.Desktop.Interfaces
 {
     /// <summary>
@@ -8,6 +5,5 @@ namespace JalleRio.Windows.Desktop.Interfaces
     /// </summary>
     public interface IConflictResolver
     {
-        Task ResolveConflictInMainWindowAsync(LorvinoDescriptor lorvinoDescriptor);
     }
 }

@@ -10,12 +10,6 @@ namespace JalleRio.Windows.Desktop.Utils
     {
         protected ApplicationSettingsManager(IFileManager fileManager, ISerializationHelper serializationHelper)
         {
-            FileManager = fileManager;
-            SerializationHelper = serializationHelper;
         }
-
-        protected IFileManager FileManager { get; }
-
-        protected ISerializationHelper SerializationHelper { get; }
     }
 }

@@ -27,13 +27,7 @@ namespace JalleRio.Windows.Desktop.Utils
             this.preferencesDataStorage = preferencesDataStorage;
             this.storageIdentifierProvider = storageIdentifierProvider;
             this.diagnosticsLoggingHelper = diagnosticsLoggingHelper;
-            FileManager = fileManager;
-            RegistryStorage = registryStorage;
         }
-
-        protected IFileManager FileManager { get; }
-
-        protected IRegistryStorage RegistryStorage { get; }
 
         public virtual string LorvinoStorageRoot =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),

@@ -25,12 +25,9 @@ namespace JalleRio.Windows.Desktop.Utils
         {
             this.windowManager = windowManager;
             ViewModelFactory = viewModelFactory;
-            TranslationManager = translationManager;
         }
 
         protected IViewModelFactory ViewModelFactory { get; }
-
-        protected ITranslationManager TranslationManager { get; }
 
         /// <summary>
         /// Brings the editor window back from the taskbar and in front; nothing when it is not open.

@@ -31,7 +31,6 @@ namespace Lorvino.Tests.Core
             Assert.True(first.IsActive);
 
             conductor.ShowViewModel(Page.Second);
-            Assert.Equal(Page.Second, conductor.ActiveKey);
             Assert.True(second.IsActive);
             Assert.False(first.IsActive);
             Assert.Equal(new[] { false }, first.Deactivations);

@@ -60,12 +60,7 @@ namespace Lorvino.Tests.Core
         public void ScheduleTaskToRun(Func<Task> taskFactory) => taskFactory();
         public ITimeMeasure StartTimeMeasure() => throw new NotSupportedException();
 
-        public bool IsUploadBlocked => false;
-        public IObservable<bool> IsUploadBlockedChanged => Observable.Never<bool>();
-        public bool IsLorvinoCreationEnabled => true;
         public IObservable<bool> IsLorvinoCreationEnabledChanged => Observable.Return(true);
-        public bool IsMultiLicenseUser => false;
-        public IObservable<bool> IsMultiLicenseStateChanged => Observable.Never<bool>();
 
         public UserAccount UserAccount { get; set; }
         public string UserAccountJson => null;

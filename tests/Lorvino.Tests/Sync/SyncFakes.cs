@@ -107,7 +107,6 @@ namespace Lorvino.Tests.Sync
         public IFluentMessageBox ShowMessageStripeAsync(I18nString message, I18nString title) => throw No;
         public void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid) => throw No;
         public ShareDialogResult ShowShareDialogInEditor(LorvinoDescriptor d, ShareSection section) => throw No;
-        public Task<ShareDialogResult> ShowShareDialogInEditorAsync(LorvinoDescriptor d, ShareSection section) => throw No;
         public Task<ShareDialogResult> ShowShareDialogInMainWindowAsync(LorvinoDescriptor d, ShareSection section) => throw No;
         public Task<ExportPresentationDialogResult> ShowExportPresentationDialogAsync(LorvinoDescriptor d) => throw No;
         public Task<LicenseExpirationDialogResult> ShowLicenseExpirationDialogAsync(UserAccount a, bool other) => throw No;

@@ -8,14 +8,11 @@ namespace JalleRio.Windows.Common.Models
     /// </summary>
     public class SyncEvent
     {
-        public SyncEvent(Lid lid, SyncAction action, SyncResult result)
+        public SyncEvent(SyncAction action, SyncResult result)
         {
-            Lid = lid;
             Action = action;
             Result = result;
         }
-
-        public Lid Lid { get; }
 
         public SyncAction Action { get; }
 

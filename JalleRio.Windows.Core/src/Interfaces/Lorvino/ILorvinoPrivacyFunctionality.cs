@@ -6,7 +6,5 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     public interface ILorvinoPrivacyFunctionality : IFunctionality
     {
         Task PrivacySettingAsync(LorvinoDescriptor lorvinoDescriptor);
-
-        void PrivacySettingInEditor(LorvinoDescriptor lorvinoDescriptor);
     }
 }

@@ -6,7 +6,5 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     public interface ILorvinoShareViaLinkFunctionality : IFunctionality
     {
         Task ShareViaLinkAsync(LorvinoDescriptor lorvinoDescriptor);
-
-        void ShareViaLinkInEditor(LorvinoDescriptor lorvinoDescriptor);
     }
 }

@@ -20,8 +20,6 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
 
         void InsertToBeginning(ILorvinoCardViewModel lorvinoCardViewModel);
 
-        void MoveToBeginning(ILorvinoCardViewModel lorvinoCardViewModel);
-
         /// <summary>True when the first card is ordered before the second.</summary>
         bool IsFirstLeftFromSecond(ILorvinoCardViewModel first, ILorvinoCardViewModel second);
 

@@ -21,7 +21,6 @@ namespace JalleRio.Windows.Core.Models.Platform
         public WindowId(Lid lid, LorvinoWindowType windowType)
         {
             Lid = lid;
-            WindowType = windowType;
             Value = lid == null ? MainWindowValue : lid.Value + "/" + windowType;
         }
 
@@ -29,8 +28,6 @@ namespace JalleRio.Windows.Core.Models.Platform
         /// The presentation the window belongs to; null for the application's main window.
         /// </summary>
         public Lid Lid { get; }
-
-        public LorvinoWindowType WindowType { get; }
 
         /// <summary>
         /// The id as text, e.g. "MainWindow" or "&lt;lid&gt;/PdfExport".

@@ -47,11 +47,6 @@ namespace JalleRio.Windows.Core.Utils.Sync
         /// </summary>
         public bool IsPaused { get; set; }
 
-        /// <summary>
-        /// Progress in percent (0-100); completes when the command has finished.
-        /// </summary>
-        public IObservable<double> Progress => progress;
-
         public abstract Task RunSyncProcessAsync();
 
         public async Task<SyncResult> ExecuteAsync(CancellationToken cancellationToken)

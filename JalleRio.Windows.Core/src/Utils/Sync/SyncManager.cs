@@ -227,7 +227,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
         {
             var lorvinoDescriptor = command.LorvinoDescriptor;
             var action = (command as SyncCommand)?.SyncAction ?? SyncAction.None;
-            lorvinoDescriptor.LorvinoState.NotifySyncEvent(new SyncEvent(lorvinoDescriptor.Lid, action, result));
+            lorvinoDescriptor.LorvinoState.NotifySyncEvent(new SyncEvent(action, result));
         }
 
         /// <summary>

@@ -7,10 +7,6 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     {
         string LorvinoTitle { get; }
 
-        bool IsWindowsSelected { get; set; }
-
-        bool IsMacSelected { get; set; }
-
         void Export();
     }
 }

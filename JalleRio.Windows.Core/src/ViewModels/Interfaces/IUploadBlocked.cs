@@ -7,6 +7,5 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// </summary>
     public interface IUploadBlocked : INotifyPropertyChanged
     {
-        bool IsUploadBlocked { get; }
     }
 }

@@ -19,11 +19,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
         public bool BringToFrontAfterStart { get; private set; }
 
         /// <summary>
-        /// Started by the acceptance tests: nothing is opened outside the program (browser etc.).
-        /// </summary>
-        public bool StartedByAcceptanceTest { get; private set; }
-
-        /// <summary>
         /// Returns false, changing nothing, when there are no arguments to read (null).
         /// </summary>
         public virtual bool Parse(string[] args)
@@ -34,7 +29,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
             }
 
             BringToFrontAfterStart = args.Any(IsBringToFrontAfterStartArgument);
-            StartedByAcceptanceTest = args.Any(IsAcceptanceTestArgument);
             return true;
         }
 

@@ -42,15 +42,9 @@ namespace JalleRio.Windows.Desktop.Utils.App
             this.fluentMessageBoxFactory = fluentMessageBoxFactory;
             this.dialogStackViewModel = dialogStackViewModel;
             TranslationManager = translationManager;
-            LocalizationManager = localizationManager;
-            ViewModelFactory = viewModelFactory;
         }
 
         protected ITranslationManager TranslationManager { get; }
-
-        protected ILocalizationManager LocalizationManager { get; }
-
-        protected IViewModelFactory ViewModelFactory { get; }
 
         public IObservable<Unit> DialogRequested => dialogRequested;
 

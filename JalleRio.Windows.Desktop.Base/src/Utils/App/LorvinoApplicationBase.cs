@@ -31,8 +31,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         internal ApplicationSettingsBase ProgramSettings => Settings;
 
-        protected AppBootstrapper Bootstrapper { get; private set; }
-
         /// <summary>
         /// Loads the program's application markup. The markup compiler writes its own
         /// InitializeComponent only for markup with content (resources, start page, events);
@@ -45,7 +43,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
         protected override void OnStartup(StartupEventArgs e)
         {
             // The bootstrapper handles the Startup event, so it must exist before it is raised.
-            Bootstrapper = CreateBootstrapper();
+            CreateBootstrapper();
 
             base.OnStartup(e);
 

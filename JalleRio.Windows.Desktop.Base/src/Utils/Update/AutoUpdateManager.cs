@@ -50,11 +50,8 @@ namespace JalleRio.Windows.Desktop.Utils.Update
             this.applicationUpdater = applicationUpdater;
             this.schedulerHelper = schedulerHelper;
             this.connectionHealthChecker = connectionHealthChecker;
-            SyncManager = syncManager;
             exitCancellationCoordinator = localCancellationCoordinatorFactory.GetLocalCancellationCoordinator(CancellationReason.Exit);
         }
-
-        protected ISyncManager SyncManager { get; }
 
         public abstract TimeSpan ScheduleInterval { get; }
 

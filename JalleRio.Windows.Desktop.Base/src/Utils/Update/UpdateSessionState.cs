@@ -13,13 +13,10 @@ namespace JalleRio.Windows.Desktop.Utils.Update
         protected UpdateSessionState(string sessionId, UpdateStartedFrom? startedFrom, CancellationToken cancellationToken)
         {
             SessionId = sessionId;
-            StartedFrom = startedFrom;
             CancellationToken = cancellationToken;
         }
 
         public string SessionId { get; }
-
-        public UpdateStartedFrom? StartedFrom { get; }
 
         public CancellationToken CancellationToken { get; }
 

@@ -18,16 +18,10 @@ namespace JalleRio.Windows.Desktop.Base.Utils.Lorvino
         protected LorvinoShareFunctionalityBase(IHomeScreenLoggingHelper homeScreenLoggingHelper,
             IDialogDisplayer dialogDisplayer, ILorvinoWindowManager lorvinoWindowManager)
         {
-            HomeScreenLoggingHelper = homeScreenLoggingHelper;
             DialogDisplayer = dialogDisplayer;
-            LorvinoWindowManager = lorvinoWindowManager;
         }
 
-        protected IHomeScreenLoggingHelper HomeScreenLoggingHelper { get; }
-
         protected IDialogDisplayer DialogDisplayer { get; }
-
-        protected ILorvinoWindowManager LorvinoWindowManager { get; }
 
         public abstract bool IsAvailable { get; }
 
