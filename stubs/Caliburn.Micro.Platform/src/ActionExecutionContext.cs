@@ -1,6 +1,4 @@
 // Stand-in for the WPF platform part of Caliburn.Micro (not served here): what a convention action was raised from and is about to call.
-using System;
-using System.Reflection;
 using System.Windows;
 
 namespace Caliburn.Micro
@@ -12,12 +10,5 @@ namespace Caliburn.Micro
 
         /// <summary>The view whose convention bound the action.</summary>
         public DependencyObject View { get; set; }
-
-        /// <summary>The view model the method is called on.</summary>
-        public object Target { get; set; }
-
-        public MethodInfo Method { get; set; }
-
-        public EventArgs EventArgs { get; set; }
     }
 }

@@ -3,19 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace Caliburn.Micro
 {
     public abstract class BootstrapperBase
     {
-        private readonly bool useApplication;
         private bool isInitialized;
-
-        protected BootstrapperBase(bool useApplication = true)
-        {
-            this.useApplication = useApplication;
-        }
 
         protected Application Application { get; set; }
 
@@ -33,11 +26,8 @@ namespace Caliburn.Micro
         protected virtual void StartRuntime()
         {
             AssemblySource.Instance.AddRange(SelectAssemblies());
-            if (useApplication)
-            {
-                Application = Application.Current;
-                if (Application != null) PrepareApplication();
-            }
+            Application = Application.Current;
+            if (Application != null) PrepareApplication();
             Configure();
             IoC.GetInstance = GetInstance;
             IoC.GetAllInstances = GetAllInstances;
@@ -47,7 +37,6 @@ namespace Caliburn.Micro
         protected virtual void PrepareApplication()
         {
             Application.Startup += OnStartup;
-            Application.DispatcherUnhandledException += OnUnhandledException;
             Application.Exit += OnExit;
         }
 
@@ -84,19 +73,10 @@ namespace Caliburn.Micro
         {
         }
 
-        protected virtual void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
-        {
-        }
-
         /// <summary>Shows the view model of that type (from IoC) in a window.</summary>
-        protected void DisplayRootViewFor(Type viewModelType, IDictionary<string, object> settings = null)
+        protected void DisplayRootViewFor<TViewModel>()
         {
-            IoC.Get<IWindowManager>().ShowWindow(IoC.GetInstance(viewModelType, null), null, settings);
-        }
-
-        protected void DisplayRootViewFor<TViewModel>(IDictionary<string, object> settings = null)
-        {
-            DisplayRootViewFor(typeof(TViewModel), settings);
+            IoC.Get<IWindowManager>().ShowWindow(IoC.GetInstance(typeof(TViewModel), null));
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Caliburn.Micro
             if (method == null) return;
             if (ViewModelBinder.GetPropertyCaseInsensitive(target.GetType(), "Can" + method.Name)?.GetValue(target) is bool canExecute && !canExecute) return;
 
-            var context = new ActionExecutionContext { Source = source, View = view, Target = target, Method = method, EventArgs = e };
+            var context = new ActionExecutionContext { Source = source, View = view };
             object result;
             try
             {

@@ -59,7 +59,6 @@ namespace Caliburn.Micro
         {
             var convention = new ElementConvention
             {
-                ElementType = typeof(T),
                 GetBindableProperty = _ => bindableProperty,
                 ParameterProperty = parameterProperty,
                 EventName = eventName

@@ -7,8 +7,6 @@ namespace Caliburn.Micro
 {
     public class ElementConvention
     {
-        public Type ElementType { get; set; }
-
         /// <summary>The property bound to the view model property named like the element (may depend on the element).</summary>
         public Func<DependencyObject, DependencyProperty> GetBindableProperty { get; set; }
 

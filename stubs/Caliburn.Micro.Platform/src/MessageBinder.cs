@@ -11,16 +11,9 @@ namespace Caliburn.Micro
 {
     public static class MessageBinder
     {
-        /// <summary>Values a parameter named like a key without the "$" gets, e.g. a parameter "eventArgs" gets "$eventArgs".</summary>
+        /// <summary>Values a parameter named like a key without the "$" gets.</summary>
         public static readonly Dictionary<string, Func<ActionExecutionContext, object>> SpecialValues =
-            new Dictionary<string, Func<ActionExecutionContext, object>>(StringComparer.OrdinalIgnoreCase)
-            {
-                { "$eventArgs", c => c.EventArgs },
-                { "$dataContext", c => c.Source.DataContext },
-                { "$source", c => c.Source },
-                { "$executionContext", c => c },
-                { "$view", c => c.View }
-            };
+            new Dictionary<string, Func<ActionExecutionContext, object>>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// A parameter gets its special value, else the convention value of the element of the view named like it

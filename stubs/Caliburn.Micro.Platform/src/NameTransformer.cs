@@ -1,5 +1,4 @@
 // Stand-in for the WPF platform part of Caliburn.Micro (not served here): turns a type name into candidate names by regular-expression rules.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -9,9 +8,6 @@ namespace Caliburn.Micro
 {
     public class NameTransformer : Collection<NameTransformer.Rule>
     {
-        /// <summary>When true (default) every matching rule gives names, the last added first; when false only the first matching rule.</summary>
-        public bool UseEagerRuleSelection { get; set; } = true;
-
         public void AddRule(string replacePattern, string replaceValue, string globalFilterPattern = null)
         {
             AddRule(replacePattern, new[] { replaceValue }, globalFilterPattern);
@@ -22,16 +18,15 @@ namespace Caliburn.Micro
             Add(new Rule(replacePattern, replaceValueList, globalFilterPattern));
         }
 
-        /// <summary>Rules are tried from the last added; a rule applies when its global filter and its pattern match.</summary>
-        public IEnumerable<string> Transform(string source, Func<string, string> getReplaceString)
+        /// <summary>Every matching rule gives names, the last added first; a rule applies when its global filter and its pattern match.</summary>
+        public IEnumerable<string> Transform(string source)
         {
             var names = new List<string>();
             foreach (var rule in this.Reverse())
             {
                 if (rule.GlobalFilter != null && !rule.GlobalFilter.IsMatch(source)) continue;
                 if (!rule.Pattern.IsMatch(source)) continue;
-                names.AddRange(rule.ReplacementValues.Select(value => rule.Pattern.Replace(source, getReplaceString(value))));
-                if (!UseEagerRuleSelection) break;
+                names.AddRange(rule.ReplacementValues.Select(value => rule.Pattern.Replace(source, value)));
             }
             return names;
         }

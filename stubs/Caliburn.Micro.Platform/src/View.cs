@@ -68,7 +68,7 @@ namespace Caliburn.Micro
                 SetContent(target, null);
                 return;
             }
-            var view = ViewLocator.LocateForModel(e.NewValue, target, null);
+            var view = ViewLocator.LocateForModel(e.NewValue, null);
             ViewModelBinder.Bind(e.NewValue, view, null);
             SetContent(target, view);
         }

@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,8 +15,6 @@ namespace Caliburn.Micro
         private const string NamespaceRegex = @"([A-Za-z_]\w*\.)*";
 
         public static readonly NameTransformer NameTransformer = new NameTransformer();
-
-        public static string ContextSeparator = ".";
 
         /// <summary>Default rules: Ns.FooViewModel gives Ns.FooView, and Ns.ViewModels.Sub.FooViewModel gives Ns.Views.Sub.FooView.</summary>
         static ViewLocator()
@@ -33,14 +30,9 @@ namespace Caliburn.Micro
         /// </summary>
         public static void AddNamespaceMapping(string nsSource, string nsTarget, string viewSuffix = DefaultViewSuffix)
         {
-            AddNamespaceMapping(nsSource, new[] { nsTarget }, viewSuffix);
-        }
-
-        public static void AddNamespaceMapping(string nsSource, string[] nsTargets, string viewSuffix = DefaultViewSuffix)
-        {
             var encoded = (nsSource + ".").Replace(".", @"\.").Replace(@"*\.", NamespaceRegex);
             if (!string.IsNullOrEmpty(nsSource)) encoded = "^" + encoded;
-            AddTypeMapping("(?<origns>" + encoded + ")", nsTargets.Select(t => t + ".").ToArray(), viewSuffix);
+            AddTypeMapping("(?<origns>" + encoded + ")", new[] { nsTarget + "." }, viewSuffix);
         }
 
         private static void AddTypeMapping(string nsSourceReplaceRegex, string[] nsTargetsRegex, string viewSuffix)
@@ -49,38 +41,33 @@ namespace Caliburn.Micro
                 nsTargetsRegex.Select(t => t + "${basename}" + viewSuffix).ToArray());
         }
 
-        /// <summary>The view type of the model type (or of one of its interfaces); with a context, "…View" becomes "….&lt;context&gt;".</summary>
-        public static Type LocateTypeForModelType(Type modelType, DependencyObject displayLocation, object context)
+        /// <summary>The view type of the model type (or of one of its interfaces).</summary>
+        public static Type LocateTypeForModelType(Type modelType)
         {
             var name = modelType.FullName ?? modelType.Name;
             var tick = name.IndexOf('`');
             if (tick >= 0) name = name.Substring(0, tick);
-            Func<string, string> getReplaceString = r => r;
-            if (context != null)
-            {
-                getReplaceString = r => Regex.Replace(r, Regex.Escape(DefaultViewSuffix) + "$", ContextSeparator + context);
-            }
-            var viewType = AssemblySource.FindTypeByNames(NameTransformer.Transform(name, getReplaceString));
+            var viewType = AssemblySource.FindTypeByNames(NameTransformer.Transform(name));
             if (viewType != null) return viewType;
-            return modelType.GetInterfaces().Select(i => LocateTypeForModelType(i, displayLocation, context)).FirstOrDefault(t => t != null);
+            return modelType.GetInterfaces().Select(LocateTypeForModelType).FirstOrDefault(t => t != null);
         }
 
-        public static UIElement LocateForModelType(Type modelType, DependencyObject displayLocation, object context)
+        public static UIElement LocateForModelType(Type modelType)
         {
-            var viewType = LocateTypeForModelType(modelType, displayLocation, context);
+            var viewType = LocateTypeForModelType(modelType);
             return viewType == null
                 ? new TextBlock { Text = "Cannot find view for " + modelType + "." }
                 : GetOrCreateViewType(viewType);
         }
 
         /// <summary>The view the model already has, unless that is a window (a window is made anew), else a new one of its view type.</summary>
-        public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
+        public static UIElement LocateForModel(object model, object context)
         {
             if ((model as IViewAware)?.GetView(context) is UIElement view && !(view is Window))
             {
                 return view;
             }
-            return LocateForModelType(model.GetType(), displayLocation, context);
+            return LocateForModelType(model.GetType());
         }
 
         /// <summary>A registered instance of the view type, else a new one; its InitializeComponent is run.</summary>

@@ -21,7 +21,7 @@ namespace Caliburn.Micro
         /// <summary>The window gets the model's DisplayName as title unless it has one, and the settings as property values.</summary>
         protected virtual Window CreateWindow(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
         {
-            var view = EnsureWindow(rootModel, ViewLocator.LocateForModel(rootModel, null, context), isDialog);
+            var view = EnsureWindow(rootModel, ViewLocator.LocateForModel(rootModel, context), isDialog);
             ViewModelBinder.Bind(rootModel, view, context);
             if (string.IsNullOrEmpty(view.Title) && rootModel is IHaveDisplayName && BindingOperations.GetBindingBase(view, Window.TitleProperty) == null)
             {

@@ -7,14 +7,9 @@ namespace MahApps.Metro
     public class Accent
     {
         public Accent(string name, Uri resourceAddress)
-            : this(name, new ResourceDictionary { Source = resourceAddress })
-        {
-        }
-
-        public Accent(string name, ResourceDictionary resources)
         {
             Name = name ?? throw new ArgumentNullException(nameof(name));
-            Resources = resources ?? throw new ArgumentNullException(nameof(resources));
+            Resources = new ResourceDictionary { Source = resourceAddress };
         }
 
         public string Name { get; }

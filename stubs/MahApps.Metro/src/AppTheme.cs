@@ -6,11 +6,6 @@ namespace MahApps.Metro
 {
     public class AppTheme
     {
-        public AppTheme(string name, Uri resourceAddress)
-            : this(name, new ResourceDictionary { Source = resourceAddress })
-        {
-        }
-
         public AppTheme(string name, ResourceDictionary resources)
         {
             Name = name ?? throw new ArgumentNullException(nameof(name));

@@ -78,7 +78,5 @@ namespace Squirrel
         {
             File.WriteAllText(path, string.Join("\n", releaseEntries.OrderBy(x => x.Version).Select(x => x.EntryAsString)), Encoding.UTF8);
         }
-
-        public override string ToString() => Filename;
     }
 }

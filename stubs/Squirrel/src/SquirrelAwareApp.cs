@@ -9,12 +9,12 @@ namespace Squirrel
     {
         /// <summary>
         /// "--squirrel-firstrun" calls onFirstRun and returns. "--squirrel-install|updated|obsolete|uninstall x.y.z" calls its handler
-        /// with the version and ends the process (0, or -1 when the handler threw), except under a unit-test runner.
+        /// with the version and ends the process (0, or -1 when the handler threw).
         /// </summary>
         public static void HandleEvents(Action<Version> onInitialInstall = null, Action<Version> onAppUpdate = null,
-            Action<Version> onAppObsoleted = null, Action<Version> onAppUninstall = null, Action onFirstRun = null, string[] arguments = null)
+            Action<Version> onAppObsoleted = null, Action<Version> onAppUninstall = null, Action onFirstRun = null)
         {
-            var args = arguments ?? Environment.GetCommandLineArgs().Skip(1).ToArray();
+            var args = Environment.GetCommandLineArgs().Skip(1).ToArray();
             if (args.Length == 0) return;
             if (args[0] == "--squirrel-firstrun")
             {
@@ -41,14 +41,8 @@ namespace Squirrel
             catch (Exception)
             {
                 exitCode = -1;
-                if (InUnitTestRunner()) throw;
             }
-            if (!InUnitTestRunner()) Environment.Exit(exitCode);
-        }
-
-        private static bool InUnitTestRunner()
-        {
-            return AppDomain.CurrentDomain.GetAssemblies().Any(a => a.FullName.StartsWith("xunit", StringComparison.OrdinalIgnoreCase));
+            Environment.Exit(exitCode);
         }
     }
 }

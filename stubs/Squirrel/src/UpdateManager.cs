@@ -28,7 +28,7 @@ namespace Squirrel
             updateUrlOrPath = urlOrPath;
             RootAppDirectory = Path.Combine(rootDirectory ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 applicationName ?? new DirectoryInfo(ThisAppDirectory()).Parent?.Name ?? string.Empty);
-            this.urlDownloader = urlDownloader ?? new FileDownloader();
+            this.urlDownloader = urlDownloader;
         }
 
         public string RootAppDirectory { get; }
@@ -39,10 +39,9 @@ namespace Squirrel
 
         private bool IsHttp => Uri.TryCreate(updateUrlOrPath, UriKind.Absolute, out var uri) && uri.Scheme.StartsWith("http");
 
-        public async Task<UpdateInfo> CheckForUpdate(bool ignoreDeltaUpdates = false, Action<int> progress = null)
+        public async Task<UpdateInfo> CheckForUpdate(bool ignoreDeltaUpdates = false)
         {
             ThrowIfDisposed();
-            progress?.Invoke(0);
             string remoteReleasesText;
             if (IsHttp)
             {
@@ -54,14 +53,11 @@ namespace Squirrel
                 if (!Directory.Exists(updateUrlOrPath)) throw new DirectoryNotFoundException("The update folder does not exist: " + updateUrlOrPath);
                 remoteReleasesText = File.ReadAllText(Path.Combine(updateUrlOrPath, "RELEASES"), Encoding.UTF8);
             }
-            progress?.Invoke(50);
 
             var remoteReleases = ReleaseEntry.ParseReleaseFile(remoteReleasesText.TrimStart('\uFEFF')).ToList();
             if (remoteReleases.Count == 0) throw new Exception("Remote release File is empty or corrupted");
             var currentRelease = ReadLocalReleases().Where(x => !x.IsDelta).OrderBy(x => x.Version).LastOrDefault();
-            var updateInfo = UpdateInfo.Create(currentRelease, remoteReleases, PackageDirectory);
-            progress?.Invoke(100);
-            return updateInfo;
+            return UpdateInfo.Create(currentRelease, remoteReleases, PackageDirectory);
         }
 
         /// <summary>Fetches each package into the packages folder unless a file with its size and SHA1 is there already.</summary>
@@ -150,20 +146,11 @@ namespace Squirrel
             return Task.FromResult(targetDirectory);
         }
 
-        public SemanticVersion CurrentlyInstalledVersion(string executable = null)
-        {
-            executable = executable ?? ThisAppDirectory();
-            if (!executable.StartsWith(RootAppDirectory, StringComparison.OrdinalIgnoreCase)) return null;
-            var appDirectoryName = executable.Substring(RootAppDirectory.Length).Split('\\', '/')
-                .FirstOrDefault(x => x.StartsWith("app-", StringComparison.OrdinalIgnoreCase));
-            return appDirectoryName != null && SemanticVersion.TryParse(appDirectoryName.Substring(4), out var version) ? version : null;
-        }
-
         /// <summary>
         /// Writes "&lt;title&gt;.lnk" (title and company from the exe's version info or the current package) to the exe of the current
         /// version, in each location asked for; with updateOnly only existing links are rewritten.
         /// </summary>
-        public void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly, string programArguments = null, string icon = null)
+        public void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly)
         {
             var exePath = CurrentExePath(exeName);
             var target = File.Exists(Path.Combine(RootAppDirectory, exeName)) ? Path.Combine(RootAppDirectory, exeName) : exePath;
@@ -176,8 +163,7 @@ namespace Squirrel
                 dynamic shortcut = shell.CreateShortcut(link);
                 shortcut.TargetPath = target;
                 shortcut.WorkingDirectory = Path.GetDirectoryName(exePath);
-                shortcut.Arguments = programArguments ?? string.Empty;
-                shortcut.IconLocation = (icon ?? exePath) + ",0";
+                shortcut.IconLocation = exePath + ",0";
                 shortcut.Save();
             }
         }
@@ -193,7 +179,7 @@ namespace Squirrel
         /// <summary>
         /// Ends this process and starts exeToStart (default: this exe) from the newest app-x.y.z folder once this process has exited.
         /// </summary>
-        public static void RestartApp(string exeToStart = null, string arguments = null)
+        public static void RestartApp(string exeToStart = null)
         {
             exeToStart = exeToStart ?? UpdateManagerMixins.ThisExeName();
             var appDirectory = ThisAppDirectory();
@@ -204,8 +190,8 @@ namespace Squirrel
                 .Select(x => x.Directory)
                 .LastOrDefault() ?? appDirectory;
             var exe = Path.Combine(newest, exeToStart).Replace("'", "''");
-            var script = string.Format("Wait-Process -Id {0} -ErrorAction SilentlyContinue; Start-Process -FilePath '{1}'{2}",
-                Process.GetCurrentProcess().Id, exe, arguments == null ? string.Empty : " -ArgumentList '" + arguments.Replace("'", "''") + "'");
+            var script = string.Format("Wait-Process -Id {0} -ErrorAction SilentlyContinue; Start-Process -FilePath '{1}'",
+                Process.GetCurrentProcess().Id, exe);
             Process.Start(new ProcessStartInfo("powershell.exe", "-NoProfile -WindowStyle Hidden -Command \"" + script.Replace("\"", "\\\"") + "\"")
             {
                 UseShellExecute = false,

@@ -1,6 +1,5 @@
 // Stand-in for Xilium.CefGlue.WindowsForms' CefWebBrowser (CEF is not served here): a WinForms control that hosts a stand-in browser.
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace Xilium.CefGlue.WindowsForms
@@ -12,10 +11,8 @@ namespace Xilium.CefGlue.WindowsForms
             StartUrl = "about:blank";
         }
 
-        [DefaultValue("about:blank")]
         public string StartUrl { get; set; }
 
-        [Browsable(false)]
         public CefBrowser Browser { get; private set; }
 
         /// <summary>The client whose handlers the browser uses; override to give other handlers.</summary>
@@ -25,9 +22,7 @@ namespace Xilium.CefGlue.WindowsForms
         {
             base.OnHandleCreated(e);
             if (DesignMode) return;
-            var windowInfo = CefWindowInfo.Create();
-            windowInfo.SetAsChild(Handle, 0, 0, Width, Height);
-            CefBrowserHost.CreateBrowser(windowInfo, CreateWebClient(), new CefBrowserSettings(), StartUrl);
+            CefBrowserHost.CreateBrowser(CreateWebClient(), StartUrl);
         }
 
         protected internal virtual void OnBrowserAfterCreated(CefBrowser browser)
@@ -37,9 +32,8 @@ namespace Xilium.CefGlue.WindowsForms
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && Browser != null)
+            if (disposing)
             {
-                Browser.GetHost().CloseBrowser(true);
                 Browser = null;
             }
             base.Dispose(disposing);

@@ -1,28 +1,21 @@
 // Stand-in for Xilium.CefGlue's CefBrowser (CEF is not served here): the stand-in renderer; it passes key presses to the client's keyboard handler.
 using System;
-using System.Threading;
 
 namespace Xilium.CefGlue
 {
     public sealed class CefBrowser
     {
-        private static int lastIdentifier;
         private readonly CefFrame mainFrame;
 
         internal CefBrowser(CefClient client)
         {
             Client = client;
-            Identifier = Interlocked.Increment(ref lastIdentifier);
             mainFrame = new CefFrame();
         }
 
         internal CefClient Client { get; }
 
         internal CefBrowserHost Host { get; set; }
-
-        public int Identifier { get; }
-
-        public bool IsClosed { get; internal set; }
 
         public CefBrowserHost GetHost() => Host;
 

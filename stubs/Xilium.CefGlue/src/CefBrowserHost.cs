@@ -1,34 +1,27 @@
-// Stand-in for Xilium.CefGlue's CefBrowserHost (CEF is not served here): creates and closes the stand-in browsers.
+// Stand-in for Xilium.CefGlue's CefBrowserHost (CEF is not served here): creates the stand-in browsers.
 using System;
 
 namespace Xilium.CefGlue
 {
     public sealed class CefBrowserHost
     {
-        private readonly CefBrowser browser;
-
-        private CefBrowserHost(CefBrowser browser)
+        private CefBrowserHost()
         {
-            this.browser = browser;
         }
 
         /// <summary>Creates a browser for the client, reports it to the client's life-span handler and navigates it to url.</summary>
-        public static void CreateBrowser(CefWindowInfo windowInfo, CefClient client, CefBrowserSettings settings, string url)
+        public static void CreateBrowser(CefClient client, string url)
         {
             if (client == null) throw new ArgumentNullException(nameof(client));
             var browser = new CefBrowser(client);
-            browser.Host = new CefBrowserHost(browser);
+            browser.Host = new CefBrowserHost();
             client.GetLifeSpanHandler()?.OnAfterCreated(browser);
             if (!string.IsNullOrEmpty(url)) browser.GetMainFrame().LoadUrl(url);
         }
 
-        public bool HasFocus { get; private set; }
-
-        public void SetFocus(bool focus) => HasFocus = focus;
-
-        public void CloseBrowser(bool forceClose = false)
+        public void SetFocus(bool focus)
         {
-            browser.IsClosed = true;
+            // The stand-in browser has no window to focus.
         }
     }
 }

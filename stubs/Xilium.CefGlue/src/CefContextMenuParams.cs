@@ -3,7 +3,5 @@ namespace Xilium.CefGlue
 {
     public sealed class CefContextMenuParams
     {
-        public int X { get; set; }
-        public int Y { get; set; }
     }
 }

@@ -5,7 +5,6 @@ namespace Xilium.CefGlue
     {
         RawKeyDown = 0,
         KeyDown,
-        KeyUp,
-        Char
+        KeyUp
     }
 }

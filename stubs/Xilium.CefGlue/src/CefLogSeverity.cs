@@ -3,11 +3,6 @@ namespace Xilium.CefGlue
 {
     public enum CefLogSeverity
     {
-        Default = 0,
-        Verbose = 1,
-        Info = 2,
-        Warning = 3,
-        Error = 4,
-        Disable = 99
+        Warning = 3
     }
 }

@@ -3,9 +3,5 @@ namespace Xilium.CefGlue
 {
     public sealed class CefPopupFeatures
     {
-        public int? X { get; set; }
-        public int? Y { get; set; }
-        public int? Width { get; set; }
-        public int? Height { get; set; }
     }
 }

@@ -7,10 +7,6 @@ namespace Xilium.CefGlue
     {
         private readonly List<CefPostDataElement> elements = new List<CefPostDataElement>();
 
-        public static CefPostData Create() => new CefPostData();
-
-        public int Count => elements.Count;
-
         public CefPostDataElement[] GetElements() => elements.ToArray();
 
         public bool Add(CefPostDataElement element)
@@ -19,9 +15,5 @@ namespace Xilium.CefGlue
             elements.Add(element);
             return true;
         }
-
-        public bool Remove(CefPostDataElement element) => elements.Remove(element);
-
-        public void RemoveAll() => elements.Clear();
     }
 }

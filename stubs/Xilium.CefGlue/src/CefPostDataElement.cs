@@ -5,8 +5,6 @@ namespace Xilium.CefGlue
     {
         private byte[] bytes = new byte[0];
 
-        public static CefPostDataElement Create() => new CefPostDataElement();
-
         public CefPostDataElementType ElementType { get; private set; }
 
         public byte[] GetBytes() => (byte[]) bytes.Clone();

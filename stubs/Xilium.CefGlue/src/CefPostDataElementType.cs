@@ -4,7 +4,6 @@ namespace Xilium.CefGlue
     public enum CefPostDataElementType
     {
         Empty,
-        Bytes,
-        File
+        Bytes
     }
 }

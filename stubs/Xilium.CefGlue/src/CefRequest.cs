@@ -16,13 +16,5 @@ namespace Xilium.CefGlue
         public NameValueCollection GetHeaderMap() => new NameValueCollection(headers);
 
         public void SetHeaderMap(NameValueCollection headerMap) => headers = new NameValueCollection(headerMap ?? new NameValueCollection());
-
-        public void Set(string url, string method, CefPostData postData, NameValueCollection headerMap)
-        {
-            Url = url;
-            Method = method;
-            PostData = postData;
-            SetHeaderMap(headerMap);
-        }
     }
 }

@@ -15,8 +15,6 @@ namespace Xilium.CefGlue
 
         public string MimeType { get; set; }
 
-        public NameValueCollection GetHeaderMap() => new NameValueCollection(headers);
-
         public void SetHeaderMap(NameValueCollection headerMap) => headers = new NameValueCollection(headerMap ?? new NameValueCollection());
     }
 }

@@ -3,15 +3,5 @@ namespace Xilium.CefGlue
 {
     public enum CefWindowOpenDisposition
     {
-        Unknown,
-        CurrentTab,
-        SingletonTab,
-        NewForegroundTab,
-        NewBackgroundTab,
-        NewPopup,
-        NewWindow,
-        SaveToDisk,
-        OffTheRecord,
-        IgnoreAction
     }
 }

@@ -224,12 +224,11 @@ namespace Lorvino.Tests.Account
         {
             public string ReleaseNotesUrl => null;
             public IUpdateManager Create(CancellationToken cancellationToken) => this;
-            public Task<Squirrel.UpdateInfo> CheckForUpdate(bool ignoreDeltaUpdates = false, Action<int> progress = null) =>
+            public Task<Squirrel.UpdateInfo> CheckForUpdate(bool ignoreDeltaUpdates = false) =>
                 Task.FromResult(Squirrel.UpdateInfo.Create(null, ReleaseEntry.ParseReleaseFile(new string('A', 40) + " LorvinoPitch-9.0.0-full.nupkg 10"), null));
             public Task DownloadReleases(IEnumerable<ReleaseEntry> releasesToDownload, Action<int> progress = null) => new TaskCompletionSource<bool>().Task;
             public Task<string> ApplyReleases(Squirrel.UpdateInfo updateInfo, Action<int> progress = null) => throw new NotSupportedException();
-            public NuGet.SemanticVersion CurrentlyInstalledVersion(string executable = null) => null;
-            public void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly, string programArguments = null, string icon = null) =>
+            public void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly) =>
                 throw new NotSupportedException();
             public void RemoveShortcutsForExecutable(string exeName, ShortcutLocation locations) => throw new NotSupportedException();
             public void Dispose() { }

@@ -289,9 +289,9 @@ namespace Lorvino.Tests.Editor
 
             public async Task<string> CallTextAsync(string path, object args)
             {
-                var body = CefPostDataElement.Create();
+                var body = new CefPostDataElement();
                 body.SetToBytes(Encoding.UTF8.GetBytes(JObject.FromObject(args).ToString()));
-                var postData = CefPostData.Create();
+                var postData = new CefPostData();
                 postData.Add(body);
                 return await SendAsync(new CefRequest { Url = "https://js-desktop-service/" + path, Method = "POST", PostData = postData });
             }

@@ -15,7 +15,7 @@ namespace Lorvino.Tests.Pitch
         {
             // The bootstrapper's last mapping (PitchAppBootstrapper.RenameViewModelMapping) must not hide the default one.
             ViewLocator.AddNamespaceMapping("*.ViewModels.*", "Lorvino.Pitch.Views", "View");
-            var names = ViewLocator.NameTransformer.Transform(typeof(PitchLicenseExpiredDialogViewModel).FullName, name => name);
+            var names = ViewLocator.NameTransformer.Transform(typeof(PitchLicenseExpiredDialogViewModel).FullName);
 
             Assert.Equal(new[] { "Lorvino.Pitch.Views.PitchLicenseExpiredDialogView", "Lorvino.Pitch.Views.Dialogs.PitchLicenseExpiredDialogView" }, names.Take(2));
         }
