@@ -10,8 +10,6 @@ namespace Caliburn.Micro
     {
         private bool isInitialized;
 
-        protected Application Application { get; set; }
-
         /// <summary>Sets the WPF platform provider and, outside the designer, starts the runtime; only the first call counts.</summary>
         public void Initialize()
         {
@@ -23,55 +21,36 @@ namespace Caliburn.Micro
         }
 
         /// <summary>Registers the assemblies, hooks the application, runs Configure and routes IoC to this bootstrapper.</summary>
-        protected virtual void StartRuntime()
+        private void StartRuntime()
         {
             AssemblySource.Instance.AddRange(SelectAssemblies());
-            Application = Application.Current;
-            if (Application != null) PrepareApplication();
+            var application = Application.Current;
+            if (application != null)
+            {
+                application.Startup += OnStartup;
+                application.Exit += OnExit;
+            }
             Configure();
             IoC.GetInstance = GetInstance;
             IoC.GetAllInstances = GetAllInstances;
             IoC.BuildUp = BuildUp;
         }
 
-        protected virtual void PrepareApplication()
-        {
-            Application.Startup += OnStartup;
-            Application.Exit += OnExit;
-        }
-
         /// <summary>Where the container is set up.</summary>
-        protected virtual void Configure()
-        {
-        }
+        protected abstract void Configure();
 
         /// <summary>The assemblies views and view models are looked for in.</summary>
-        protected virtual IEnumerable<Assembly> SelectAssemblies()
-        {
-            return new[] { GetType().Assembly };
-        }
+        protected abstract IEnumerable<Assembly> SelectAssemblies();
 
-        protected virtual object GetInstance(Type service, string key)
-        {
-            return Activator.CreateInstance(service == typeof(IWindowManager) ? typeof(WindowManager) : service);
-        }
+        protected abstract object GetInstance(Type service, string key);
 
-        protected virtual IEnumerable<object> GetAllInstances(Type service)
-        {
-            return new[] { Activator.CreateInstance(service) };
-        }
+        protected abstract IEnumerable<object> GetAllInstances(Type service);
 
-        protected virtual void BuildUp(object instance)
-        {
-        }
+        protected abstract void BuildUp(object instance);
 
-        protected virtual void OnStartup(object sender, StartupEventArgs e)
-        {
-        }
+        protected abstract void OnStartup(object sender, StartupEventArgs e);
 
-        protected virtual void OnExit(object sender, EventArgs e)
-        {
-        }
+        protected abstract void OnExit(object sender, EventArgs e);
 
         /// <summary>Shows the view model of that type (from IoC) in a window.</summary>
         protected void DisplayRootViewFor<TViewModel>()
