@@ -236,7 +236,9 @@ namespace Lorvino.Backend
             return new JObject { ["SessionToken"] = token, ["CsrfToken"] = session.Csrf };
         }
 
-        /// <summary>Every licence ended when the account was registered: the licence answer always refuses.</summary>
+        /// <summary>
+        /// Every licence ended when the account was registered: the licence answer always refuses.
+        /// </summary>
         private static JObject Account(User user)
         {
             JObject Expired(string name) => new JObject
@@ -417,7 +419,10 @@ namespace Lorvino.Backend
             return Status(204);
         }
 
-        /// <summary>Initialize → token; PUT the file (multipart) → its location in the file store; finalize → the media entry.</summary>
+        /// <summary>
+        /// Initialize → token; PUT the file (multipart) → its location in the file store; finalize
+        /// → the media entry.
+        /// </summary>
         private Reply Media(string method, string[] route, byte[] body, string contentType, JObject json, User user)
         {
             if (route.Length == 2)
@@ -503,7 +508,9 @@ namespace Lorvino.Backend
             return token;
         }
 
-        /// <summary>The first file part of a multipart/form-data body.</summary>
+        /// <summary>
+        /// The first file part of a multipart/form-data body.
+        /// </summary>
         private static byte[] FilePart(byte[] body, string contentType)
         {
             var boundary = Encoding.ASCII.GetBytes("\r\n--" + contentType.Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"'));
@@ -543,7 +550,9 @@ namespace Lorvino.Backend
                 .Select(pair => new KeyValuePair<string, string>(WebUtility.UrlDecode(pair[0]), WebUtility.UrlDecode(pair.Length > 1 ? pair[1] : "")));
         }
 
-        /// <summary>zlib: a two-byte header, deflate data and a checksum the deflate reader ignores.</summary>
+        /// <summary>
+        /// zlib: a two-byte header, deflate data and a checksum the deflate reader ignores.
+        /// </summary>
         private static string Inflate(byte[] zlib)
         {
             using (var deflate = new DeflateStream(new MemoryStream(zlib, 2, zlib.Length - 2), CompressionMode.Decompress))
@@ -568,7 +577,9 @@ namespace Lorvino.Backend
             return Guid.NewGuid().ToString("N");
         }
 
-        /// <summary>The backend writes its times in Budapest local time.</summary>
+        /// <summary>
+        /// The backend writes its times in Budapest local time.
+        /// </summary>
         private static DateTime ToBudapestTime(DateTime utc)
         {
             foreach (var id in new[] { "Europe/Budapest", "Central Europe Standard Time" })
@@ -633,7 +644,9 @@ namespace Lorvino.Backend
             public DateTime ModifiedAt;
             public readonly Dictionary<string, byte[]> Previews = new Dictionary<string, byte[]>();
 
-            /// <summary>Collaborators by email: "editor", "commenter" or "viewer".</summary>
+            /// <summary>
+            /// Collaborators by email: "editor", "commenter" or "viewer".
+            /// </summary>
             public readonly Dictionary<string, string> Roles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             public string RoleOf(User user)

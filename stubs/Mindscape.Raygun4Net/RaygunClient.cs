@@ -20,7 +20,9 @@ namespace Mindscape.Raygun4Net
                 "Raygun4Net", "crash-reports.jsonl");
         }
 
-        /// <summary>The file the reports are appended to (under %LOCALAPPDATA%\Raygun4Net).</summary>
+        /// <summary>
+        /// The file the reports are appended to (under %LOCALAPPDATA%\Raygun4Net).
+        /// </summary>
         public string ReportFilePath { get; }
 
         public void Send(Exception exception, IList<string> tags)

@@ -1,9 +1,9 @@
-using Lorvino.Pitch.Interfaces;
 namespace Lorvino.Pitch.Utils
 {
     using System.IO;
 
     using Interfaces;
+    using global::Lorvino.Pitch.Interfaces;
 
     using JalleRio.Windows.Common.Interfaces;
     using JalleRio.Windows.Common.Logging.Interfaces;

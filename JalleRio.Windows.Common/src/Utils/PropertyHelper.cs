@@ -8,7 +8,7 @@ namespace JalleRio.Windows.Common.Utils
     public static class PropertyHelper
     {
         /// <summary>
-        /// Sets the flag property (e.g. <c>() => CreateFailed</c>, private setters too) to true, and
+        /// Sets the flag property (e.g. () => CreateFailed, private setters too) to true, and
         /// back to false when the duration has passed.
         /// </summary>
         public static async Task SetFlagTemporary(Expression<Func<bool>> property, TimeSpan duration)

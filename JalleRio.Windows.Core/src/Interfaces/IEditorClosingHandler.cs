@@ -9,10 +9,14 @@ namespace JalleRio.Windows.Core.Interfaces
     /// </summary>
     public interface IEditorClosingHandler
     {
-        /// <summary>The editor whose closing is handled; the editor sets itself here.</summary>
+        /// <summary>
+        /// The editor whose closing is handled; the editor sets itself here.
+        /// </summary>
         IEditorViewModel EditorViewModel { get; set; }
 
-        /// <summary>How long closing waits for the editor's save to finish.</summary>
+        /// <summary>
+        /// How long closing waits for the editor's save to finish.
+        /// </summary>
         TimeSpan TimeToWaitForSaving { get; }
 
         bool SaveNeeded { get; }

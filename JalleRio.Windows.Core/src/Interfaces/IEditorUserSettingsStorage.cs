@@ -7,13 +7,19 @@ namespace JalleRio.Windows.Core.Interfaces
     /// </summary>
     public interface IEditorUserSettingsStorage
     {
-        /// <summary>All settings as a JSON object.</summary>
+        /// <summary>
+        /// All settings as a JSON object.
+        /// </summary>
         Task<string> GetUserSettingsAsync();
 
-        /// <summary>The locally stored value; null when the setting was never stored.</summary>
+        /// <summary>
+        /// The locally stored value; null when the setting was never stored.
+        /// </summary>
         Task<bool?> GetSettingValueAsync(string key);
 
-        /// <summary>The value the server holds; null when it has none.</summary>
+        /// <summary>
+        /// The value the server holds; null when it has none.
+        /// </summary>
         Task<bool?> GetSettingValueOnServerAsync(string key);
 
         /// <summary>

@@ -10,7 +10,9 @@ namespace JalleRio.Windows.Core.Interfaces
     {
         LorvinoDescriptor LorvinoDescriptor { get; set; }
 
-        /// <summary>False when the current filter or search hides the card.</summary>
+        /// <summary>
+        /// False when the current filter or search hides the card.
+        /// </summary>
         bool IsVisible { get; set; }
     }
 }

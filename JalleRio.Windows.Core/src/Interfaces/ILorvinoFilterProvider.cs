@@ -16,7 +16,9 @@ namespace JalleRio.Windows.Core.Interfaces
         /// </summary>
         IObservable<LorvinoFilter> FilterChanged { get; }
 
-        /// <summary>Switches to the filter that shows the synced presentations.</summary>
+        /// <summary>
+        /// Switches to the filter that shows the synced presentations.
+        /// </summary>
         void ShowSyncedPrezis();
 
         /// <summary>

@@ -34,7 +34,9 @@ namespace JalleRio.Windows.Core.Interfaces
 
         bool TryNavigateToCoreApp();
 
-        /// <summary>Opens the file's folder with the file selected.</summary>
+        /// <summary>
+        /// Opens the file's folder with the file selected.
+        /// </summary>
         bool TrySelectInExplorer(string path);
     }
 }

@@ -2,7 +2,7 @@ namespace JalleRio.Windows.Core.Models
 {
     /// <summary>
     /// A piece of JavaScript the program runs in the editor's page, e.g.
-    /// <c>window['DesktopAPI'].triggerSave();</c>.
+    /// window['DesktopAPI'].triggerSave();.
     /// </summary>
     public class JavascriptCall
     {

@@ -25,7 +25,9 @@ namespace JalleRio.Windows.Core.Utils
         private readonly IApplicationDataUpdater applicationDataUpdater;
         private readonly ISchedulerHelper schedulerHelper;
 
-        /// <summary>One id per run of the program, in every log record of the run.</summary>
+        /// <summary>
+        /// One id per run of the program, in every log record of the run.
+        /// </summary>
         private readonly string sessionId = Guid.NewGuid().ToString("N");
 
         protected ApplicationInitializer(

@@ -5,10 +5,14 @@ namespace Caliburn.Micro
 {
     public class ActionExecutionContext
     {
-        /// <summary>The element that raised the action.</summary>
+        /// <summary>
+        /// The element that raised the action.
+        /// </summary>
         public FrameworkElement Source { get; set; }
 
-        /// <summary>The view whose convention bound the action.</summary>
+        /// <summary>
+        /// The view whose convention bound the action.
+        /// </summary>
         public DependencyObject View { get; set; }
     }
 }

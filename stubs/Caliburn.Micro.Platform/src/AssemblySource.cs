@@ -17,7 +17,9 @@ namespace Caliburn.Micro
             Instance.CollectionChanged += (sender, e) => typesByName = null;
         }
 
-        /// <summary>The first of the full names that is a public type of one of the assemblies, or null.</summary>
+        /// <summary>
+        /// The first of the full names that is a public type of one of the assemblies, or null.
+        /// </summary>
         public static Type FindTypeByNames(IEnumerable<string> names)
         {
             var types = typesByName ?? (typesByName = BuildIndex());

@@ -10,7 +10,10 @@ namespace Caliburn.Micro
     {
         private bool isInitialized;
 
-        /// <summary>Sets the WPF platform provider and, outside the designer, starts the runtime; only the first call counts.</summary>
+        /// <summary>
+        /// Sets the WPF platform provider and, outside the designer, starts the runtime; only the
+        /// first call counts.
+        /// </summary>
         public void Initialize()
         {
             if (isInitialized) return;
@@ -20,7 +23,10 @@ namespace Caliburn.Micro
             StartRuntime();
         }
 
-        /// <summary>Registers the assemblies, hooks the application, runs Configure and routes IoC to this bootstrapper.</summary>
+        /// <summary>
+        /// Registers the assemblies, hooks the application, runs Configure and routes IoC to this
+        /// bootstrapper.
+        /// </summary>
         private void StartRuntime()
         {
             AssemblySource.Instance.AddRange(SelectAssemblies());
@@ -36,10 +42,14 @@ namespace Caliburn.Micro
             IoC.BuildUp = BuildUp;
         }
 
-        /// <summary>Where the container is set up.</summary>
+        /// <summary>
+        /// Where the container is set up.
+        /// </summary>
         protected abstract void Configure();
 
-        /// <summary>The assemblies views and view models are looked for in.</summary>
+        /// <summary>
+        /// The assemblies views and view models are looked for in.
+        /// </summary>
         protected abstract IEnumerable<Assembly> SelectAssemblies();
 
         protected abstract object GetInstance(Type service, string key);
@@ -52,7 +62,9 @@ namespace Caliburn.Micro
 
         protected abstract void OnExit(object sender, EventArgs e);
 
-        /// <summary>Shows the view model of that type (from IoC) in a window.</summary>
+        /// <summary>
+        /// Shows the view model of that type (from IoC) in a window.
+        /// </summary>
         protected void DisplayRootViewFor<TViewModel>()
         {
             IoC.Get<IWindowManager>().ShowWindow(IoC.GetInstance(typeof(TViewModel), null));

@@ -22,7 +22,9 @@ namespace Caliburn.Micro
             this.methodName = methodName;
         }
 
-        /// <summary>False when the element has no such event or its handler type takes no EventArgs.</summary>
+        /// <summary>
+        /// False when the element has no such event or its handler type takes no EventArgs.
+        /// </summary>
         public static bool Attach(FrameworkElement source, FrameworkElement view, string methodName, string eventName)
         {
             var eventInfo = eventName == null ? null : source.GetType().GetEvent(eventName);
@@ -34,7 +36,10 @@ namespace Caliburn.Micro
             return true;
         }
 
-        /// <summary>Calls the method on the view's current DataContext unless its "Can" guard is false; runs returned results.</summary>
+        /// <summary>
+        /// Calls the method on the view's current DataContext unless its "Can" guard is false; runs
+        /// returned results.
+        /// </summary>
         public void Invoke(object sender, EventArgs e)
         {
             var target = view.DataContext;
@@ -70,7 +75,9 @@ namespace Caliburn.Micro
             }
         }
 
-        /// <summary>A failed task throws on the UI thread's context, like an async event handler.</summary>
+        /// <summary>
+        /// A failed task throws on the UI thread's context, like an async event handler.
+        /// </summary>
         private static async void Observe(Task task)
         {
             await task;

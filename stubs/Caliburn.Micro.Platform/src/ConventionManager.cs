@@ -14,7 +14,9 @@ namespace Caliburn.Micro
     {
         private static readonly Dictionary<Type, ElementConvention> ElementConventions = new Dictionary<Type, ElementConvention>();
 
-        /// <summary>Shows each item through the view located for it.</summary>
+        /// <summary>
+        /// Shows each item through the view located for it.
+        /// </summary>
         public static DataTemplate DefaultItemTemplate { get; } = CreateDefaultItemTemplate();
 
         public static IValueConverter BooleanToVisibilityConverter { get; } = new BooleanToVisibilityConverter();
@@ -68,7 +70,9 @@ namespace Caliburn.Micro
             return convention;
         }
 
-        /// <summary>The convention of the type or of its nearest base type that has one.</summary>
+        /// <summary>
+        /// The convention of the type or of its nearest base type that has one.
+        /// </summary>
         public static ElementConvention GetElementConvention(Type elementType)
         {
             for (var type = elementType; type != null; type = type.BaseType)
@@ -105,7 +109,10 @@ namespace Caliburn.Micro
             return true;
         }
 
-        /// <summary>Items get <see cref="DefaultItemTemplate"/> unless a template or display path is set or they are strings or values.</summary>
+        /// <summary>
+        /// Items get <see cref="DefaultItemTemplate"/> unless a template or display path is set or
+        /// they are strings or values.
+        /// </summary>
         public static void ApplyItemTemplate(ItemsControl itemsControl, PropertyInfo property)
         {
             if (!string.IsNullOrEmpty(itemsControl.DisplayMemberPath) || itemsControl.ItemTemplate != null || itemsControl.ItemTemplateSelector != null
@@ -118,7 +125,10 @@ namespace Caliburn.Micro
             itemsControl.ItemTemplate = DefaultItemTemplate;
         }
 
-        /// <summary>SelectedItem goes to "Active", "Selected" or "Current" + the singular of the items' property name, the first that exists.</summary>
+        /// <summary>
+        /// SelectedItem goes to "Active", "Selected" or "Current" + the singular of the items'
+        /// property name, the first that exists.
+        /// </summary>
         private static void ConfigureSelectedItem(Selector selector, string path, Type viewModelType)
         {
             if (BindingOperations.GetBindingBase(selector, Selector.SelectedItemProperty) != null) return;

@@ -11,7 +11,9 @@ namespace Caliburn.Micro
 {
     public static class MessageBinder
     {
-        /// <summary>Values a parameter named like a key without the "$" gets.</summary>
+        /// <summary>
+        /// Values a parameter named like a key without the "$" gets.
+        /// </summary>
         public static readonly Dictionary<string, Func<ActionExecutionContext, object>> SpecialValues =
             new Dictionary<string, Func<ActionExecutionContext, object>>(StringComparer.OrdinalIgnoreCase);
 

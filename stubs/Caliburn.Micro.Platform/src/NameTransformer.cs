@@ -18,7 +18,10 @@ namespace Caliburn.Micro
             Add(new Rule(replacePattern, replaceValueList, globalFilterPattern));
         }
 
-        /// <summary>Every matching rule gives names, the last added first; a rule applies when its global filter and its pattern match.</summary>
+        /// <summary>
+        /// Every matching rule gives names, the last added first; a rule applies when its global
+        /// filter and its pattern match.
+        /// </summary>
         public IEnumerable<string> Transform(string source)
         {
             var names = new List<string>();

@@ -12,11 +12,16 @@ namespace Caliburn.Micro
     {
         private static readonly Lazy<bool> inDesignMode = new Lazy<bool>(() => DesignerProperties.GetIsInDesignMode(new DependencyObject()));
 
-        /// <summary>Setting a view model locates its view, binds it and makes it the element's content.</summary>
+        /// <summary>
+        /// Setting a view model locates its view, binds it and makes it the element's content.
+        /// </summary>
         public static readonly DependencyProperty ModelProperty =
             DependencyProperty.RegisterAttached("Model", typeof(object), typeof(View), new PropertyMetadata(null, OnModelChanged));
 
-        /// <summary>Marks a window the window manager made around a view; the view, not the window, is then the one bound.</summary>
+        /// <summary>
+        /// Marks a window the window manager made around a view; the view, not the window, is then
+        /// the one bound.
+        /// </summary>
         public static readonly DependencyProperty IsGeneratedProperty =
             DependencyProperty.RegisterAttached("IsGenerated", typeof(bool), typeof(View), new PropertyMetadata(false));
 
@@ -73,7 +78,9 @@ namespace Caliburn.Micro
             SetContent(target, view);
         }
 
-        /// <summary>A view still shown elsewhere (a cached one) is taken out of its old host first.</summary>
+        /// <summary>
+        /// A view still shown elsewhere (a cached one) is taken out of its old host first.
+        /// </summary>
         private static void SetContent(DependencyObject target, object view)
         {
             if (view is FrameworkElement element && element.Parent is ContentControl oldHost && oldHost != target)

@@ -16,7 +16,10 @@ namespace Caliburn.Micro
 
         public static readonly NameTransformer NameTransformer = new NameTransformer();
 
-        /// <summary>Default rules: Ns.FooViewModel gives Ns.FooView, and Ns.ViewModels.Sub.FooViewModel gives Ns.Views.Sub.FooView.</summary>
+        /// <summary>
+        /// Default rules: Ns.FooViewModel gives Ns.FooView, and Ns.ViewModels.Sub.FooViewModel
+        /// gives Ns.Views.Sub.FooView.
+        /// </summary>
         static ViewLocator()
         {
             AddNamespaceMapping(string.Empty, string.Empty);
@@ -41,7 +44,9 @@ namespace Caliburn.Micro
                 nsTargetsRegex.Select(t => t + "${basename}" + viewSuffix).ToArray());
         }
 
-        /// <summary>The view type of the model type (or of one of its interfaces).</summary>
+        /// <summary>
+        /// The view type of the model type (or of one of its interfaces).
+        /// </summary>
         public static Type LocateTypeForModelType(Type modelType)
         {
             var name = modelType.FullName ?? modelType.Name;
@@ -60,7 +65,10 @@ namespace Caliburn.Micro
                 : GetOrCreateViewType(viewType);
         }
 
-        /// <summary>The view the model already has, unless that is a window (a window is made anew), else a new one of its view type.</summary>
+        /// <summary>
+        /// The view the model already has, unless that is a window (a window is made anew), else a
+        /// new one of its view type.
+        /// </summary>
         public static UIElement LocateForModel(object model, object context)
         {
             if ((model as IViewAware)?.GetView(context) is UIElement view && !(view is Window))
@@ -70,7 +78,9 @@ namespace Caliburn.Micro
             return LocateForModelType(model.GetType());
         }
 
-        /// <summary>A registered instance of the view type, else a new one; its InitializeComponent is run.</summary>
+        /// <summary>
+        /// A registered instance of the view type, else a new one; its InitializeComponent is run.
+        /// </summary>
         public static UIElement GetOrCreateViewType(Type viewType)
         {
             var view = IoC.GetAllInstances(viewType).FirstOrDefault() as UIElement;

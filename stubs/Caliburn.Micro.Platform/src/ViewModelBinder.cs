@@ -43,7 +43,10 @@ namespace Caliburn.Micro
                 .FirstOrDefault(p => string.Equals(p.Name, propertyName, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>The named elements of the view's scope; a nested UserControl is a scope of its own and is not entered.</summary>
+        /// <summary>
+        /// The named elements of the view's scope; a nested UserControl is a scope of its own and
+        /// is not entered.
+        /// </summary>
         public static List<FrameworkElement> GetNamedElements(FrameworkElement root)
         {
             var found = new List<FrameworkElement>();

@@ -32,7 +32,9 @@ namespace Caliburn.Micro
             if (model is IGuardClose) view.Closing += Closing;
         }
 
-        /// <summary>The window was closed: the model is deactivated and closed.</summary>
+        /// <summary>
+        /// The window was closed: the model is deactivated and closed.
+        /// </summary>
         private async void Closed(object sender, EventArgs e)
         {
             view.Closed -= Closed;
@@ -43,7 +45,9 @@ namespace Caliburn.Micro
             deactivatingFromView = false;
         }
 
-        /// <summary>The model was closed: its window is closed too.</summary>
+        /// <summary>
+        /// The model was closed: its window is closed too.
+        /// </summary>
         private Task Deactivated(object sender, DeactivationEventArgs e)
         {
             if (!e.WasClosed) return Task.CompletedTask;
@@ -56,7 +60,10 @@ namespace Caliburn.Micro
             return Task.CompletedTask;
         }
 
-        /// <summary>The close is held until the model's CanCloseAsync answers; then the window is closed again (with its dialog result).</summary>
+        /// <summary>
+        /// The close is held until the model's CanCloseAsync answers; then the window is closed
+        /// again (with its dialog result).
+        /// </summary>
         private async void Closing(object sender, CancelEventArgs e)
         {
             if (e.Cancel) return;

@@ -18,7 +18,10 @@ namespace Caliburn.Micro
             CreateWindow(rootModel, false, context, settings).Show();
         }
 
-        /// <summary>The window gets the model's DisplayName as title unless it has one, and the settings as property values.</summary>
+        /// <summary>
+        /// The window gets the model's DisplayName as title unless it has one, and the settings as
+        /// property values.
+        /// </summary>
         protected virtual Window CreateWindow(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
         {
             var view = EnsureWindow(rootModel, ViewLocator.LocateForModel(rootModel, context), isDialog);
@@ -39,7 +42,10 @@ namespace Caliburn.Micro
             return view;
         }
 
-        /// <summary>A view that is no window is put in a new (generated) window, owned by the active one when there is one.</summary>
+        /// <summary>
+        /// A view that is no window is put in a new (generated) window, owned by the active one
+        /// when there is one.
+        /// </summary>
         protected virtual Window EnsureWindow(object model, object view, bool isDialog)
         {
             if (view is Window window)
@@ -64,7 +70,10 @@ namespace Caliburn.Micro
             return window;
         }
 
-        /// <summary>The active window of the application, else its shown main window; never the window itself.</summary>
+        /// <summary>
+        /// The active window of the application, else its shown main window; never the window
+        /// itself.
+        /// </summary>
         protected virtual Window InferOwnerOf(Window window)
         {
             var application = Application.Current;

@@ -12,7 +12,10 @@ namespace Caliburn.Micro
     {
         private readonly Dispatcher dispatcher;
 
-        /// <summary>Uses the dispatcher of the thread that creates it (the UI thread, from the bootstrapper).</summary>
+        /// <summary>
+        /// Uses the dispatcher of the thread that creates it (the UI thread, from the
+        /// bootstrapper).
+        /// </summary>
         public XamlPlatformProvider()
         {
             dispatcher = Dispatcher.CurrentDispatcher;

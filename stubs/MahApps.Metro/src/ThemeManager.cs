@@ -16,7 +16,9 @@ namespace MahApps.Metro
             new AppTheme("BaseDark", CreateBaseTheme(Color.FromRgb(0x25, 0x25, 0x25), Colors.White))
         };
 
-        /// <summary>Registers an accent; false when one with that name exists already.</summary>
+        /// <summary>
+        /// Registers an accent; false when one with that name exists already.
+        /// </summary>
         public static bool AddAccent(string name, Uri resourceAddress)
         {
             if (name == null) throw new ArgumentNullException(nameof(name));
@@ -36,7 +38,10 @@ namespace MahApps.Metro
             return appThemes.FirstOrDefault(t => string.Equals(t.Name, appThemeName, StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>Replaces any registered accent and theme in the application's merged dictionaries with the given ones.</summary>
+        /// <summary>
+        /// Replaces any registered accent and theme in the application's merged dictionaries with
+        /// the given ones.
+        /// </summary>
         public static void ChangeAppStyle(Application app, Accent newAccent, AppTheme newTheme)
         {
             if (app == null) throw new ArgumentNullException(nameof(app));

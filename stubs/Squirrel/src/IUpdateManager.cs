@@ -11,7 +11,9 @@ namespace Squirrel
 
         Task DownloadReleases(IEnumerable<ReleaseEntry> releasesToDownload, Action<int> progress = null);
 
-        /// <summary>Installs the releases and returns the folder of the version now current.</summary>
+        /// <summary>
+        /// Installs the releases and returns the folder of the version now current.
+        /// </summary>
         Task<string> ApplyReleases(UpdateInfo updateInfo, Action<int> progress = null);
 
         void CreateShortcutsForExecutable(string exeName, ShortcutLocation locations, bool updateOnly);

@@ -36,7 +36,9 @@ namespace Squirrel
 
         public string EntryAsString => string.Format("{0} {1}{2} {3}", SHA1, BaseUrl, Filename, Filesize);
 
-        /// <summary>Reads one line; a file name given as an absolute URL keeps its folder as BaseUrl.</summary>
+        /// <summary>
+        /// Reads one line; a file name given as an absolute URL keeps its folder as BaseUrl.
+        /// </summary>
         public static ReleaseEntry ParseReleaseEntry(string entry)
         {
             var hash = entry.IndexOf('#');
@@ -54,7 +56,9 @@ namespace Squirrel
             return new ReleaseEntry(match.Groups[1].Value, Uri.UnescapeDataString(filename), long.Parse(match.Groups[3].Value), baseUrl);
         }
 
-        /// <summary>Reads every non-blank, non-comment line of a RELEASES list.</summary>
+        /// <summary>
+        /// Reads every non-blank, non-comment line of a RELEASES list.
+        /// </summary>
         public static IEnumerable<ReleaseEntry> ParseReleaseFile(string fileContents)
         {
             if (string.IsNullOrEmpty(fileContents)) return new ReleaseEntry[0];

@@ -60,7 +60,10 @@ namespace Squirrel
             return UpdateInfo.Create(currentRelease, remoteReleases, PackageDirectory);
         }
 
-        /// <summary>Fetches each package into the packages folder unless a file with its size and SHA1 is there already.</summary>
+        /// <summary>
+        /// Fetches each package into the packages folder unless a file with its size and SHA1 is
+        /// there already.
+        /// </summary>
         public async Task DownloadReleases(IEnumerable<ReleaseEntry> releasesToDownload, Action<int> progress = null)
         {
             ThrowIfDisposed();

@@ -7,7 +7,10 @@ namespace Squirrel
 {
     public static class UpdateManagerMixins
     {
-        /// <summary>Desktop and start-menu shortcuts to the running exe; outside an install they are only updated, never added.</summary>
+        /// <summary>
+        /// Desktop and start-menu shortcuts to the running exe; outside an install they are only
+        /// updated, never added.
+        /// </summary>
         public static void CreateShortcutForThisExe(this IUpdateManager updateManager)
         {
             updateManager.CreateShortcutsForExecutable(ThisExeName(), ShortcutLocation.Desktop | ShortcutLocation.StartMenu,

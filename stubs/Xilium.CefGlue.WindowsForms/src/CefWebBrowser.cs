@@ -15,7 +15,9 @@ namespace Xilium.CefGlue.WindowsForms
 
         public CefBrowser Browser { get; private set; }
 
-        /// <summary>The client whose handlers the browser uses; override to give other handlers.</summary>
+        /// <summary>
+        /// The client whose handlers the browser uses; override to give other handlers.
+        /// </summary>
         protected virtual CefWebClient CreateWebClient() => new CefWebClient(this);
 
         protected override void OnHandleCreated(EventArgs e)

@@ -23,7 +23,9 @@ namespace Xilium.CefGlue
 
         public void Reload() => mainFrame.LoadUrl(mainFrame.Url);
 
-        /// <summary>Stand-in only: a key press of the user; true when a keyboard handler consumed it.</summary>
+        /// <summary>
+        /// Stand-in only: a key press of the user; true when a keyboard handler consumed it.
+        /// </summary>
         public bool SendKeyEvent(CefKeyEvent keyEvent)
         {
             var keyboardHandler = Client.GetKeyboardHandler();

@@ -9,7 +9,10 @@ namespace Xilium.CefGlue
         {
         }
 
-        /// <summary>Creates a browser for the client, reports it to the client's life-span handler and navigates it to url.</summary>
+        /// <summary>
+        /// Creates a browser for the client, reports it to the client's life-span handler and
+        /// navigates it to url.
+        /// </summary>
         public static void CreateBrowser(CefClient client, string url)
         {
             if (client == null) throw new ArgumentNullException(nameof(client));

@@ -7,14 +7,18 @@ namespace Xilium.CefGlue
     {
         private TaskCompletionSource<bool> completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        /// <summary>Stand-in only: completes with true on Continue and false on Cancel.</summary>
+        /// <summary>
+        /// Stand-in only: completes with true on Continue and false on Cancel.
+        /// </summary>
         public Task<bool> Completion => completion.Task;
 
         public void Continue() => completion.TrySetResult(true);
 
         public void Cancel() => completion.TrySetResult(false);
 
-        /// <summary>Stand-in only: makes the callback usable for the next wait.</summary>
+        /// <summary>
+        /// Stand-in only: makes the callback usable for the next wait.
+        /// </summary>
         internal void Reset() => completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
     }
 }

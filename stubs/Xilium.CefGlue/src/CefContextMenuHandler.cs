@@ -3,7 +3,9 @@ namespace Xilium.CefGlue
 {
     public abstract class CefContextMenuHandler
     {
-        /// <summary>Called before the menu is shown; clearing the model shows no menu.</summary>
+        /// <summary>
+        /// Called before the menu is shown; clearing the model shows no menu.
+        /// </summary>
         protected internal virtual void OnBeforeContextMenu(CefBrowser browser, CefFrame frame, CefContextMenuParams state, CefMenuModel model)
         {
         }

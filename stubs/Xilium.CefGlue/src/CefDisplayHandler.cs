@@ -3,7 +3,9 @@ namespace Xilium.CefGlue
 {
     public abstract class CefDisplayHandler
     {
-        /// <summary>The page entered (true) or left (false) full-screen mode.</summary>
+        /// <summary>
+        /// The page entered (true) or left (false) full-screen mode.
+        /// </summary>
         protected internal virtual void OnFullscreenModeChange(CefBrowser browser, bool fullscreen)
         {
         }

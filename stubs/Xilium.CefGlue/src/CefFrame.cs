@@ -10,7 +10,9 @@ namespace Xilium.CefGlue
             // The stand-in has no script engine.
         }
 
-        /// <summary>The stand-in loads no page; it only takes the new address.</summary>
+        /// <summary>
+        /// The stand-in loads no page; it only takes the new address.
+        /// </summary>
         public void LoadUrl(string url) => Url = url;
     }
 }

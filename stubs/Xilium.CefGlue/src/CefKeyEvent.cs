@@ -5,7 +5,9 @@ namespace Xilium.CefGlue
     {
         public CefKeyEventType EventType { get; set; }
         public CefEventFlags Modifiers { get; set; }
-        /// <summary>The Windows virtual-key code.</summary>
+        /// <summary>
+        /// The Windows virtual-key code.
+        /// </summary>
         public int WindowsKeyCode { get; set; }
     }
 }

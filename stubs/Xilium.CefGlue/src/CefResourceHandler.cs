@@ -8,10 +8,15 @@ namespace Xilium.CefGlue
     {
         private const int ReadBufferSize = 64 * 1024;
 
-        /// <summary>Starts handling the request; call callback.Continue() when the response headers are ready. False cancels the request.</summary>
+        /// <summary>
+        /// Starts handling the request; call callback.Continue() when the response headers are
+        /// ready. False cancels the request.
+        /// </summary>
         protected abstract bool ProcessRequest(CefRequest request, CefCallback callback);
 
-        /// <summary>Fills in the response; responseLength is -1 when unknown.</summary>
+        /// <summary>
+        /// Fills in the response; responseLength is -1 when unknown.
+        /// </summary>
         protected abstract void GetResponseHeaders(CefResponse response, out long responseLength, out string redirectUrl);
 
         /// <summary>

@@ -28,7 +28,10 @@ namespace Lorvino.Tests.Account
         private readonly Authenticator authenticator = new Authenticator();
         private readonly IStructuredLogging logging = new StructuredLogging(new SignInTests.Fakes());
 
-        /// <summary>Shown with fewer than 30 days left, for a licence that does not renew or a trial that is not single-user.</summary>
+        /// <summary>
+        /// Shown with fewer than 30 days left, for a licence that does not renew or a trial that is
+        /// not single-user.
+        /// </summary>
         [Theory]
         [InlineData(30, false, false, false, false)]
         [InlineData(29, false, false, false, true)]

@@ -183,7 +183,10 @@ namespace Lorvino.Tests.Account
             Assert.False(shell.IsMainShellClosable());
         }
 
-        /// <summary>Builds the expired-licence dialog as the program's factory does; it stays open, without a window, until it is closed.</summary>
+        /// <summary>
+        /// Builds the expired-licence dialog as the program's factory does; it stays open, without
+        /// a window, until it is closed.
+        /// </summary>
         private class Displayer : PitchDialogDisplayer
         {
             private readonly ViewModelFakes texts;
@@ -219,7 +222,9 @@ namespace Lorvino.Tests.Account
             }
         }
 
-        /// <summary>An update source with one newer release, whose download does not end.</summary>
+        /// <summary>
+        /// An update source with one newer release, whose download does not end.
+        /// </summary>
         private class Releases : ISquirrelUpdateManagerFactory, IUpdateManager
         {
             public string ReleaseNotesUrl => null;

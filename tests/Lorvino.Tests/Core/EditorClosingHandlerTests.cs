@@ -84,7 +84,9 @@ namespace Lorvino.Tests.Core
             public override EditorDisplayState LorvinoLoadingDisplayState => EditorDisplayState.Unknown;
             public override bool IsStartedInPresentMode => false;
 
-            /// <summary>Stands in for the window: it closes when CanClose agrees.</summary>
+            /// <summary>
+            /// Stands in for the window: it closes when CanClose agrees.
+            /// </summary>
             public override void TryClose() => CanClose(canClose => Closed += canClose ? 1 : 0);
         }
 

@@ -269,7 +269,9 @@ namespace Lorvino.Tests.Editor
             return new EditorWindow(handler, descriptor);
         }
 
-        /// <summary>The editor page's side of the calls.</summary>
+        /// <summary>
+        /// The editor page's side of the calls.
+        /// </summary>
         private class EditorWindow
         {
             private readonly IJsResourceHandler handler;
@@ -330,7 +332,9 @@ namespace Lorvino.Tests.Editor
                 (PitchDropDownHelpMenu) FormatterServices.GetUninitializedObject(typeof(PitchDropDownHelpMenu));
         }
 
-        /// <summary>The home list, opener and window handling around a new presentation.</summary>
+        /// <summary>
+        /// The home list, opener and window handling around a new presentation.
+        /// </summary>
         private class Shell : IPitchLorvinoOpener, ILorvinoListViewModel, IPitchViewManager, ISyncedLorvinoCountDisplayer
         {
             public event PropertyChangedEventHandler PropertyChanged;

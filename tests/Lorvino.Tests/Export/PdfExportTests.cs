@@ -32,7 +32,10 @@ using Xunit;
 
 namespace Lorvino.Tests.Export
 {
-    /// <summary>The PDF export window's view model with the editor it opens; the editor's calls come through the PDF provider.</summary>
+    /// <summary>
+    /// The PDF export window's view model with the editor it opens; the editor's calls come through
+    /// the PDF provider.
+    /// </summary>
     public class PdfExportTests
     {
         [Fact]

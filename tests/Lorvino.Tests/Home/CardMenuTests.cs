@@ -189,7 +189,9 @@ namespace Lorvino.Tests.Home
             return lorvino;
         }
 
-        /// <summary>The card the home list shows for a new presentation.</summary>
+        /// <summary>
+        /// The card the home list shows for a new presentation.
+        /// </summary>
         private async Task<PitchLorvinoCardViewModel> CreateCardAsync(string xml)
         {
             var lorvino = await CreateLorvinoAsync(xml);
@@ -212,7 +214,10 @@ namespace Lorvino.Tests.Home
             Assert.True(condition());
         }
 
-        /// <summary>The program's dialog displayer; each dialog it shows is noted and gets the user's answer.</summary>
+        /// <summary>
+        /// The program's dialog displayer; each dialog it shows is noted and gets the user's
+        /// answer.
+        /// </summary>
         private class UserDialogs : PitchDialogDisplayer
         {
             public UserDialogs(ITranslationManager translations, ILocalizationManager localization, IPitchViewModelFactory factory,

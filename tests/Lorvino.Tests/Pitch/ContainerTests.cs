@@ -53,7 +53,9 @@ namespace Lorvino.Tests.Pitch
     /// </summary>
     public class ContainerTests
     {
-        /// <summary>The window manager and the application object, which are WPF objects.</summary>
+        /// <summary>
+        /// The window manager and the application object, which are WPF objects.
+        /// </summary>
         private static readonly Type[] WpfServices = { typeof(IPitchLorvinoWindowManager), typeof(ILorvinoWindowManager), typeof(IWindowManager), typeof(IPitchApplication) };
 
         static ContainerTests()
@@ -161,7 +163,9 @@ namespace Lorvino.Tests.Pitch
                 .Singleton<IFontUpdater, PitchFontUpdater>();
         }
 
-        /// <summary>Mono fails to load a type that names a WPF type, or the WPF assembly itself.</summary>
+        /// <summary>
+        /// Mono fails to load a type that names a WPF type, or the WPF assembly itself.
+        /// </summary>
         private static bool IsWpf(Exception e) => e.GetBaseException() is TypeLoadException || e.GetBaseException().Message.Contains("PresentationFramework");
 
         private class NoChildWindows : IChildWindowStatusMonitor

@@ -18,7 +18,10 @@ using Xunit;
 
 namespace Lorvino.Tests.Pitch
 {
-    /// <summary>Program.Main's pieces: the switches, the single instance, the lorvino: scheme, crash reports.</summary>
+    /// <summary>
+    /// Program.Main's pieces: the switches, the single instance, the lorvino: scheme, crash
+    /// reports.
+    /// </summary>
     public class StartupTests
     {
         [Fact]

@@ -26,7 +26,9 @@ namespace Lorvino.Tests.Presenting
 
         public T Object => (T)GetTransparentProxy();
 
-        /// <summary>It may also be cast to other interfaces, which it answers the same way.</summary>
+        /// <summary>
+        /// It may also be cast to other interfaces, which it answers the same way.
+        /// </summary>
         public string TypeName { get; set; } = typeof(T).FullName;
 
         public bool CanCastTo(Type fromType, object o) => fromType.IsInterface;

@@ -22,7 +22,9 @@ namespace Lorvino.Tests.Presenting
 {
     public class LivePresentingTests
     {
-        /// <summary>The account of a user signed in at the backend stand-in, whose licence is refused.</summary>
+        /// <summary>
+        /// The account of a user signed in at the backend stand-in, whose licence is refused.
+        /// </summary>
         private static async Task<UserAccount> SignInAsync(BackendServer server)
         {
             var tokens = new ServiceTokenStore();

@@ -12,7 +12,9 @@ namespace Lorvino.Tests.Presenting
 {
     public class PresenterViewTests
     {
-        /// <summary>The presenter window's request handler, as its browser asks it for each request.</summary>
+        /// <summary>
+        /// The presenter window's request handler, as its browser asks it for each request.
+        /// </summary>
         private class Browser : PresenterViewRequestHandler
         {
             public Browser(IFileManager files)

@@ -248,7 +248,9 @@ namespace Lorvino.Tests.Sharing
             tokens.CsrfToken = session.CsrfToken;
         }
 
-        /// <summary>The program's dialog displayer; each dialog it shows gets the next answer of the user.</summary>
+        /// <summary>
+        /// The program's dialog displayer; each dialog it shows gets the next answer of the user.
+        /// </summary>
         private class UserDisplayer : PitchDialogDisplayer
         {
             public UserDisplayer(Host host, IPitchViewModelFactory factory, IShareLoggingHelper shareLogging, IStructuredLogging logging, IFluentMessageBoxFactory boxes)
@@ -260,7 +262,9 @@ namespace Lorvino.Tests.Sharing
 
             public Exception Failure { get; private set; }
 
-            /// <summary>As a modal window, returns once the user has answered.</summary>
+            /// <summary>
+            /// As a modal window, returns once the user has answered.
+            /// </summary>
             protected override void ShowModal(object viewModel, WindowId parentWindowId)
             {
                 var answer = Answers.Dequeue();
@@ -276,7 +280,10 @@ namespace Lorvino.Tests.Sharing
             }
         }
 
-        /// <summary>The list of the share dialog; WPF's dispatcher does not run here, so rows due to go are only noted.</summary>
+        /// <summary>
+        /// The list of the share dialog; WPF's dispatcher does not run here, so rows due to go are
+        /// only noted.
+        /// </summary>
         private class Collaborators : PitchCollaboratorListViewModel
         {
             public Collaborators(IPitchShareService shareService, IConnectionHealthChecker connectionHealthChecker, IChildWindowStatusMonitor childWindows,

@@ -34,7 +34,10 @@ using Lorvino.Tests.Core;
 
 namespace Lorvino.Tests.Sync
 {
-    /// <summary>The machine, with the follow-up of failed uploads that OpenLorvinoAsync starts (its view manager needs WPF).</summary>
+    /// <summary>
+    /// The machine, with the follow-up of failed uploads that OpenLorvinoAsync starts (its view
+    /// manager needs WPF).
+    /// </summary>
     internal class SyncMachine : PitchEditorStateMachine
     {
         public SyncMachine(PitchInitialEditorStateLookup lookup, ISyncManager syncManager, PitchSyncCommandFactory factory,
@@ -63,7 +66,10 @@ namespace Lorvino.Tests.Sync
         }
     }
 
-    /// <summary>The dialogs the sync shows, answered as a user would: "make a copy", and "close" after a failure.</summary>
+    /// <summary>
+    /// The dialogs the sync shows, answered as a user would: "make a copy", and "close" after a
+    /// failure.
+    /// </summary>
     internal class SyncDialogs : IPitchDialogDisplayer
     {
         private static Exception No => new NotSupportedException();

@@ -246,7 +246,9 @@ namespace Lorvino.Tests.Sync
             return oid;
         }
 
-        /// <summary>The result of the next sync of the presentation that <paramref name="start"/> sets off.</summary>
+        /// <summary>
+        /// The result of the next sync of the presentation that <paramref name="start"/> sets off.
+        /// </summary>
         private static async Task<SyncResult> SyncAsync(LorvinoDescriptor lorvinoDescriptor, Func<Task> start)
         {
             var next = lorvinoDescriptor.LorvinoState.SyncEvents.FirstAsync().Timeout(TimeSpan.FromSeconds(30)).ToTask();

@@ -29,7 +29,10 @@ using Xunit;
 
 namespace Lorvino.Tests.Templates
 {
-    /// <summary>The organisation's template sync against the backend stand-in, as the template dialog starts it.</summary>
+    /// <summary>
+    /// The organisation's template sync against the backend stand-in, as the template dialog starts
+    /// it.
+    /// </summary>
     public class TemplateSyncTests : IDisposable
     {
         private readonly Fakes fakes = new Fakes();

@@ -8,7 +8,7 @@ namespace JalleRio.Windows.Common.Services.Interfaces
     public interface IUserSettingsService
     {
         /// <summary>
-        /// The settings document as JSON (<c>{"boolean_settings": {...}, ...}</c>); null when it
+        /// The settings document as JSON ({"boolean_settings": {...}, ...}); null when it
         /// could not be fetched.
         /// </summary>
         Task<string> GetUserSettingsAsync();

@@ -10,10 +10,14 @@ namespace JalleRio.Windows.Common.Interfaces
     /// </summary>
     public interface IFolderStore
     {
-        /// <summary>Puts the online presentation into the folder it was assigned to, if any.</summary>
+        /// <summary>
+        /// Puts the online presentation into the folder it was assigned to, if any.
+        /// </summary>
         Task AddLorvinoToFolderIfAssignedAsync(LorvinoDescriptor lorvinoDescriptor, CancellationToken cancellationToken);
 
-        /// <summary>Whether the presentation was created in or added to the folder.</summary>
+        /// <summary>
+        /// Whether the presentation was created in or added to the folder.
+        /// </summary>
         bool IsLorvinoInFolder(LorvinoDescriptor lorvinoDescriptor, string fid);
 
         /// <summary>

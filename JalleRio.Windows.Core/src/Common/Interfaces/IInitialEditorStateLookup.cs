@@ -6,7 +6,9 @@ namespace JalleRio.Windows.Common.Interfaces
 {
     public interface IInitialEditorStateLookup
     {
-        /// <summary>The state an editor window opened with these arguments starts in.</summary>
+        /// <summary>
+        /// The state an editor window opened with these arguments starts in.
+        /// </summary>
         Task<EditorDisplayState> GetInitialEditorStateAsync(OpenLorvinoArgs args);
     }
 }

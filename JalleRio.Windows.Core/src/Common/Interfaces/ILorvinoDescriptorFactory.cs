@@ -5,7 +5,9 @@ namespace JalleRio.Windows.Common.Interfaces
 {
     public interface ILorvinoDescriptorFactory
     {
-        /// <summary>A descriptor of a new presentation that exists only locally.</summary>
+        /// <summary>
+        /// A descriptor of a new presentation that exists only locally.
+        /// </summary>
         LorvinoDescriptor CreateLocal(Lid lid);
     }
 }

@@ -5,7 +5,9 @@ namespace JalleRio.Windows.Core.Interfaces.IO
 {
     public interface IPdfFileExporter : IFunctionality, ILoggingFunctionality
     {
-        /// <summary>Opens the PDF export window of the presentation.</summary>
+        /// <summary>
+        /// Opens the PDF export window of the presentation.
+        /// </summary>
         void ExportToPdf(LorvinoDescriptor lorvinoDescriptor);
     }
 }

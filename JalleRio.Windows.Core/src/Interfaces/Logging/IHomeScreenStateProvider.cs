@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Logging
 {
-    /// <summary>The home screen's state as logged (only injected by the first commit).</summary>
+    /// <summary>
+    /// The home screen's state as logged (only injected by the first commit).
+    /// </summary>
     public interface IHomeScreenStateProvider
     {
     }

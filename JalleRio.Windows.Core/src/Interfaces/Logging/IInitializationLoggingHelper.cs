@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Logging
 {
-    /// <summary>Logs start-up steps (only injected by the first commit).</summary>
+    /// <summary>
+    /// Logs start-up steps (only injected by the first commit).
+    /// </summary>
     public interface IInitializationLoggingHelper
     {
     }

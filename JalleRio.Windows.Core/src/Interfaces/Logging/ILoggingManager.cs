@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Logging
 {
-    /// <summary>Sets up and closes the program's logging (only injected by the first commit).</summary>
+    /// <summary>
+    /// Sets up and closes the program's logging (only injected by the first commit).
+    /// </summary>
     public interface ILoggingManager
     {
     }

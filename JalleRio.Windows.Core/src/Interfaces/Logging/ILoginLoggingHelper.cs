@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Logging
 {
-    /// <summary>Logs sign-in events (only injected by the first commit).</summary>
+    /// <summary>
+    /// Logs sign-in events (only injected by the first commit).
+    /// </summary>
     public interface ILoginLoggingHelper
     {
     }

@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Logging
 {
-    /// <summary>Logs the use of the filter list (only injected by the first commit).</summary>
+    /// <summary>
+    /// Logs the use of the filter list (only injected by the first commit).
+    /// </summary>
     public interface ILorvinoFilterListLoggingHelper
     {
     }

@@ -5,7 +5,9 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
     public interface ILorvinoCopier
     {
-        /// <summary>Makes a local copy of the presentation and returns the copy's descriptor.</summary>
+        /// <summary>
+        /// Makes a local copy of the presentation and returns the copy's descriptor.
+        /// </summary>
         Task<LorvinoDescriptor> MakeACopyAsync(LorvinoDescriptor lorvinoDescriptor);
     }
 }

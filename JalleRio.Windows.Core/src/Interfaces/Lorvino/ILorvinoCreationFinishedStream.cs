@@ -6,7 +6,9 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
     public interface ILorvinoCreationFinishedStream
     {
-        /// <summary>Emits once the new presentation has been created.</summary>
+        /// <summary>
+        /// Emits once the new presentation has been created.
+        /// </summary>
         IObservable<Unit> GetCreationFinishedStream(LorvinoDescriptor lorvinoDescriptor);
     }
 }

@@ -11,7 +11,9 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     {
         bool IsLorvinoVisible(LorvinoDescriptor lorvinoDescriptor, LorvinoFilter filter);
 
-        /// <summary>The presentation with the given online id, or null.</summary>
+        /// <summary>
+        /// The presentation with the given online id, or null.
+        /// </summary>
         LorvinoDescriptor GetLorvinoDescriptorByOid(Oid oid);
 
         IEnumerable<LorvinoDescriptor> FindLorvinoDescriptorsByTitleStartWith(string titleStart);

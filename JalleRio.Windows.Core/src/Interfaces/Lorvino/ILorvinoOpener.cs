@@ -4,7 +4,9 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
     public interface ILorvinoOpener
     {
-        /// <summary>Opens the presentation in an editor window.</summary>
+        /// <summary>
+        /// Opens the presentation in an editor window.
+        /// </summary>
         void OpenLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor);
     }
 }

@@ -10,13 +10,19 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     /// </summary>
     public interface ILorvinoStore
     {
-        /// <summary>The descriptors loaded or added so far.</summary>
+        /// <summary>
+        /// The descriptors loaded or added so far.
+        /// </summary>
         IReadOnlyList<LorvinoDescriptor> LorvinoDescriptors { get; }
 
-        /// <summary>Reads the descriptors of every stored presentation.</summary>
+        /// <summary>
+        /// Reads the descriptors of every stored presentation.
+        /// </summary>
         Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync();
 
-        /// <summary>Creates, stores and returns the descriptor of a new empty local presentation.</summary>
+        /// <summary>
+        /// Creates, stores and returns the descriptor of a new empty local presentation.
+        /// </summary>
         Task<LorvinoDescriptor> CreateNewLocalLorvino();
 
         Task<bool> SaveLorvinoDescriptorAsync(LorvinoDescriptor lorvinoDescriptor);
@@ -32,10 +38,14 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
         /// </summary>
         Task<bool> CopyLorvinoFilesAsync(Lid sourceLid, Lid targetLid);
 
-        /// <summary>Forgets the presentation and deletes its files.</summary>
+        /// <summary>
+        /// Forgets the presentation and deletes its files.
+        /// </summary>
         Task<bool> DeleteLorvinoAsync(Lid lid);
 
-        /// <summary>Returns the XML with the online properties of the uploaded media written in.</summary>
+        /// <summary>
+        /// Returns the XML with the online properties of the uploaded media written in.
+        /// </summary>
         string UpdateLorvinoXmlWithUploadedMediaEntities(string lorvinoXml, IDictionary<string, UploadMediaEntity> mediaEntities);
     }
 }

@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
-    /// <summary>Loads the thumbnails of presentation cards (only injected by the first commit).</summary>
+    /// <summary>
+    /// Loads the thumbnails of presentation cards (only injected by the first commit).
+    /// </summary>
     public interface ILorvinoThumbnailLoader
     {
     }

@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
-    /// <summary>Processes presentation XML (only registered by the first commit).</summary>
+    /// <summary>
+    /// Processes presentation XML (only registered by the first commit).
+    /// </summary>
     public interface ILorvinoXmlProcessor
     {
     }

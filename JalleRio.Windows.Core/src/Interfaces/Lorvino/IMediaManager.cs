@@ -13,7 +13,9 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
 
         bool IsLocalUrl(string url);
 
-        /// <summary>The URL in the one form the media library keys its entries by.</summary>
+        /// <summary>
+        /// The URL in the one form the media library keys its entries by.
+        /// </summary>
         string CreateUnifiedMediaUrl(string url);
 
         Task<MediaDownloadResult> DownloadMediaAsync(Lid lid, MediaEntity mediaEntity);

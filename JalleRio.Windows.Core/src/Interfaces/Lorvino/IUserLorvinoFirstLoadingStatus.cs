@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Lorvino
 {
-    /// <summary>Whether the user's presentations were loaded once (only injected by the first commit).</summary>
+    /// <summary>
+    /// Whether the user's presentations were loaded once (only injected by the first commit).
+    /// </summary>
     public interface IUserLorvinoFirstLoadingStatus
     {
     }

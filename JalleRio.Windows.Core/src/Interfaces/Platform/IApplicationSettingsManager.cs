@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>The program's settings file (only registered by the first commit).</summary>
+    /// <summary>
+    /// The program's settings file (only registered by the first commit).
+    /// </summary>
     public interface IApplicationSettingsManager
     {
     }

@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>The backend's anti-forgery token, for the requests the program's pages send.</summary>
+    /// <summary>
+    /// The backend's anti-forgery token, for the requests the program's pages send.
+    /// </summary>
     public interface ICsrfTokenProvider
     {
         /// <summary>

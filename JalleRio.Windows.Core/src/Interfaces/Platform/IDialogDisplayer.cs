@@ -21,7 +21,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
 
         bool IsDialogOpened { get; }
 
-        /// <summary>A message box; configure it with the With… calls, then await it for the answer.</summary>
+        /// <summary>
+        /// A message box; configure it with the With… calls, then await it for the answer.
+        /// </summary>
         IFluentMessageBox ShowMessageStripeAsync(I18nString message, I18nString title);
 
         void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid);

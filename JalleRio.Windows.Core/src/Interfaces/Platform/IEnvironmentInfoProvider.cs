@@ -4,7 +4,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     {
         bool IsWindows10CreatorsOrHigher { get; }
 
-        /// <summary>The program's version, e.g. "1.2.3".</summary>
+        /// <summary>
+        /// The program's version, e.g. "1.2.3".
+        /// </summary>
         string AppVersion { get; }
     }
 }

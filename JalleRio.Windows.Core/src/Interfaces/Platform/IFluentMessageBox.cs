@@ -22,7 +22,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
 
         IFluentMessageBox WithCancelButton(I18nString text);
 
-        /// <summary>Adds a cancel button with the standard text.</summary>
+        /// <summary>
+        /// Adds a cancel button with the standard text.
+        /// </summary>
         IFluentMessageBox WithCancelButton(I18n i18n);
 
         TaskAwaiter<MessageBoxResult> GetAwaiter();

@@ -4,10 +4,14 @@ using JalleRio.Windows.Services.Fluent;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>Builds the backend's HTTP requests.</summary>
+    /// <summary>
+    /// Builds the backend's HTTP requests.
+    /// </summary>
     public interface IFluentRequestFactory
     {
-        /// <summary>The backend's base URL, read from the program's BackendBaseUrl setting.</summary>
+        /// <summary>
+        /// The backend's base URL, read from the program's BackendBaseUrl setting.
+        /// </summary>
         Uri BaseUrl { get; }
 
         /// <summary>

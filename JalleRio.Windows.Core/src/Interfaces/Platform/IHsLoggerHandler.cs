@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>Handles the logger's output (only injected by the first commit).</summary>
+    /// <summary>
+    /// Handles the logger's output (only injected by the first commit).
+    /// </summary>
     public interface IHsLoggerHandler
     {
     }

@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>Resources kept next to the program.</summary>
+    /// <summary>
+    /// Resources kept next to the program.
+    /// </summary>
     public interface ILocalResourceManager
     {
         /// <summary>

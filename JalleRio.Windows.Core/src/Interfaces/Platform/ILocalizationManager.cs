@@ -8,7 +8,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     /// </summary>
     public interface ILocalizationManager
     {
-        /// <summary>Emits the new culture each time the user interface language changes.</summary>
+        /// <summary>
+        /// Emits the new culture each time the user interface language changes.
+        /// </summary>
         IObservable<CultureInfo> CultureChanged { get; }
 
         CultureInfo CurrentUICulture { get; }

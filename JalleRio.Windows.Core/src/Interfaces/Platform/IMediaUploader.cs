@@ -1,6 +1,8 @@
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
-    /// <summary>Uploads the media of presentations (only injected by the first commit).</summary>
+    /// <summary>
+    /// Uploads the media of presentations (only injected by the first commit).
+    /// </summary>
     public interface IMediaUploader
     {
     }

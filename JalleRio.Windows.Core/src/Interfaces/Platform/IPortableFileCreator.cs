@@ -9,7 +9,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
 {
     public interface IPortableFileCreator
     {
-        /// <summary>Converts the presentation to the form the portable player can show.</summary>
+        /// <summary>
+        /// Converts the presentation to the form the portable player can show.
+        /// </summary>
         Task<ConvertToPortableCompatibleResult> ConvertToPortableCompatibleResult(LorvinoDescriptor lorvinoDescriptor, CancellationToken cancellationToken, IObserver<double> progressObserver);
 
         /// <summary>

@@ -5,7 +5,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     /// </summary>
     public interface IPreferencesStorage
     {
-        /// <summary>The stored value; converts to the stored text, or to bool (false when missing).</summary>
+        /// <summary>
+        /// The stored value; converts to the stored text, or to bool (false when missing).
+        /// </summary>
         SecureValue GetSecureValue(string key);
 
         bool GetSecureValue(string key, bool defaultValue);

@@ -7,7 +7,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     /// </summary>
     public interface ITranslationManager
     {
-        /// <summary>The text in the current user interface language.</summary>
+        /// <summary>
+        /// The text in the current user interface language.
+        /// </summary>
         string GetTranslation(string key);
 
         string GetTranslation(string key, CultureInfo cultureInfo);

@@ -15,13 +15,19 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
 
         void CloseAllNonMainWindows();
 
-        /// <summary>The editor open for the presentation; null when it has none.</summary>
+        /// <summary>
+        /// The editor open for the presentation; null when it has none.
+        /// </summary>
         IEditorViewModel GetOpenedEditor(Lid lid);
 
-        /// <summary>Opens a new editor window for the presentation and returns its view model.</summary>
+        /// <summary>
+        /// Opens a new editor window for the presentation and returns its view model.
+        /// </summary>
         IEditorViewModel OpenLorvinoEditor(LorvinoDescriptor lorvinoDescriptor, LorvinoOpeningMode openingMode);
 
-        /// <summary>Asks where to save a file; null when the user cancelled.</summary>
+        /// <summary>
+        /// Asks where to save a file; null when the user cancelled.
+        /// </summary>
         string PromptUserFileSaveSelection(WindowId parentWindowId, string fileExtensionFilter, string defaultFileName);
     }
 }

@@ -5,7 +5,9 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
 {
     public interface ILorvinoDescriptorSyncManager
     {
-        /// <summary>Gives the online presentation the local presentation's title.</summary>
+        /// <summary>
+        /// Gives the online presentation the local presentation's title.
+        /// </summary>
         Task RenameRemoteLorvinoAsync(LorvinoDescriptor lorvinoDescriptor);
 
         /// <summary>

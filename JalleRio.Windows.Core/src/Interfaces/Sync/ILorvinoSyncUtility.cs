@@ -16,13 +16,19 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
         /// </summary>
         Task RunStepAsync(ISyncCommand command, Func<Task> step, bool isOptional = false);
 
-        /// <summary>Downloads the media to the local library, reporting the done ratio (0..1).</summary>
+        /// <summary>
+        /// Downloads the media to the local library, reporting the done ratio (0..1).
+        /// </summary>
         Task DownloadAllMediaAsync(ISyncCommand command, IEnumerable<MediaEntity> mediaEntities, Action<double> progress);
 
-        /// <summary>Downloads the fonts and media the presentation uses, reporting the done ratio (0..1).</summary>
+        /// <summary>
+        /// Downloads the fonts and media the presentation uses, reporting the done ratio (0..1).
+        /// </summary>
         Task DownloadLorvinoResourcesAsync(ISyncCommand command, PdomObject pdomObject, Action<double> progress);
 
-        /// <summary>The URLs among the media whose absence online does not fail a sync.</summary>
+        /// <summary>
+        /// The URLs among the media whose absence online does not fail a sync.
+        /// </summary>
         IEnumerable<string> GetOptionalMediaUrls(IEnumerable<MediaAsset> mediaAssetsWithOnlineUrl);
     }
 }

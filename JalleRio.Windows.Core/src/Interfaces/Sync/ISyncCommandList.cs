@@ -2,7 +2,9 @@ using JalleRio.Windows.Common.Models;
 
 namespace JalleRio.Windows.Core.Interfaces.Sync
 {
-    /// <summary>The queue of sync commands waiting to run.</summary>
+    /// <summary>
+    /// The queue of sync commands waiting to run.
+    /// </summary>
     public interface ISyncCommandList
     {
         /// <summary>

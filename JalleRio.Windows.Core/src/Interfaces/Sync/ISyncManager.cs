@@ -7,13 +7,19 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
     /// </summary>
     public interface ISyncManager
     {
-        /// <summary>Emits true when a synchronization starts and false when it ends.</summary>
+        /// <summary>
+        /// Emits true when a synchronization starts and false when it ends.
+        /// </summary>
         IObservable<bool> SyncStatusChanged { get; }
 
-        /// <summary>Runs the command before the queued ones.</summary>
+        /// <summary>
+        /// Runs the command before the queued ones.
+        /// </summary>
         void AddPriorityCommand(ISyncCommand command);
 
-        /// <summary>Starts a synchronization of all presentations.</summary>
+        /// <summary>
+        /// Starts a synchronization of all presentations.
+        /// </summary>
         void PerformSynchronization();
     }
 }

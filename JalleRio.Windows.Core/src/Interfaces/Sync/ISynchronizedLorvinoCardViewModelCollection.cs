@@ -15,15 +15,21 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
         ILorvinoStatusViewModelGetter<IExportStatusViewModel, Lid>,
         ILorvinoStatusViewModelGetter<IPresentationStatusViewModel, Oid>
     {
-        /// <summary>Adds the card at its place in the order; returns its index.</summary>
+        /// <summary>
+        /// Adds the card at its place in the order; returns its index.
+        /// </summary>
         int AddLorvinoCard(ILorvinoCardViewModel lorvinoCardViewModel);
 
         void InsertToBeginning(ILorvinoCardViewModel lorvinoCardViewModel);
 
-        /// <summary>True when the first card is ordered before the second.</summary>
+        /// <summary>
+        /// True when the first card is ordered before the second.
+        /// </summary>
         bool IsFirstLeftFromSecond(ILorvinoCardViewModel first, ILorvinoCardViewModel second);
 
-        /// <summary>Shows or hides the card as the current filter says.</summary>
+        /// <summary>
+        /// Shows or hides the card as the current filter says.
+        /// </summary>
         void UpdateLorvinoCardVisibility(ILorvinoCardViewModel lorvinoCardViewModel);
     }
 }

@@ -7,10 +7,14 @@ namespace JalleRio.Windows.Core.Interfaces.Threading
     /// </summary>
     public interface IThreadSafeAccess
     {
-        /// <summary>Tries to take the right to change the state; dispose to give it back.</summary>
+        /// <summary>
+        /// Tries to take the right to change the state; dispose to give it back.
+        /// </summary>
         IExclusiveAccess RequestStateChange();
 
-        /// <summary>Forbids changes until disposed.</summary>
+        /// <summary>
+        /// Forbids changes until disposed.
+        /// </summary>
         IDisposable ProhibitStateChange();
     }
 }

@@ -7,7 +7,7 @@ using JalleRio.Windows.Core.Interfaces.Platform;
 namespace JalleRio.Windows.Services.Fluent
 {
     /// <summary>
-    /// Builds the backend's requests against the base URL of the program's <c>BackendBaseUrl</c>
+    /// Builds the backend's requests against the base URL of the program's BackendBaseUrl
     /// setting; the requests carry the signed-in user's tokens from the service token store.
     /// </summary>
     public class FluentRequestFactory : IFluentRequestFactory
@@ -18,7 +18,7 @@ namespace JalleRio.Windows.Services.Fluent
 
         private readonly IServiceTokenStore serviceTokenStore;
 
-        /// <param name="settings">The program's settings, which hold the <c>BackendBaseUrl</c> setting.</param>
+        /// <param name="settings">The program's settings, which hold the BackendBaseUrl setting.</param>
         public FluentRequestFactory(IServiceTokenStore serviceTokenStore, ApplicationSettingsBase settings)
             : this(serviceTokenStore, settings?[BaseUrlSettingName] as string
                                       ?? throw new InvalidOperationException($"The program has no {BaseUrlSettingName} setting."))
@@ -41,7 +41,7 @@ namespace JalleRio.Windows.Services.Fluent
         /// <summary>
         /// A path is taken relative to the base URL. An absolute http(s) address on another host is
         /// moved onto the base URL with its host as the first path segment
-        /// (<c>https://lorvino.example/api/x?y</c> becomes <c>{base}lorvino.example/api/x?y</c>), so
+        /// (https://lorvino.example/api/x?y becomes {base}lorvino.example/api/x?y), so
         /// every request reaches the backend the setting names.
         /// </summary>
         public Uri ToBackendUrl(string pathOrUrl)

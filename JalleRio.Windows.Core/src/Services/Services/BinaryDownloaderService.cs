@@ -92,7 +92,9 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true ? response.Body : null;
         }
 
-        /// <summary>An S3 ETag: the quoted MD5 of the file (single-part upload).</summary>
+        /// <summary>
+        /// An S3 ETag: the quoted MD5 of the file (single-part upload).
+        /// </summary>
         private static string ComputeETag(string path)
         {
             using (var md5 = MD5.Create())

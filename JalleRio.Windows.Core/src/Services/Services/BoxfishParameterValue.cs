@@ -15,10 +15,14 @@ namespace JalleRio.Windows.Services.Services
 
         public string Name { get; }
 
-        /// <summary>The editor's value converted to the parameter's type; else the parameter's default.</summary>
+        /// <summary>
+        /// The editor's value converted to the parameter's type; else the parameter's default.
+        /// </summary>
         public object NativeValue { get; }
 
-        /// <summary>The editor sent a value for the parameter.</summary>
+        /// <summary>
+        /// The editor sent a value for the parameter.
+        /// </summary>
         public bool HasBoxfishSideValue { get; }
 
         public bool IsNativeMethodParameterWithDefaultValue { get; }

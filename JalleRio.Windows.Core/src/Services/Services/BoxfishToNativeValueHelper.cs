@@ -70,7 +70,9 @@ namespace JalleRio.Windows.Services.Services
             return new BoxfishParameterValue(parameter.Name, parameter.HasDefaultValue ? parameter.DefaultValue : null, false, parameter.HasDefaultValue);
         }
 
-        /// <summary>Calls the method, passing on the exception it throws rather than a wrapper.</summary>
+        /// <summary>
+        /// Calls the method, passing on the exception it throws rather than a wrapper.
+        /// </summary>
         private static object Invoke(MethodInfo method, object target, string argument)
         {
             try

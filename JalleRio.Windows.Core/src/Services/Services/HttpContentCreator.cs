@@ -26,7 +26,7 @@ namespace JalleRio.Windows.Services.Services
         }
 
         /// <summary>
-        /// <c>name=value&amp;…</c>, each part URL-encoded. Unlike FormUrlEncodedContent on .NET
+        /// name=value&amp;…, each part URL-encoded. Unlike FormUrlEncodedContent on .NET
         /// Framework it takes values of any length (preview images run to megabytes).
         /// </summary>
         public static byte[] Encode(IEnumerable<KeyValuePair<string, string>> values)

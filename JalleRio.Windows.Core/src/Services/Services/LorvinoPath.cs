@@ -13,7 +13,9 @@ namespace JalleRio.Windows.Services.Services
             return Uri.EscapeDataString(id?.Value ?? string.Empty);
         }
 
-        /// <summary><c>api/lorvinos/{oid}/{part}</c>.</summary>
+        /// <summary>
+        /// api/lorvinos/{oid}/{part}.
+        /// </summary>
         public static string Of(Oid oid, string part)
         {
             return "api/lorvinos/" + Escape(oid) + "/" + part;

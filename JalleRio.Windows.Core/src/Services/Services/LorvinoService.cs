@@ -64,7 +64,9 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true;
         }
 
-        /// <summary>The backend's name of a level; null (the backend's default) for one it does not know.</summary>
+        /// <summary>
+        /// The backend's name of a level; null (the backend's default) for one it does not know.
+        /// </summary>
         private static string ToPrivacy(DesktopPrivacyLevel privacyLevel)
         {
             switch (privacyLevel)

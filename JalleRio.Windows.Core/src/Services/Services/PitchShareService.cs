@@ -50,7 +50,9 @@ namespace JalleRio.Windows.Services.Services
             return response?.IsSuccess == true;
         }
 
-        /// <summary>The backend's answer; UnknownError when it gave none.</summary>
+        /// <summary>
+        /// The backend's answer; UnknownError when it gave none.
+        /// </summary>
         private async Task<AddPitchLorvinoCollaboratorResult> AddAsync(Oid oid, string email, string role)
         {
             var response = await requestFactory.Create(HttpMethod.Post, LorvinoPath.Of(oid, "collaborators"))

@@ -2,7 +2,9 @@ using JalleRio.Windows.Core.Interfaces.Logging;
 
 namespace JalleRio.Windows.Core.Utils.Logging
 {
-    /// <summary>No export event is logged through it.</summary>
+    /// <summary>
+    /// No export event is logged through it.
+    /// </summary>
     public class ExportLoggingHelper : IExportLoggingHelper
     {
     }

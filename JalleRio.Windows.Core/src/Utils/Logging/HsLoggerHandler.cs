@@ -2,7 +2,9 @@ using JalleRio.Windows.Core.Interfaces.Platform;
 
 namespace JalleRio.Windows.Core.Utils.Logging
 {
-    /// <summary>Holds no output of its own: its users only keep it and dispose it if disposable.</summary>
+    /// <summary>
+    /// Holds no output of its own: its users only keep it and dispose it if disposable.
+    /// </summary>
     public class HsLoggerHandler : IHsLoggerHandler
     {
     }

@@ -18,7 +18,9 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
     /// </summary>
     public abstract class LorvinoCopier : LoggingFunctionalityBase, ILorvinoCopier
     {
-        /// <summary>Translation of the copy's title; {0} is the original title.</summary>
+        /// <summary>
+        /// Translation of the copy's title; {0} is the original title.
+        /// </summary>
         public const string CopyTitleTranslationKey = "LorvinoCopyTitle";
 
         private readonly ILorvinoStore lorvinoStore;

@@ -30,7 +30,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             IAppDependentI18n appDependentI18n)
         {
             this.appDependentI18n = appDependentI18n;
-            selectedFilter = currentFilter = CreateSyncedPrezisFilter();
+            selectedFilter = currentFilter = CreateSyncedLorvinosFilter();
             selectedFilterName = appDependentI18n.SyncedPrezisFilterName;
         }
 
@@ -49,7 +49,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public virtual void ShowSyncedPrezis()
         {
-            ChangeFilter(CreateSyncedPrezisFilter(), appDependentI18n.SyncedPrezisFilterName);
+            ChangeFilter(CreateSyncedLorvinosFilter(), appDependentI18n.SyncedPrezisFilterName);
         }
 
         public virtual void ChangeFilter(LorvinoFilter filter, I18nString filterName)
@@ -113,7 +113,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             homeScreenState.Dispose();
         }
 
-        private static LorvinoFilter CreateSyncedPrezisFilter()
+        private static LorvinoFilter CreateSyncedLorvinosFilter()
         {
             return new LorvinoFilter { LorvinoListView = LorvinoListView.SyncedLorvinoList };
         }

@@ -13,11 +13,9 @@ namespace JalleRio.Windows.Core.Utils.Pdom
 {
     /// <summary>
     /// Reads and rewrites presentation XML. What it relies on, anywhere under the root element:
-    /// <list type="bullet">
-    /// <item><c>&lt;asset kind="image|video|pdf|external" id="online asset id" url="…"/&gt;</c>, a video
-    /// with <c>thumbnail="url"</c>, a PDF with <c>pages="1,3"</c> (1-based); any other kind is Unknown;</item>
-    /// <item><c>&lt;font file="name.woff"/&gt;</c> for each font file the presentation uses.</item>
-    /// </list>
+    /// each asset element, &lt;asset kind="image|video|pdf|external" id="online asset id" url="…"/&gt;,
+    /// a video with thumbnail="url", a PDF with pages="1,3" (1-based), any other kind being Unknown;
+    /// and a &lt;font file="name.woff"/&gt; for each font file the presentation uses.
     /// The content hash is the SHA-1 (lower-case hex) of the whole XML text, as the server keeps it.
     /// </summary>
     public class PdomServiceProvider : IPdomServiceProvider
@@ -79,7 +77,7 @@ namespace JalleRio.Windows.Core.Utils.Pdom
 
         /// <summary>
         /// Every image and video asset also names its file in the portable package
-        /// (<c>file="repo/&lt;media file name&gt;"</c>, where the portable file creator copies it);
+        /// (file="repo/&lt;media file name&gt;", where the portable file creator copies it);
         /// the online url stays, as the package's files are found through it. PDF pages are
         /// found by the player in the package's swf folder, external assets stay online.
         /// </summary>

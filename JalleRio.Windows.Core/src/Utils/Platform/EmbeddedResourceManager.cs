@@ -12,7 +12,9 @@ namespace JalleRio.Windows.Core.Utils.Platform
     {
         private readonly Assembly assembly = Assembly.GetEntryAssembly();
 
-        /// <summary>Null when the program has no such resource.</summary>
+        /// <summary>
+        /// Null when the program has no such resource.
+        /// </summary>
         public string ReadResourceFile(string resourcePath)
         {
             using (var stream = assembly?.GetManifestResourceStream(assembly.GetName().Name + "." + resourcePath))

@@ -5,7 +5,9 @@ using JalleRio.Windows.Core.Interfaces.Platform;
 
 namespace JalleRio.Windows.Core.Utils.Platform
 {
-    /// <summary>The SHA-1 of the text's UTF-8 bytes, as 40 lower-case hex digits.</summary>
+    /// <summary>
+    /// The SHA-1 of the text's UTF-8 bytes, as 40 lower-case hex digits.
+    /// </summary>
     public class HashProvider : IHashProvider
     {
         public string ComputeHash(string text)

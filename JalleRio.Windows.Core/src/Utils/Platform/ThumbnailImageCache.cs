@@ -41,7 +41,9 @@ namespace JalleRio.Windows.Core.Utils.Platform
             return path != null && fileManager.FileExists(path) ? path : null;
         }
 
-        /// <summary>Null when nobody is signed in.</summary>
+        /// <summary>
+        /// Null when nobody is signed in.
+        /// </summary>
         private string GetPath(Lid lid)
         {
             try

@@ -99,7 +99,9 @@ namespace JalleRio.Windows.Core.Utils.Threading
 
             public List<IDisposable> Disposables { get; } = new List<IDisposable>();
 
-            /// <summary>The source is not disposed: tokens taken from it stay usable (cancelled).</summary>
+            /// <summary>
+            /// The source is not disposed: tokens taken from it stay usable (cancelled).
+            /// </summary>
             public void End()
             {
                 Source.Cancel();

@@ -4,7 +4,9 @@ using JalleRio.Windows.Core.Interfaces.Threading;
 
 namespace JalleRio.Windows.Core.Utils.Threading
 {
-    /// <summary>An answer of <see cref="ThreadSafeAccess"/>; a granted right is given back once.</summary>
+    /// <summary>
+    /// An answer of <see cref="ThreadSafeAccess"/>; a granted right is given back once.
+    /// </summary>
     internal class ExclusiveAccess : IExclusiveAccess
     {
         private Action release;

@@ -12,7 +12,9 @@ namespace JalleRio.Windows.Desktop.Utils.Platform
     /// </summary>
     public class EnvironmentInfoProvider : IEnvironmentInfoProvider
     {
-        /// <summary>Windows 10 Creators Update (version 1703).</summary>
+        /// <summary>
+        /// Windows 10 Creators Update (version 1703).
+        /// </summary>
         public const int CreatorsUpdateBuild = 15063;
 
         private const string CurrentVersionKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";

@@ -19,7 +19,9 @@ namespace JalleRio.Windows.Desktop.Utils.Platform
         public const string PresentationViewAddress = "https://presentations.example/view/";
         public const string WorkshopAndTrainingAddress = "https://training.example/business/workshop/";
 
-        /// <summary>The address the other-product launcher answers by starting the core app.</summary>
+        /// <summary>
+        /// The address the other-product launcher answers by starting the core app.
+        /// </summary>
         public const string CoreAppDashboardAddress = "https://lorvino.com/dashboard/";
 
         private readonly IOtherProductLauncher otherProductLauncher;
@@ -53,12 +55,16 @@ namespace JalleRio.Windows.Desktop.Utils.Platform
 
         public bool TryNavigateToAnalyticsDetails(string linkId) => Open($"{WebSite}pitch/analytics/{Uri.EscapeDataString(linkId ?? string.Empty)}/");
 
-        /// <summary>The same address the link's card shows and copies.</summary>
+        /// <summary>
+        /// The same address the link's card shows and copies.
+        /// </summary>
         public bool TryNavigateToLink(string linkId) => Open($"{PresentationViewAddress}{linkId}/");
 
         public bool TryNavigateToAnalytics() => Open(WebSite + "pitch/analytics/");
 
-        /// <summary>Starts the installed core app, or opens its dashboard when it is not installed.</summary>
+        /// <summary>
+        /// Starts the installed core app, or opens its dashboard when it is not installed.
+        /// </summary>
         public bool TryNavigateToCoreApp()
         {
             if (otherProductLauncher == null)
