@@ -61,11 +61,17 @@ namespace JalleRio.Windows.Core.ViewModels
             subscriptions = new List<IDisposable>
             {
                 Filters.OnPropertyChanges(filters => filters.SelectedFilter).DistinctUntilChanged().Subscribe(HandleSelectedFilterChanged),
+                Filters.OnPropertyChanges(filters => filters.IsLoadingFolders).Subscribe(_ => NotifyOfPropertyChange(nameof(LoadingProgressForSidebar))),
                 lorvinoFilterProvider.FilterChanged.Subscribe(HandleFilterChanged)
             };
         }
 
         public ILorvinoFilterListViewModel Filters { get; }
+
+        /// <summary>
+        /// True while the sidebar's folders are loading; the view shows a progress meanwhile.
+        /// </summary>
+        public bool LoadingProgressForSidebar => Filters.IsLoadingFolders;
 
         /// <summary>
         /// The header above the page: what is listed, the search box and the sync status.

@@ -29,6 +29,7 @@ namespace JalleRio.Windows.Core.Models.Filter
         private readonly I18n i18n;
         private readonly IDisposable authenticationSubscription;
         private ILorvinoFilterViewModel selectedFilter;
+        private bool isLoadingFolders;
 
         protected LorvinoFilterListViewModel(
             IFolderStore folderStore,
@@ -81,6 +82,19 @@ namespace JalleRio.Windows.Core.Models.Filter
 
                 selectedFilter = value;
                 NotifyOfPropertyChange(nameof(SelectedFilter));
+            }
+        }
+
+        /// <summary>
+        /// True while the folders kept on this computer are being listed after sign-in.
+        /// </summary>
+        public bool IsLoadingFolders
+        {
+            get => isLoadingFolders;
+            private set
+            {
+                isLoadingFolders = value;
+                NotifyOfPropertyChange(nameof(IsLoadingFolders));
             }
         }
 
@@ -167,15 +181,23 @@ namespace JalleRio.Windows.Core.Models.Filter
 
         private async Task AddStoredFoldersAsync()
         {
-            foreach (var folder in await folderStore.LoadFoldersAsync())
+            IsLoadingFolders = true;
+            try
             {
-                if (!this.OfType<LorvinoFilterViewModelFolder>().Any(listed => listed.Fid == folder.Key))
+                foreach (var folder in await folderStore.LoadFoldersAsync())
                 {
-                    AddFolder(folder.Key, folder.Value, false);
+                    if (!this.OfType<LorvinoFilterViewModelFolder>().Any(listed => listed.Fid == folder.Key))
+                    {
+                        AddFolder(folder.Key, folder.Value, false);
+                    }
                 }
-            }
 
-            SortFilters();
+                SortFilters();
+            }
+            finally
+            {
+                IsLoadingFolders = false;
+            }
         }
 
         private void RemoveFolders()

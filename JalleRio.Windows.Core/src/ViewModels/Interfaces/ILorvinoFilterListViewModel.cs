@@ -8,5 +8,7 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     public interface ILorvinoFilterListViewModel : IObservableCollection<ILorvinoFilterViewModel>
     {
         ILorvinoFilterViewModel SelectedFilter { get; set; }
+
+        bool IsLoadingFolders { get; }
     }
 }
