@@ -176,6 +176,7 @@ namespace Lorvino.Pitch.ViewModels
                         return newLorvinoCreator.CreateNewLorvinoAsync();
                     })
                 {
+                    IsEnabled = connectionHealthChecker.IsOnline,
                     SeparatorPosition = PitchMenuItemSeparatorPosition.After
                 };
                 // Inserted at index 0 so the New item comes first among the additional File menu

@@ -123,7 +123,7 @@ namespace Lorvino.Pitch.ViewModels
                 dialogDisplayer.DialogRequested.ObserveOn(schedulerHelper.UIScheduler).Subscribe(_ => HandleDialogOpened()),
                 dialogDisplayer.DialogClosed.ObserveOn(schedulerHelper.UIScheduler).Subscribe(_ => HandleDialogClosed()),
                 
-                productCapabilities.IsLorvinoCreationEnabledChanged.Subscribe(lorvinoCreationEnabled => { newLorvinoMenuItem.Hidden = !lorvinoCreationEnabled; }),
+                productCapabilities.IsLorvinoCreationEnabledChanged.ObserveOn(schedulerHelper.UIScheduler).Subscribe(lorvinoCreationEnabled => { newLorvinoMenuItem.Hidden = !lorvinoCreationEnabled; UpdateMenuItemAvailability(); }),
                 
                 homeViewModel.OnPropertyChanges(x => x.IsWaitingForLogout).ObserveOn(schedulerHelper.UIScheduler).Subscribe(isLoggingOut => logoutCommand.Enabled = !isLoggingOut)
             };
@@ -207,13 +207,13 @@ namespace Lorvino.Pitch.ViewModels
         }
 
         /// <summary>
-        /// Every item is blocked while a modal dialog is open. Creating needs a connection, and
-        /// syncing also needs no sync already running. For example, online with a sync running and
-        /// no dialog gives new enabled and sync disabled.
+        /// Every item is blocked while a modal dialog is open. Creating needs a connection and the
+        /// New item shown (the licence allows it); syncing needs a connection and no sync running.
+        /// For example, online with a sync running and no dialog gives new enabled and sync disabled.
         /// </summary>
         private void UpdateMenuItemAvailability()
         {
-            newLorvinoCommand.Enabled = isOnline && !isModalDialogOpen;
+            newLorvinoCommand.Enabled = isOnline && !isModalDialogOpen && !newLorvinoMenuItem.Hidden;
             syncLorvinoMenuItem.Command.Enabled = isOnline && !isSyncInProgress && !isModalDialogOpen;
             logoutCommand.Enabled = !isModalDialogOpen;
             searchCommand.Enabled = !isModalDialogOpen;

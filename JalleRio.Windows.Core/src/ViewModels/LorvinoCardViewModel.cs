@@ -63,7 +63,10 @@ namespace JalleRio.Windows.Core.ViewModels
                     .Subscribe(_ => IsEditorOpened = false),
                 lorvinoDescriptor.LorvinoState.SyncStarted
                     .ObserveOn(schedulerHelper.UIScheduler)
-                    .Subscribe(_ => IsSyncing = true)
+                    .Subscribe(_ => IsSyncing = true),
+                lorvinoDescriptor.OnPropertyChanges(descriptor => descriptor.IsDownloaded)
+                    .ObserveOn(schedulerHelper.UIScheduler)
+                    .Subscribe(_ => NotifyOfDownloadStateChange())
             };
             syncEventSubscription = SubscribeToSyncEvents(schedulerHelper);
         }
@@ -183,6 +186,16 @@ namespace JalleRio.Windows.Core.ViewModels
             syncEventSubscription = null;
             subscriptions.DisposeAll();
             subscriptions.Clear();
+        }
+
+        /// <summary>
+        /// The actions that need the presentation on this computer.
+        /// </summary>
+        private void NotifyOfDownloadStateChange()
+        {
+            NotifyOfPropertyChange(nameof(CanExport));
+            NotifyOfPropertyChange(nameof(CanMakeACopy));
+            NotifyOfPropertyChange(nameof(IsExportableToPortable));
         }
 
         private bool IsEditorWindow(WindowId windowId)

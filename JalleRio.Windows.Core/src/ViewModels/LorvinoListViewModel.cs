@@ -86,10 +86,7 @@ namespace JalleRio.Windows.Core.ViewModels
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             await base.OnInitializeAsync(cancellationToken);
-            var descriptors = lorvinoStore.LorvinoDescriptors.Count > 0
-                ? lorvinoStore.LorvinoDescriptors
-                : await lorvinoStore.LoadLorvinoDescriptorsAsync();
-            AddCards(descriptors);
+            AddCards(await lorvinoStore.LoadLorvinoDescriptorsAsync());
 
             // The online list comes later; the stored cards are shown meanwhile.
             AddCards(await remoteLorvinoLoader.LoadAsync());

@@ -50,7 +50,7 @@ namespace Lorvino.Tests.Home
         private readonly Fakes fakes = new Fakes();
         private readonly FluentRequestFactory me;
         private readonly FluentRequestFactory other;
-        private readonly PitchLorvinoStore store;
+        private readonly HeldStore store;
         private readonly PitchLorvinoFilterProvider provider;
         private readonly PitchLorvinoFilterListViewModel filters;
         private readonly LorvinoListViewModel list;
@@ -69,8 +69,7 @@ namespace Lorvino.Tests.Home
             var paths = new Paths(root);
             var folders = new FolderStore(paths, new RobustFileManager());
             logging = new StructuredLogging(fakes);
-            store = new PitchLorvinoStore(fakes, new FileManager(), new SerializationHelper(), null, null, paths, null, logging, new KeyGenerator(),
-                new RobustFileManager(), null, new LorvinoDescriptorFactory(fakes));
+            store = new HeldStore(paths, fakes, logging);
             var descriptorFilter = new LorvinoDescriptorFilter(store, folders, fakes);
             provider = new PitchLorvinoFilterProvider(null, null, descriptorFilter, fakes);
             filters = new PitchLorvinoFilterListViewModel(folders, fakes, fakes, null, null, fakes, fakes, fakes);
@@ -125,6 +124,31 @@ namespace Lorvino.Tests.Home
             header.SearchText = "nothing like it";
             Assert.Empty(Titles(card => card.IsVisible));
             Assert.Equal("No presentations found", list.NoResultInAppMessageText);
+        }
+
+        [Fact]
+        public async Task HomeShownWhileTheSignInSyncLoadsTheStoreWaitsForThatLoadAndListsEveryStoredLorvino()
+        {
+            var earlier = new HeldStore(new Paths(root), fakes, logging);
+            for (var i = 0; i < 10; i++)
+            {
+                await earlier.CreateNewLocalLorvino();
+            }
+
+            // The sync's load is held after five presentations; the home screen is shown meanwhile.
+            store.HoldAfter = 5;
+            var syncLoad = store.LoadLorvinoDescriptorsAsync();
+            await WaitAsync(() => store.LorvinoDescriptors.Count == 5);
+            var shown = ((IActivate)home).ActivateAsync();
+            await Task.Delay(100);
+            Assert.Empty(list.LorvinoThumbnailItems);
+
+            store.Release.SetResult(true);
+            var loaded = await syncLoad;
+            await shown;
+            await WaitAsync(() => list.LorvinoThumbnailItems.Count == 10);
+            Assert.Equal(10, loaded.Count);
+            Assert.All(loaded, descriptor => Assert.Contains(list.LorvinoThumbnailItems, card => card.LorvinoDescriptor == descriptor));
         }
 
         [Fact]
@@ -266,6 +290,27 @@ namespace Lorvino.Tests.Home
             }
 
             Assert.True(condition());
+        }
+
+        /// <summary>
+        /// The Pitch store, whose load can be held before the presentations after the first few.
+        /// </summary>
+        private class HeldStore : PitchLorvinoStore
+        {
+            private int read;
+
+            public HeldStore(IUserStoragePathProvider paths, Fakes fakes, IStructuredLogging logging)
+                : base(fakes, new FileManager(), new SerializationHelper(), null, null, paths, null, logging, new KeyGenerator(),
+                    new RobustFileManager(), null, new LorvinoDescriptorFactory(fakes))
+            {
+            }
+
+            public int HoldAfter { get; set; } = int.MaxValue;
+
+            public TaskCompletionSource<bool> Release { get; } = new TaskCompletionSource<bool>();
+
+            public override Task BeforeLoadingLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor, string lorvinoFullPath) =>
+                ++read > HoldAfter ? Release.Task : base.BeforeLoadingLorvinoDescriptor(lorvinoDescriptor, lorvinoFullPath);
         }
 
         private class Paths : IUserStoragePathProvider

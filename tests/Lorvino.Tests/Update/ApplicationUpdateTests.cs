@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -8,8 +9,21 @@ using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Utils;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Platform;
+using JalleRio.Windows.Core.Utils.Threading;
+using JalleRio.Windows.Core.ViewModels;
+using JalleRio.Windows.Desktop.Interfaces;
+using JalleRio.Windows.Desktop.Utils.Platform;
 using JalleRio.Windows.Desktop.Utils.Update;
+using Lorvino.Pitch.Interfaces;
+using Lorvino.Pitch.Models;
+using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.Update;
+using Lorvino.Pitch.ViewModels;
+using Lorvino.Tests.Account;
+using Lorvino.Tests.Core;
+using Lorvino.Tests.Presenting;
 using Squirrel;
 using Xunit;
 
@@ -66,6 +80,46 @@ namespace Lorvino.Tests.Update
             }
         }
 
+        [Fact]
+        public async Task AFailedCheckStaysShownUntilItsOkThenCheckForUpdatesIsEnabledAgain()
+        {
+            // The release folder does not exist, so the check fails.
+            var texts = new ViewModelFakes();
+            var shown = new List<PitchUpdateProgressDialogViewModel>();
+            var factory = new Fake<IPitchViewModelFactory>().On(nameof(IPitchViewModelFactory.CreateUpdateProgressDialogViewModel), _ =>
+            {
+                shown.Add(new PitchUpdateProgressDialogViewModel(texts, texts, new EnvironmentInfoProvider(), new Fake<IPitchApplication>().Object));
+                return shown.Last();
+            });
+            var dialogs = new Dialogs(texts, factory.Object);
+            var fakes = new SignInTests.Fakes();
+            var updates = new PitchAutoUpdaterManager(new CancellationCoordinator(),
+                new PitchApplicationUpdater(new SquirrelUpdateManagerFactory(this, null), null, new FileManager(), this), dialogs,
+                new Fake<IPitchPreferencesDataStorage>().Object, fakes, null, fakes, this, null, null, null);
+            var settings = new Fake<ISettingsViewModel>().On("get_IsCheckForUpdatesEnabled", _ => true).Object;
+            var checkForUpdates = new CheckForUpdatesMenuItem(null, settings, dialogs, fakes, updates);
+
+            checkForUpdates.Command.Execute(null);
+            for (var i = 0; i < 100 && shown.FirstOrDefault()?.State != UpdateProgressDialogState.CheckingForUpdateFailed; i++)
+            {
+                await Task.Delay(20);
+            }
+
+            await Task.Delay(100);
+            var dialog = Assert.Single(shown);
+            Assert.Equal(UpdateProgressDialogState.CheckingForUpdateFailed, dialog.State);
+            Assert.False(dialog.IsClosed);
+            Assert.False(checkForUpdates.Command.CanExecute(null));
+
+            dialog.DefaultAction();
+            for (var i = 0; i < 100 && !checkForUpdates.Command.CanExecute(null); i++)
+            {
+                await Task.Delay(20);
+            }
+
+            Assert.True(dialog.IsClosed && !dialogs.IsDialogOpened && checkForUpdates.Command.CanExecute(null));
+        }
+
         public bool TryReadPerGlobalBoolValue(RegistryBoolStorageKeys key) => false;
         public bool TryWriteGlobalBoolValue(RegistryBoolStorageKeys key, bool value) => false;
         public string TryReadPerGlobalStringValue(RegistryStringStorageKeys key) => key == RegistryStringStorageKeys.SquirrelPitchUpdateUrl ? releases : releases + "-notes";
@@ -74,5 +128,20 @@ namespace Lorvino.Tests.Update
         public string GetLorvinoFilesRootPath(JalleRio.Windows.Common.Models.Lid lid) => throw new NotSupportedException();
         public string GetPrezisContentPath() => throw new NotSupportedException();
         public TemporaryFile GetTemporaryFile() => throw new NotSupportedException();
+
+        /// <summary>
+        /// The program's dialog displayer, which here shows no window.
+        /// </summary>
+        private class Dialogs : PitchDialogDisplayer
+        {
+            public Dialogs(ViewModelFakes texts, IPitchViewModelFactory factory)
+                : base(texts, texts, factory, null, null, null, null, new DialogStackViewModel())
+            {
+            }
+
+            protected override void ShowModal(object viewModel, WindowId parentWindowId)
+            {
+            }
+        }
     }
 }

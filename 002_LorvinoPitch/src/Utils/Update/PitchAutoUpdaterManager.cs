@@ -190,6 +190,7 @@ namespace Lorvino.Pitch.Utils.Update
                         // Failures are shown in the dialog rather than rethrown, so a retry
                         // request can still be honoured after the dialog closes.
                         updateProgressDialog.State = UpdateProgressDialogState.CheckingForUpdateFailed;
+                        await updateProgressDialog.WaitForResultAsync();
                     }
                 }
             }

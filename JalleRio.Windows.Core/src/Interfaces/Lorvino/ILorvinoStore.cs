@@ -16,7 +16,8 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
         IReadOnlyList<LorvinoDescriptor> LorvinoDescriptors { get; }
 
         /// <summary>
-        /// Reads the descriptors of every stored presentation.
+        /// Reads the descriptors of every stored presentation, once; a later call waits for that
+        /// load.
         /// </summary>
         Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync();
 

@@ -31,6 +31,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly IRobustFileManager robustFileManager;
         private readonly IDiagnosticsLoggingHelper diagnosticsLoggingHelper;
         private readonly ConcurrentDictionary<Lid, LorvinoDescriptor> descriptors = new ConcurrentDictionary<Lid, LorvinoDescriptor>();
+        private readonly object loadGate = new object();
+        private Task loading;
 
         protected LorvinoStore(
             IProductCapabilities productCapabilities,
@@ -69,11 +71,32 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         public abstract Task BeforeLoadingLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor, string lorvinoFullPath);
 
         /// <summary>
+        /// Reads the content folder once: a call made while it is read, or after, waits for that
+        /// one load (a failed one is tried again) and gets every descriptor of the store.
+        /// </summary>
+        public virtual async Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync()
+        {
+            Task load;
+            lock (loadGate)
+            {
+                if (loading == null || loading.IsFaulted)
+                {
+                    loading = ReadLorvinoDescriptorsAsync();
+                }
+
+                load = loading;
+            }
+
+            await load;
+            return LorvinoDescriptors;
+        }
+
+        /// <summary>
         /// Reads every presentation folder of the content folder. A folder whose descriptor is
         /// missing or unreadable is skipped; a presentation already in the store keeps its
         /// descriptor.
         /// </summary>
-        public virtual async Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync()
+        private async Task ReadLorvinoDescriptorsAsync()
         {
             var contentPath = userStoragePathProvider.GetPrezisContentPath();
             var folders = Directory.Exists(contentPath) ? Directory.GetDirectories(contentPath) : new string[0];
@@ -88,8 +111,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
                 await BeforeLoadingLorvinoDescriptor(descriptor, folder);
                 descriptors.TryAdd(descriptor.Lid, descriptor);
             }
-
-            return LorvinoDescriptors;
         }
 
         /// <summary>

@@ -105,9 +105,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
             UpdateStatus();
             try
             {
-                var lorvinoDescriptors = lorvinoStore.LorvinoDescriptors.Count > 0
-                    ? lorvinoStore.LorvinoDescriptors
-                    : await lorvinoStore.LoadLorvinoDescriptorsAsync();
+                var lorvinoDescriptors = await lorvinoStore.LoadLorvinoDescriptorsAsync();
                 foreach (var lorvinoDescriptor in lorvinoDescriptors)
                 {
                     var command = await syncCommandManager.CreateSyncCommandAsync(lorvinoDescriptor);
