@@ -18,8 +18,9 @@ using JalleRio.Windows.Core.Models;
 namespace JalleRio.Windows.Core.Utils
 {
     /// <summary>
-    /// Signs the user in and out through the user service and keeps the session (session and CSRF
-    /// tokens) and the account with its licence fresh: refreshed every
+    /// Signs the user in and out through the user service (signing out unloads the account's
+    /// presentations from the store) and keeps the session (session and CSRF tokens) and the
+    /// account with its licence fresh: refreshed every
     /// <see cref="NormalRefreshInterval"/>, or every
     /// <see cref="RefreshIntervalWhenLorvinoAuthInvalidOrUserAccountInvalid"/> while the session or
     /// account could not be confirmed, and again when the connection comes back.
@@ -29,6 +30,7 @@ namespace JalleRio.Windows.Core.Utils
         private readonly IUserService userService;
         private readonly IPreferencesDataStorage preferencesDataStorage;
         private readonly ICsrfTokenProvider csrfTokenProvider;
+        private readonly ILorvinoStore lorvinoStore;
         private readonly IGlobalCancellationCoordinator globalCancellationCoordinator;
         private readonly IServiceTokenStore serviceTokenStore;
         private readonly ISchedulerHelper schedulerHelper;
@@ -56,6 +58,7 @@ namespace JalleRio.Windows.Core.Utils
             this.userService = userService;
             this.preferencesDataStorage = preferencesDataStorage;
             this.csrfTokenProvider = csrfTokenProvider;
+            this.lorvinoStore = lorvinoStore;
             this.globalCancellationCoordinator = globalCancellationCoordinator;
             this.serviceTokenStore = serviceTokenStore;
             this.schedulerHelper = schedulerHelper;
@@ -135,6 +138,7 @@ namespace JalleRio.Windows.Core.Utils
             globalCancellationCoordinator.Cancel(CancellationReason.Logout);
             ApplySession(null);
             preferencesDataStorage.UpdateUserAccount(null);
+            lorvinoStore.UnloadLorvinoDescriptors();
             Publish(new AuthenticationResult(AuthenticationEvent.UserLoggedOut, false));
 
             if (!string.IsNullOrEmpty(sessionToken))

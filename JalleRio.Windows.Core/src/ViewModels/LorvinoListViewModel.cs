@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Core.Interfaces;
+using JalleRio.Windows.Common.Core.Models;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -16,7 +21,8 @@ namespace JalleRio.Windows.Core.ViewModels
 {
     /// <summary>
     /// The home screen's default page: a card for each stored presentation and each of the user's
-    /// online ones, shown or hidden by the current filter and search.
+    /// online ones, shown or hidden by the current filter and search. Signing out drops the cards;
+    /// the next sign-in lists the account then signed in.
     /// </summary>
     public class LorvinoListViewModel : ConductorItemBase, IDefaultContentViewModel, ILorvinoListViewModel, IDisposable
     {
@@ -25,6 +31,8 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly ITranslationManager translationManager;
         private readonly RemoteLorvinoLoader remoteLorvinoLoader;
         private readonly IDisposable filterSubscription;
+        private readonly IDisposable authenticationSubscription;
+        private bool isSignedOut;
 
         public LorvinoListViewModel(
             ILorvinoStore lorvinoStore,
@@ -32,7 +40,9 @@ namespace JalleRio.Windows.Core.ViewModels
             IObjectFactory<ILorvinoCardViewModel, LorvinoCardViewModelCreationArgs> lorvinoCardFactory,
             ILorvinoFilterProvider lorvinoFilterProvider,
             ITranslationManager translationManager,
-            RemoteLorvinoLoader remoteLorvinoLoader)
+            RemoteLorvinoLoader remoteLorvinoLoader,
+            IUserAuthenticator userAuthenticator,
+            ISchedulerHelper schedulerHelper)
         {
             this.lorvinoStore = lorvinoStore;
             this.lorvinoCardFactory = lorvinoCardFactory;
@@ -40,6 +50,9 @@ namespace JalleRio.Windows.Core.ViewModels
             this.remoteLorvinoLoader = remoteLorvinoLoader;
             LorvinoThumbnailItems = lorvinoCards;
             filterSubscription = lorvinoFilterProvider.FilterChanged.Subscribe(_ => NotifyOfPropertyChange(nameof(NoResultInAppMessageText)));
+            authenticationSubscription = userAuthenticator.AuthenticationResultCachedStream
+                .ObserveOn(schedulerHelper.UIScheduler)
+                .Subscribe(HandleAuthentication);
         }
 
         public ISynchronizedLorvinoCardViewModelCollection LorvinoThumbnailItems { get; }
@@ -75,17 +88,39 @@ namespace JalleRio.Windows.Core.ViewModels
         public void Dispose()
         {
             filterSubscription.Dispose();
-            foreach (var card in LorvinoThumbnailItems.ToList())
-            {
-                card.Dispose();
-            }
-
-            LorvinoThumbnailItems.Clear();
+            authenticationSubscription.Dispose();
+            RemoveCards();
         }
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             await base.OnInitializeAsync(cancellationToken);
+            await AddStoredAndOnlineCardsAsync();
+        }
+
+        /// <summary>
+        /// After a sign-out, the next sign-in lists the new account's presentations, unless the
+        /// list is first shown later, which lists them then.
+        /// </summary>
+        private void HandleAuthentication(AuthenticationResult authenticationResult)
+        {
+            if (authenticationResult.AuthenticationEvent == AuthenticationEvent.UserLoggedOut)
+            {
+                isSignedOut = true;
+                RemoveCards();
+            }
+            else if (isSignedOut)
+            {
+                isSignedOut = false;
+                if (IsInitialized)
+                {
+                    AddStoredAndOnlineCardsAsync().Forget();
+                }
+            }
+        }
+
+        private async Task AddStoredAndOnlineCardsAsync()
+        {
             AddCards(await lorvinoStore.LoadLorvinoDescriptorsAsync());
 
             // The online list comes later; the stored cards are shown meanwhile.
@@ -100,6 +135,16 @@ namespace JalleRio.Windows.Core.ViewModels
             }
 
             NotifyOfPropertyChange(nameof(NoResultInAppMessageText));
+        }
+
+        private void RemoveCards()
+        {
+            foreach (var card in LorvinoThumbnailItems.ToList())
+            {
+                card.Dispose();
+            }
+
+            LorvinoThumbnailItems.Clear();
         }
     }
 }

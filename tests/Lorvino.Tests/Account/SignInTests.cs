@@ -14,6 +14,7 @@ using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Logging;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Utils.Preferences;
@@ -29,6 +30,7 @@ using Lorvino.Pitch.Utils.Update;
 using Lorvino.Pitch.ViewModels;
 using Lorvino.Pitch.ViewModels.Dialogs;
 using Lorvino.Tests.Core;
+using Lorvino.Tests.Presenting;
 using Microsoft.Reactive.Testing;
 using Squirrel;
 using Xunit;
@@ -64,7 +66,7 @@ namespace Lorvino.Tests.Account
             requests.Create(HttpMethod.Post, "api/users").WithJson(new { Email = "a@x.example", Password = "pw", FirstName = "A" }).SendAsync().Wait();
             storage = new PreferencesStorage(() => fakes);
             preferences = new PitchPreferencesDataStorage(storage, fakes);
-            authenticator = new PitchUserAuthenticator(new UserService(requests), preferences, null, tokens, null, null,
+            authenticator = new PitchUserAuthenticator(new UserService(requests), preferences, null, tokens, new Fake<ILorvinoStore>().Object, null,
                 new CancellationCoordinator(), null, null, tokens, fakes, fakes);
             login = new PitchLoginViewModel(texts, null, fakes, null, authenticator, null, null, null, null);
             keyValues = new ClientKeyValueStore(new FileManager(), null, new SerializationHelper(), fakes, authenticator, null);

@@ -10,10 +10,13 @@ using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Logging;
 using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Logging;
+using JalleRio.Windows.Common.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -35,6 +38,8 @@ using Lorvino.Pitch.Utils.Lorvino;
 using Lorvino.Pitch.ViewModels;
 using Lorvino.Pitch.ViewModels.UserControls;
 using Lorvino.Tests.Core;
+using Lorvino.Tests.Pitch;
+using Lorvino.Tests.Presenting;
 using Xunit;
 
 namespace Lorvino.Tests.Home
@@ -81,7 +86,7 @@ namespace Lorvino.Tests.Home
                 fakes, fakes, folders, fakes, fakes, onboarding, logging, cancellation, null, fakes);
             loader = new RemoteLorvinoLoader(new LorvinoService(me), new PitchRemoteLorvinoFilter(),
                 new PitchRemoteLorvinoProcessor(store, descriptorFilter, fakes, null, new LorvinoDescriptorFactory(fakes)), store);
-            list = new LorvinoListViewModel(store, cards, cardFactory, provider, new TranslationManager(fakes), loader);
+            list = new LorvinoListViewModel(store, cards, cardFactory, provider, new TranslationManager(fakes), loader, fakes, fakes);
             var details = new LorvinoDetailsViewModel(new LorvinoDetailsCollaboratorToolbarViewModel(new PitchShareService(me), fakes, fakes.I18n));
             var header = new PitchHeaderViewModel(fakes, store, null, null, null, provider, fakes);
             home = new PitchHomeViewModel(list, fakes, null, null, fakes, store, null, provider, header, filters, new FakePage(), fakes, fakes, fakes,
@@ -149,6 +154,49 @@ namespace Lorvino.Tests.Home
             await WaitAsync(() => list.LorvinoThumbnailItems.Count == 10);
             Assert.Equal(10, loaded.Count);
             Assert.All(loaded, descriptor => Assert.Contains(list.LorvinoThumbnailItems, card => card.LorvinoDescriptor == descriptor));
+        }
+
+        [Fact]
+        public async Task AfterASignOutTheNextAccountListsOnlyItsOwnLorvinosAndTheFirstGetsItsOwnBackOnce()
+        {
+            // The program's container, its folders under a temporary root, against the backend stand-in.
+            var container = ContainerTests.BuildContainer();
+            void Replace<T>(T instance)
+            {
+                container.UnregisterHandler<T>(null);
+                container.Instance(instance);
+            }
+
+            Replace(new Fake<IStorageIdentifierProvider>().On("get_RootFolderName", _ => Path.Combine(root, "accounts")).Object);
+            Replace<IFluentRequestFactory>(new FluentRequestFactory(container.GetInstance<IServiceTokenStore>(), server.BaseUrl.ToString()));
+            Replace(new Fake<ISyncManager>().Object);
+            var authenticator = container.GetInstance<IUserAuthenticator>();
+            var accountStore = container.GetInstance<ILorvinoStore>();
+            var accountList = container.GetInstance<LorvinoListViewModel>();
+            await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "A online");
+            var shared = await new LorvinoService(me).CreateRemoteLorvinoAsync("2", DesktopPrivacyLevel.Public, default, "Shared with B");
+            await new PitchShareService(me).AddViewerAsync(shared.Oid, "b@x.example");
+            string[] Listed() => accountList.LorvinoThumbnailItems.Select(card => card.LorvinoDescriptor.Title).OrderBy(t => t).ToArray();
+
+            Assert.True(await authenticator.LoginAsync("a@x.example", "pw"));
+            var local = await accountStore.CreateNewLocalLorvino();
+            local.Title = "A local";
+            await accountStore.SaveLorvinoDescriptorAsync(local);
+            await ((IActivate)accountList).ActivateAsync();
+            await WaitAsync(() => Listed().Length == 3);
+
+            await authenticator.LogoutAsync();
+            await WaitAsync(() => Listed().Length == 0);
+            Assert.True(await authenticator.LoginAsync("b@x.example", "pw"));
+            await WaitAsync(() => Listed().SequenceEqual(new[] { "Shared with B" }));
+            Assert.Equal(new[] { shared.Oid }, accountStore.LorvinoDescriptors.Select(d => d.Oid));
+
+            await authenticator.LogoutAsync();
+            Assert.True(await authenticator.LoginAsync("a@x.example", "pw"));
+            await WaitAsync(() => Listed().SequenceEqual(new[] { "A local", "A online", "Shared with B" }));
+            await Task.Delay(200);
+            Assert.Equal(3, accountList.LorvinoThumbnailItems.Count);
+            Assert.Equal(3, accountStore.LorvinoDescriptors.Count);
         }
 
         [Fact]

@@ -16,10 +16,16 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
         IReadOnlyList<LorvinoDescriptor> LorvinoDescriptors { get; }
 
         /// <summary>
-        /// Reads the descriptors of every stored presentation, once; a later call waits for that
-        /// load.
+        /// Reads the descriptors of every stored presentation, once per signed-in account; a later
+        /// call waits for that load.
         /// </summary>
         Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync();
+
+        /// <summary>
+        /// Forgets the signed-out account's descriptors; the next load reads the folder of the
+        /// account signed in then.
+        /// </summary>
+        void UnloadLorvinoDescriptors();
 
         /// <summary>
         /// Creates, stores and returns the descriptor of a new empty local presentation.

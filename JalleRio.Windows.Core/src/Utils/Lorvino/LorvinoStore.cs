@@ -30,7 +30,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly IKeyGenerator keyGenerator;
         private readonly IRobustFileManager robustFileManager;
         private readonly IDiagnosticsLoggingHelper diagnosticsLoggingHelper;
-        private readonly ConcurrentDictionary<Lid, LorvinoDescriptor> descriptors = new ConcurrentDictionary<Lid, LorvinoDescriptor>();
+        private ConcurrentDictionary<Lid, LorvinoDescriptor> descriptors = new ConcurrentDictionary<Lid, LorvinoDescriptor>();
         private readonly object loadGate = new object();
         private Task loading;
 
@@ -71,8 +71,9 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         public abstract Task BeforeLoadingLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor, string lorvinoFullPath);
 
         /// <summary>
-        /// Reads the content folder once: a call made while it is read, or after, waits for that
-        /// one load (a failed one is tried again) and gets every descriptor of the store.
+        /// Reads the signed-in account's content folder once: a call made while it is read, or
+        /// after, waits for that one load (a failed one is tried again) and gets every descriptor
+        /// of the store.
         /// </summary>
         public virtual async Task<IReadOnlyList<LorvinoDescriptor>> LoadLorvinoDescriptorsAsync()
         {
@@ -92,24 +93,37 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         }
 
         /// <summary>
+        /// Forgets the descriptors and their load; a load still running fills the forgotten set.
+        /// </summary>
+        public virtual void UnloadLorvinoDescriptors()
+        {
+            lock (loadGate)
+            {
+                descriptors = new ConcurrentDictionary<Lid, LorvinoDescriptor>();
+                loading = null;
+            }
+        }
+
+        /// <summary>
         /// Reads every presentation folder of the content folder. A folder whose descriptor is
         /// missing or unreadable is skipped; a presentation already in the store keeps its
         /// descriptor.
         /// </summary>
         private async Task ReadLorvinoDescriptorsAsync()
         {
+            var loaded = descriptors;
             var contentPath = userStoragePathProvider.GetPrezisContentPath();
             var folders = Directory.Exists(contentPath) ? Directory.GetDirectories(contentPath) : new string[0];
             foreach (var folder in folders)
             {
                 var descriptor = await ReadLorvinoDescriptorAsync(Path.Combine(folder, DescriptorFileName));
-                if (descriptor?.Lid == null || descriptors.ContainsKey(descriptor.Lid))
+                if (descriptor?.Lid == null || loaded.ContainsKey(descriptor.Lid))
                 {
                     continue;
                 }
 
                 await BeforeLoadingLorvinoDescriptor(descriptor, folder);
-                descriptors.TryAdd(descriptor.Lid, descriptor);
+                loaded.TryAdd(descriptor.Lid, descriptor);
             }
         }
 
