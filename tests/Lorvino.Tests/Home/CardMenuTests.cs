@@ -69,11 +69,11 @@ namespace Lorvino.Tests.Home
                 return Task.CompletedTask;
             });
             views.On(nameof(IViewManager.PromptUserFileSaveSelection), args => Path.Combine(exportFolder, (string)args[2]));
-            Replace<IFluentRequestFactory>(requests);
-            Replace(editors.Object);
-            Replace(views.Object);
-            Replace(explorer.Object);
-            Replace(new Fake<ISyncManager>().Object);
+            container.Replace<IFluentRequestFactory>(requests);
+            container.Replace(editors.Object);
+            container.Replace(views.Object);
+            container.Replace(explorer.Object);
+            container.Replace(new Fake<ISyncManager>().Object);
             container.UnregisterHandler<IPitchDialogDisplayer>(null);
             container.Singleton<IPitchDialogDisplayer, UserDialogs>();
             IoC.GetInstance = container.GetInstance;
@@ -196,12 +196,6 @@ namespace Lorvino.Tests.Home
         {
             var lorvino = await CreateLorvinoAsync(xml);
             return (PitchLorvinoCardViewModel)container.GetInstance<ILorvinoListViewModel>().InsertLorvinoDescriptorToBeginning(lorvino);
-        }
-
-        private void Replace<T>(T instance)
-        {
-            container.UnregisterHandler<T>(null);
-            container.Instance(instance);
         }
 
         private static async Task Until(Func<bool> condition)

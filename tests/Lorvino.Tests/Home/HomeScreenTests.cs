@@ -161,15 +161,9 @@ namespace Lorvino.Tests.Home
         {
             // The program's container, its folders under a temporary root, against the backend stand-in.
             var container = ContainerTests.BuildContainer();
-            void Replace<T>(T instance)
-            {
-                container.UnregisterHandler<T>(null);
-                container.Instance(instance);
-            }
-
-            Replace(new Fake<IStorageIdentifierProvider>().On("get_RootFolderName", _ => Path.Combine(root, "accounts")).Object);
-            Replace<IFluentRequestFactory>(new FluentRequestFactory(container.GetInstance<IServiceTokenStore>(), server.BaseUrl.ToString()));
-            Replace(new Fake<ISyncManager>().Object);
+            container.Replace(new Fake<IStorageIdentifierProvider>().On("get_RootFolderName", _ => Path.Combine(root, "accounts")).Object);
+            container.Replace<IFluentRequestFactory>(new FluentRequestFactory(container.GetInstance<IServiceTokenStore>(), server.BaseUrl.ToString()));
+            container.Replace(new Fake<ISyncManager>().Object);
             var authenticator = container.GetInstance<IUserAuthenticator>();
             var accountStore = container.GetInstance<ILorvinoStore>();
             var accountList = container.GetInstance<LorvinoListViewModel>();

@@ -181,6 +181,15 @@ namespace Lorvino.Tests.Pitch
 
             public bool GotWpfNull { get; set; }
 
+            /// <summary>
+            /// Puts the instance in place of what the program registers for T.
+            /// </summary>
+            public void Replace<T>(T instance)
+            {
+                this.UnregisterHandler<T>(null);
+                this.Instance(instance);
+            }
+
             protected override object ActivateInstance(Type type, object[] args)
             {
                 var parameters = type.GetConstructors().First(c => c.GetParameters().Length == args.Length).GetParameters();
