@@ -80,8 +80,9 @@ namespace Lorvino.Pitch.Models
             {
                 Key parsedKey;
                 // Parsing is case-insensitive; a name that is not a Key value clears any earlier
-                // shortcut.
-                var keyParsed = System.Enum.TryParse(shortcutCharToUse, true, out parsedKey);
+                // shortcut. A digit names its digit key (D0-D9), not a numeric Key value.
+                var keyName = shortcutCharToUse.Length == 1 && char.IsDigit(shortcutCharToUse[0]) ? "D" + shortcutCharToUse : shortcutCharToUse;
+                var keyParsed = System.Enum.TryParse(keyName, true, out parsedKey);
                 if (keyParsed)
                 {
                     ShortcutKey = parsedKey;

@@ -29,6 +29,7 @@ using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Threading;
 using JalleRio.Windows.Core.Models.Font;
 using JalleRio.Windows.Core.Utils;
+using JalleRio.Windows.Services.Services;
 
 namespace Lorvino.Pitch.Utils
 {
@@ -299,10 +300,12 @@ namespace Lorvino.Pitch.Utils
 
             var remoteTemplateList = await this.templateService.DownloadTemplatesJson(cancellationToken);
 
+            // A failed download is an error, not an empty list, so the stored list is kept and a
+            // manual caller is told the sync failed.
             if (remoteTemplateList == null)
             {
                 this.LogCheckForUpdatesStatus(StatusLogFieldValues.Failed);
-                return new CheckForTemplateUpdateOrNewTemplateResult();
+                throw new TemplateDownloadFailedException(TemplateService.TemplatesJsonUrl, this.cachedResourceLocator.GetTemplatesJsonPath());
             }
 
             // The local cache may be null, which is treated as empty. ToDictionary throws if two

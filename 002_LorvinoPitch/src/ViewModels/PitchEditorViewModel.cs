@@ -414,11 +414,13 @@ namespace Lorvino.Pitch.ViewModels
             return Observable.Create<PdfExportProgress>(
                 observer =>
                 {
-                    OnNext(NativeToJsApi.StartPdfExport());
                     // This replaces the field that the SetPdfExport* callbacks publish to, so
-                    // progress from this point on reaches only the newest subscriber.
+                    // progress from this point on reaches only the newest subscriber. It is
+                    // subscribed before the start command, so an early answer is not lost.
                     pdfExportProgress = new Subject<PdfExportProgress>();
-                    return pdfExportProgress.Subscribe(observer);
+                    var subscription = pdfExportProgress.Subscribe(observer);
+                    OnNext(NativeToJsApi.StartPdfExport());
+                    return subscription;
                 });
         }
 
@@ -501,7 +503,7 @@ namespace Lorvino.Pitch.ViewModels
 
         public override void Dispose()
         {
-            // This runs before the base dispose and expects LorvinoDescriptor to be set.
+            // This runs before the base dispose.
             CleanupState();
 
             DisposeDescriptorSubscriptions();
@@ -517,8 +519,11 @@ namespace Lorvino.Pitch.ViewModels
 
         private void CleanupState()
         {
-            // Reset after closing
-            LorvinoDescriptor.LorvinoState.DeepLinkingParameters = null;
+            // Reset after closing; an editor that never got a descriptor has nothing to reset.
+            if (LorvinoDescriptor != null)
+            {
+                LorvinoDescriptor.LorvinoState.DeepLinkingParameters = null;
+            }
         }
 
         public void Focus()

@@ -402,10 +402,13 @@ namespace Lorvino.Pitch.ViewModels
 				.Take(MAXIMUM_LOAD_TIME_MILLISECONDS / FAKE_PROGRESS_INTERVAL_MILLISECONDS)
 				.Subscribe(x => { FakeEditorLoadingProgress = (x * (double)FAKE_PROGRESS_INTERVAL_MILLISECONDS) / MAXIMUM_LOAD_TIME_MILLISECONDS;  }, cancellationToken);
 
-			// Only the last emitted progress carries the finished PDF bytes.
-			IObservable<byte[]> pdfResultStream = exportedPdfStream
+			// Only the last emitted progress carries the finished PDF bytes. It is kept for the
+			// caller, which subscribes only after Connect, when the export may already be over.
+			var pdfResultStream = exportedPdfStream
 				.TakeLast(1)
-				.Select(result => result.PdfResult);
+				.Select(result => result.PdfResult)
+				.PublishLast();
+			pdfResultStream.Connect();
 
 			IDisposable subscription1 = exportedPdfStream.Connect();
 			// Cancelling the token disconnects the shared stream, which tears down the export.

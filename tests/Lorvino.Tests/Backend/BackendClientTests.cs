@@ -51,15 +51,17 @@ namespace Lorvino.Tests.Backend
             }
         }
 
+        private MediaUploadProvider CreateMediaUploadProvider(MediaStore mediaStore, PitchMediaManager media) =>
+            new MediaUploadProvider(mediaStore, media, new FileManager(), new MediaUploaderService(requests), new MediaUploadUtility(),
+                new ConversionService(requests), new DiagnosticsLoggingHelper(fakes), new PitchMediaUploadProgressStore(), null, fakes, null,
+                new SerializationHelper(), new PdfToSwfMediaHelper(media), null, new StructuredLogging(fakes), fakes) { LorvinoDescriptor = new LorvinoDescriptor(Lid.Create("l1")) };
+
         [Fact]
         public async Task AnInsertedPdfIsUploadedConvertedAndItsResultDownloaded()
         {
-            var files = new FileManager();
-            var mediaStore = new MediaStore(fakes, files);
+            var mediaStore = new MediaStore(fakes, new FileManager());
             var media = new PitchMediaManager(mediaStore, new HashProvider(), new BinaryDownloaderService(requests), fakes, new PitchUrlRewriter());
-            var provider = new MediaUploadProvider(mediaStore, media, files, new MediaUploaderService(requests), new MediaUploadUtility(),
-                new ConversionService(requests), new DiagnosticsLoggingHelper(fakes), new PitchMediaUploadProgressStore(), null, fakes, null,
-                new SerializationHelper(), null, null, new StructuredLogging(fakes), fakes) { LorvinoDescriptor = new LorvinoDescriptor(Lid.Create("l1")) };
+            var provider = CreateMediaUploadProvider(mediaStore, media);
             Directory.CreateDirectory(fakes.LorvinoStorageRoot);
             var pdf = Path.Combine(fakes.LorvinoStorageRoot, "deck.pdf");
             File.WriteAllBytes(pdf, new byte[] { 37, 80, 68, 70 });
@@ -77,6 +79,37 @@ namespace Lorvino.Tests.Backend
             Assert.Equal(status.State.uploadResult.media_url, converted);
             Assert.Equal(File.ReadAllBytes(pdf), File.ReadAllBytes(Path.Combine(mediaStore.GetMediaLibraryPath(Lid.Create("l1")), media.CreateMediaEntity(converted).FileName)));
             Assert.Null(await provider.GetUploadStatus(token.Token));
+        }
+
+        [Fact]
+        public async Task AConversionThatFailsIsReportedToTheEditorsPollAndAPowerPointInUpperCaseGetsItsSlides()
+        {
+            var mediaStore = new MediaStore(fakes, new FileManager());
+            var media = new PitchMediaManager(mediaStore, new HashProvider(), new BinaryDownloaderService(requests), fakes, new PitchUrlRewriter());
+            var provider = CreateMediaUploadProvider(mediaStore, media);
+            var missing = server.BaseUrl + "files/missing.pdf";
+
+            // Media inserted from an address whose file is gone: the converted result cannot be downloaded.
+            var token = await provider.UploadFromUrl(missing);
+            MediaUploadStatusResult status = null;
+            for (var i = 0; i < 200 && (status?.IsValid ?? true); i++)
+            {
+                await Task.Delay(20); // the editor polls the status
+                status = await provider.GetUploadStatus(token.Token);
+            }
+
+            Assert.Equal(MediaError.CONVERSION_JOB_FAILED, status.Error);
+
+            // An upload the backend refuses to finalize for conversion.
+            token = await provider.UploadFromUrl(missing);
+            await provider.ConvertMedia(token, missing, new EditorMediaUploadFile("refused"));
+            Assert.Equal(MediaError.TOKEN_RESPONSE_FAILURE, (await provider.GetUploadStatus(token.Token)).Error);
+
+            // A presentation named in upper case is converted to one slide per page of its PDF.
+            var deck = new MediaUploadToken { Extension = ".PPTX" };
+            deck.ConversionProgressToken = await provider.StartConversion(deck, server.BaseUrl + "files/deck.pdf", await provider.GetStartConversionToken(deck));
+            var entities = await provider.FinishDefaultConversion(deck, await provider.CheckConversion(deck));
+            Assert.Contains(entities, entity => entity.Url.EndsWith("deck_pdf_page_1.swf"));
         }
 
         [Fact]

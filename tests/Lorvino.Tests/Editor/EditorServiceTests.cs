@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Core.Interfaces;
 using JalleRio.Windows.Common.Factory;
@@ -39,14 +40,17 @@ using JalleRio.Windows.Services.Services;
 using Lorvino.Backend;
 using Lorvino.Pitch.Interfaces;
 using Lorvino.Pitch.Interfaces.Lorvino;
+using Lorvino.Pitch.Interfaces.Menu;
 using Lorvino.Pitch.Interfaces.ViewModels;
 using Lorvino.Pitch.Models;
+using Lorvino.Pitch.Models.Menu;
 using Lorvino.Pitch.Models.Enums;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 using Lorvino.Pitch.Utils;
 using Lorvino.Pitch.Utils.Cef;
+using Lorvino.Pitch.Utils.Cef.Generated;
 using Lorvino.Pitch.Utils.UI;
 using Lorvino.Pitch.ViewModels;
 using JalleRio.Windows.Core.Models;
@@ -55,6 +59,7 @@ using Lorvino.Pitch.Utils.App;
 using Lorvino.Pitch.Utils.Cef.Interfaces;
 using Lorvino.Pitch.Utils.Lorvino;
 using Lorvino.Tests.Core;
+using Lorvino.Tests.Presenting;
 using Newtonsoft.Json.Linq;
 using Xilium.CefGlue;
 using Xunit;
@@ -210,10 +215,14 @@ namespace Lorvino.Tests.Editor
             // The editor sends its menus; the program adds its New item to File. A click on it runs
             // natively, a click on an editor item goes back to the editor.
             var editor = OpenEditor(descriptor, vm);
-            var menus = new[] { new { text = "File", desktopMenuBarId = "fileMenu", items = new[] { new { id = "save", text = "Save" } } } };
+            var menus = new[] { new { text = "File", desktopMenuBarId = "fileMenu", items = new[]
+            {
+                new { id = "save", text = "Save", shortcutChar = "s" }, new { id = "heading1", text = "Heading 1", shortcutChar = "1" }
+            } } };
             Assert.Equal("", await editor.CallTextAsync("ExternalDropDownMenuUpdater/UpdateExternalDropDownMenus", new { menus }));
             var file = vm.TopMenu.Menus.OfType<EditorDropDownMenu>().Single(menu => menu.Text == "File");
-            Assert.Equal(new[] { "additional_new_lorvino", "save" }, file.Items.Select(item => item.Id).Where(id => id != null));
+            Assert.Equal(new[] { "additional_new_lorvino", "save", "heading1" }, file.Items.Select(item => item.Id).Where(id => id != null));
+            Assert.Equal(new Key?[] { Key.S, Key.D1 }, file.Items.Skip(1).Where(item => item.Id != null).Select(item => item.ShortcutKey));
             foreach (var item in file.Items.Where(item => item.Id != null))
             {
                 item.Command.Execute(null);
@@ -225,6 +234,24 @@ namespace Lorvino.Tests.Editor
             // The editor's own New call reaches the same creator.
             await editor.CallTextAsync("NewLorvinoLauncher/LaunchNewLorvino", new { });
             Assert.Equal(2, creator.Created);
+        }
+
+        [Fact]
+        public void TheEditorMenuBarMergesItsFileMenuWithTheEditorsInPositionOrder()
+        {
+            var newItem = new Fake<IPitchNewLorvinoEditorMenuItem>().On("get_Id", _ => "new_lorvino").On("get_Position", _ => -1d).Object;
+            var bar = new PitchEditorMenuBar(new PitchEditorFileMenu(newItem, fakes), fakes, fakes);
+            bar.UpdateGeneratedItems(new[]
+            {
+                new DropDownMenu { desktopMenuBarId = "fileMenu", text = "File", items = new[] { new DropDownItem { id = "save" }, new DropDownItem { id = "print" } } },
+                new DropDownMenu { desktopMenuBarId = "editMenu", text = "Edit", items = new DropDownItem[0] }
+            });
+
+            // One File menu: at the same position the editor's own menu is taken first, so its text is kept.
+            Assert.Equal(new[] { ("fileMenu", "File"), ("editMenu", "Edit") }, bar.Menus.Select(menu => (menu.Id, menu.Header)));
+            Assert.Equal(new[] { "new_lorvino", "save", "print" }, bar.Menus[0].MenuItems.Select(item => item.Id));
+            var shellFile = new PitchShellMenuBar(new PitchFileMenu(newItem, fakes)).Menus.Single();
+            Assert.Equal(("fileMenu", "FileMenu"), (shellFile.Id, shellFile.Header));
         }
 
         [Fact]

@@ -65,6 +65,21 @@ namespace Lorvino.Tests.Export
                 Assert.True(export.IsExportFinished);
                 Assert.Equal(pdf, File.ReadAllBytes(fakes.SavePath));
 
+                // Exported with the engine already ready: the editor may answer its start at once.
+                File.Delete(fakes.SavePath);
+                (editor, export) = Open(fakes, folder);
+                provider = new PdfProvider { EditorViewModel = editor };
+                await provider.PdfExportInitialized();
+                editor.Where(call => call.Code == NativeToJsApi.StartPdfExport().Code)
+                    .Subscribe(_ => provider.PdfExportCompleted(new PdfExportResult { pdfData = Convert.ToBase64String(pdf) }));
+                export.Export();
+                for (var i = 0; i < 100 && !export.IsExportFinished; i++)
+                {
+                    await Task.Delay(20);
+                }
+
+                Assert.Equal(pdf, File.ReadAllBytes(fakes.SavePath));
+
                 // The backend stand-in's licence is expired: the editor keeps its mode and refuses, and the window shows the error.
                 fakes.UserAccount.EffectiveLicenseInformation.IsExpired = true;
                 (editor, export) = Open(fakes, folder);

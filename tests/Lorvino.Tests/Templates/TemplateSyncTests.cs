@@ -82,21 +82,8 @@ namespace Lorvino.Tests.Templates
             Assert.Equal("thumb-plan", Encoding.UTF8.GetString(await provider.LoadThumbnail("plan.png")));
             Assert.Equal("font", File.ReadAllText(Path.Combine(fakes.LorvinoStorageRoot, "Fonts", "brand.woff")));
 
-            // The next sync brings a new template and keeps the one stored before. It starts once the
-            // first has let go of its right, which happens just after the first reports its end.
-            while (true)
-            {
-                using (var right = access.RequestStateChange())
-                {
-                    if (right.CanChangeState)
-                    {
-                        break;
-                    }
-                }
-
-                await Task.Delay(10);
-            }
-
+            // The next sync brings a new template and keeps the one stored before.
+            await WhenTheSyncHasLetGo();
             await PutTemplate("deck", "<lorvino/>");
             await Put("templates.example/templates.json", "[" + Json("plan") + "," + Json("deck") + "]");
             await updater.StartManualOrgOnlyTemplateSync(new CancellationTokenSource()).DefaultIfEmpty().LastAsync();
@@ -118,6 +105,30 @@ namespace Lorvino.Tests.Templates
         }
 
         [Fact]
+        public async Task ATemplateWithoutAThemeThumbnailIsStoredOrRemovedWholeAndAFailedListDownloadKeepsTheStoredList()
+        {
+            await PutTemplate("plan", "<lorvino/>");
+            await PutTemplate("deck", "<lorvino/>");
+            await http.DeleteAsync(server.BaseUrl + "templates.example/xml/deck.xml");
+            await Put("templates.example/templates.json", "[" + Json("plan").Replace("\"plan-theme.png\"", "null") + "," +
+                Json("deck").Replace("\"deck-theme.png\"", "null") + "]");
+
+            await Assert.ThrowsAnyAsync<Exception>(async () => await updater.StartManualOrgOnlyTemplateSync(new CancellationTokenSource()).DefaultIfEmpty().LastAsync());
+
+            var provider = new TemplateProvider(store);
+            Assert.Contains("\"Id\":\"plan\"", await provider.GetRawTemplates());
+            Assert.Equal("<lorvino/>", await provider.LoadTemplateXml("plan.xml"));
+            Assert.DoesNotContain("\"Id\":\"deck\"", await provider.GetRawTemplates());
+            Assert.False(File.Exists(Path.Combine(cache.GetTemplatesThumbnailsFolderPath(), "deck.png")));
+
+            // The list cannot be downloaded: the sync fails and what was stored stays.
+            await WhenTheSyncHasLetGo();
+            await http.DeleteAsync(server.BaseUrl + "templates.example/templates.json");
+            await Assert.ThrowsAnyAsync<Exception>(async () => await updater.StartManualOrgOnlyTemplateSync(new CancellationTokenSource()).DefaultIfEmpty().LastAsync());
+            Assert.Contains("\"Id\":\"plan\"", await provider.GetRawTemplates());
+        }
+
+        [Fact]
         public async Task BackgroundSyncRunsOnlyForASignInWithAValidLicence()
         {
             await PutTemplate("plan", "<lorvino/>");
@@ -136,6 +147,26 @@ namespace Lorvino.Tests.Templates
             }
 
             Assert.Contains("\"Id\":\"plan\"", await provider.GetRawTemplates());
+        }
+
+        /// <summary>
+        /// A next sync starts once the last has let go of its right, which happens just after the last
+        /// reports its end.
+        /// </summary>
+        private async Task WhenTheSyncHasLetGo()
+        {
+            while (true)
+            {
+                using (var right = access.RequestStateChange())
+                {
+                    if (right.CanChangeState)
+                    {
+                        return;
+                    }
+                }
+
+                await Task.Delay(10);
+            }
         }
 
         private static string Json(string id) =>

@@ -6,7 +6,7 @@ namespace Lorvino.Pitch.Models.Menu
     public class PitchEditorFileMenu : PitchMenu, IPitchEditorFileMenu
     {
         public PitchEditorFileMenu(IPitchNewLorvinoEditorMenuItem newLorvinoMenuItem, ITranslationManager translationManager)
-            : base(translationManager.GetTranslation("FileMenu"), "fileMenu", 0)
+            : base("fileMenu", translationManager.GetTranslation("FileMenu"), 0)
         {
             // The file menu always starts with the new-document item as its first entry.
             WritableMenuItems.Add(newLorvinoMenuItem);

@@ -16,7 +16,7 @@ namespace Lorvino.Pitch.Models.Menu
         internal const double MenuPosition = 0;
 
         public PitchFileMenu(IPitchNewLorvinoMenuItem newLorvinoMenuItem, ITranslationManager translationManager)
-            : base(translationManager.GetTranslation("FileMenu"), MenuId, MenuPosition)
+            : base(MenuId, translationManager.GetTranslation("FileMenu"), MenuPosition)
         {
             WritableMenuItems.Add(newLorvinoMenuItem);
         }

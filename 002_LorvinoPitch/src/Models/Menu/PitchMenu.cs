@@ -11,8 +11,7 @@ namespace Lorvino.Pitch.Models.Menu
     public class PitchMenu : ViewModelBase, IPitchMenu
     {
         /// <summary>
-        /// The first parameter goes to Id and the second to Header; PitchEditorFileMenu passes the
-        /// translated text first.
+        /// The first parameter goes to Id and the second to Header.
         /// </summary>
         public PitchMenu(string id, string header, double position)
         {

@@ -136,11 +136,11 @@ namespace Lorvino.Pitch.Models.Menu
         private List<T> MergeCollection<T>(IEnumerable<T> collection, IEnumerable<T> otherCollection, Func<T, T, T> mergeFunc)
             where T : IPitchMergeableItem
         {
-            // The stack is filled in ascending order, so Peek returns the highest Position first.
-            // For positions 0, 1, 2, popping gives 2, 1, 0, and the merged list comes out
-            // descending.
-            var mergingCollection = new Stack<T>(collection.OrderBy(x => x.Position));
-            var otherMergingCollection = new Stack<T>(otherCollection.OrderBy(x => x.Position));
+            // The stack is filled in descending order, so Peek returns the lowest Position first.
+            // For positions 0, 1, 2, popping gives 0, 1, 2, and the merged list comes out
+            // ascending.
+            var mergingCollection = new Stack<T>(collection.OrderBy(x => x.Position).Reverse());
+            var otherMergingCollection = new Stack<T>(otherCollection.OrderBy(x => x.Position).Reverse());
             var mergedCollection = new List<T>();
 
             while (mergingCollection.Any() || otherMergingCollection.Any())

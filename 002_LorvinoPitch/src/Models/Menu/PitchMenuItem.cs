@@ -172,8 +172,9 @@ namespace Lorvino.Pitch.Models.Menu
 
         private void SetSortcutFromChar(string shortcutCharToUse)
         {
-            // Key.TryParse is Enum.TryParse, so numeric strings also parse to a Key value.
-            if (!string.IsNullOrWhiteSpace(shortcutCharToUse) && Key.TryParse(shortcutCharToUse, true, out Key result))
+            // A digit names its digit key (D0-D9), not a numeric Key value.
+            var keyName = shortcutCharToUse?.Length == 1 && char.IsDigit(shortcutCharToUse[0]) ? "D" + shortcutCharToUse : shortcutCharToUse;
+            if (!string.IsNullOrWhiteSpace(keyName) && Key.TryParse(keyName, true, out Key result))
             {
                 ShortcutKey = result;
                 var functionKeyEndsRange = (int)Key.F12;

@@ -230,7 +230,7 @@ namespace Lorvino.Pitch.Utils.TemplateUpdate
 
 		/// <summary>
 		/// PreviewXml and Xml entries both take their name from template.Xml and differ only by
-		/// folder and URL. A null file name makes Path.Combine throw.
+		/// folder and URL. A null file name gives a null path; callers skip such entries.
 		/// </summary>
 		public virtual TemplateAssetInfo[] GetAssetInfos(Template template)
 		{
@@ -240,14 +240,14 @@ namespace Lorvino.Pitch.Utils.TemplateUpdate
 				{
 					Name = template.Xml,
 					OnlineUrl = $"https://templates.example/preview-xml/{template.Xml}",
-					Path = Path.Combine(GetPathToType(TemplateAssetType.PreviewXml), template.Xml),
+					Path = template.Xml == null ? null : Path.Combine(GetPathToType(TemplateAssetType.PreviewXml), template.Xml),
 					AssetType = TemplateAssetType.PreviewXml,
 				},
 				new TemplateAssetInfo()
 				{
 					Name = template.ThemeThumbnail,
 					OnlineUrl = $"https://templates.example/theme-thumbnails/{template.ThemeThumbnail}",
-					Path = Path.Combine(GetPathToType(TemplateAssetType.ThemeThumbnail), template.ThemeThumbnail),
+					Path = template.ThemeThumbnail == null ? null : Path.Combine(GetPathToType(TemplateAssetType.ThemeThumbnail), template.ThemeThumbnail),
 					AssetType = TemplateAssetType.ThemeThumbnail,
 				},
 				GetThumnailInfo(template),
@@ -255,7 +255,7 @@ namespace Lorvino.Pitch.Utils.TemplateUpdate
 				{
 					Name = template.Xml,
 					OnlineUrl = $"https://templates.example/xml/{template.Xml}",
-					Path = Path.Combine(GetPathToType(TemplateAssetType.Xml), template.Xml),
+					Path = template.Xml == null ? null : Path.Combine(GetPathToType(TemplateAssetType.Xml), template.Xml),
 					AssetType = TemplateAssetType.Xml,
 				},
 			};
@@ -267,7 +267,7 @@ namespace Lorvino.Pitch.Utils.TemplateUpdate
 			{
 				Name = template.Thumbnail,
 				OnlineUrl = $"https://templates.example/thumbnails/{template.Thumbnail}",
-				Path = Path.Combine(GetPathToType(TemplateAssetType.Thumbnail), template.Thumbnail),
+				Path = template.Thumbnail == null ? null : Path.Combine(GetPathToType(TemplateAssetType.Thumbnail), template.Thumbnail),
 				AssetType = TemplateAssetType.Thumbnail,
 			};
 		}

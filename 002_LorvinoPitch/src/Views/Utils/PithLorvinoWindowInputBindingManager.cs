@@ -44,7 +44,10 @@ namespace Lorvino.Pitch.Views.Utils
                 this.topMenu
                     .PitchMenuUpdatedStream
                     .Select(_ => GetMenuItemsWithShortcutKey(this.topMenu))
-                    .Where(menuItems => menuItems.Any(this.IsMenuItemCommandNotInTheKeyBindingCommands))
+                    // A new or changed shortcut, or a count that differs from the bound ones (an item
+                    // was removed), rebuilds the bindings.
+                    .Where(menuItems => menuItems.Any(this.IsMenuItemCommandNotInTheKeyBindingCommands)
+                        || menuItems.Count() + this.alreadyDefinedInputBindings.Count != this.inputBindings.Count)
                     .ObserveOn(schedulerHelper.UIScheduler)
                     .Subscribe(this.UpdateInputBindingsFromEditorDropDownItems)
             };

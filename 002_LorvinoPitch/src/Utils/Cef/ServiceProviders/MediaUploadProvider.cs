@@ -233,7 +233,8 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         private Dictionary<string, Func<MediaUploadToken, CheckConversionResult, IEnumerable<MediaEntity>>> CreateCustomMediaToInsertHandler()
         {
-            return new Dictionary<string, Func<MediaUploadToken, CheckConversionResult, IEnumerable<MediaEntity>>>()
+            // Extensions match ignoring case, as IsPPT does.
+            return new Dictionary<string, Func<MediaUploadToken, CheckConversionResult, IEnumerable<MediaEntity>>>(StringComparer.OrdinalIgnoreCase)
             {
                 { ".ppt", (uploadInfo, finihConversionResult)=>SwfEntitiesForPPT(uploadInfo) },
                 { ".pptx", (uploadInfo, finihConversionResult)=>SwfEntitiesForPPT(uploadInfo) },
@@ -559,18 +560,32 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
             MediaConversionToken startConversionToken;
 
-            // A null upload file means the media came from a URL (UploadFromUrl). A fresh start
-            // token is then requested instead of finalizing an upload.
-            if (uploadFile == null)
+            // Callers do not await this, so a failure is kept on the token for the next poll.
+            try
             {
-                startConversionToken = await GetStartConversionToken(uploadInfo);
-            }
-            else
-            {
-                startConversionToken = await FinalizeMediaWithConversion(uploadFile);
-            }
+                // A null upload file means the media came from a URL (UploadFromUrl). A fresh
+                // start token is then requested instead of finalizing an upload.
+                if (uploadFile == null)
+                {
+                    startConversionToken = await GetStartConversionToken(uploadInfo);
+                }
+                else
+                {
+                    startConversionToken = await FinalizeMediaWithConversion(uploadFile);
+                }
 
-            uploadInfo.ConversionProgressToken = await StartConversion(uploadInfo, mediaUrl, startConversionToken);
+                uploadInfo.ConversionProgressToken = await StartConversion(uploadInfo, mediaUrl, startConversionToken);
+            }
+            catch (MediaUploadException ex)
+            {
+                uploadInfo.SetError(ex.MediaError);
+                diagnosticsLoggingHelper.LogException(ex);
+            }
+            catch (Exception ex)
+            {
+                uploadInfo.SetError(MediaError.CONVERSION_JOB_FAILED);
+                diagnosticsLoggingHelper.LogException(ex);
+            }
         }
 
         public virtual async Task<MediaConversionToken> GetStartConversionToken(MediaUploadToken uploadInfo)
@@ -658,19 +673,32 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             if (uploadInfo.IsFinalizeConversionRunning)
                 return;
 
-            // The flag is never cleared. If finishing or downloading throws, the token stays in
-            // CONVERTING and later polls will not retry.
+            // The flag is never cleared. If finishing or downloading throws, the token gets the
+            // error, which the next poll reports, since callers do not await this.
             uploadInfo.IsFinalizeConversionRunning = true;
 
-            var insertedEntities = await FinishDefaultConversion(
-                uploadInfo, checkConversionResult);
+            try
+            {
+                var insertedEntities = await FinishDefaultConversion(
+                    uploadInfo, checkConversionResult);
 
-            //After finalizing the conversion, download the converted media files:
-            await DownloadConvertedMedia(insertedEntities);
+                //After finalizing the conversion, download the converted media files:
+                await DownloadConvertedMedia(insertedEntities);
 
-            // This is reached only after every converted asset has downloaded. A failed download
-            // throws in DownloadConvertedMedia and the phase is never advanced.
-            uploadInfo.Phase = MediaUploadPhase.CONVERSION_DONE;
+                // This is reached only after every converted asset has downloaded. A failed
+                // download throws in DownloadConvertedMedia and the phase is never advanced.
+                uploadInfo.Phase = MediaUploadPhase.CONVERSION_DONE;
+            }
+            catch (MediaUploadException ex)
+            {
+                uploadInfo.SetError(ex.MediaError);
+                diagnosticsLoggingHelper.LogException(ex);
+            }
+            catch (Exception ex)
+            {
+                uploadInfo.SetError(MediaError.CONVERSION_JOB_FAILED);
+                diagnosticsLoggingHelper.LogException(ex);
+            }
         }
 
         public virtual async Task<IEnumerable<MediaEntity>> FinishDefaultConversion(MediaUploadToken uploadInfo, CheckConversionResult finishConversionResult)
@@ -703,8 +731,6 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             }
 
             Func<MediaUploadToken, CheckConversionResult, IEnumerable<MediaEntity>> customMediaInsertHandling = null;
-            // The lookup uses the extension exactly as taken from the file name, so it is
-            // case-sensitive, while IsPPT lowercases.
             if (customMediaInsertHandler.TryGetValue(uploadInfo.Extension, out customMediaInsertHandling))
             {
                 insertedEntities.AddRange(customMediaInsertHandling(uploadInfo, finishConversionResult));
