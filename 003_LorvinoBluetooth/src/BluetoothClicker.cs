@@ -185,10 +185,10 @@ namespace Lorvino.Bluetooth
                     CloseConnection();
                 }
 
-                // Called on the disposing thread, not through the scheduler; the scheduler is
-                // disposed afterwards, so tasks still queued run after this call.
-                iop_DeinitializeClicker(clicker);
+                // The scheduler is disposed first: it runs the tasks still queued, the close among
+                // them, and takes no more, so none of them reaches the handle once deinitialized.
                 taskScheduler.Dispose();
+                iop_DeinitializeClicker(clicker);
             }
         }
 
@@ -198,8 +198,11 @@ namespace Lorvino.Bluetooth
             {
                 iop_HandleBluetoothConnectionFinished(clicker);
                 // State becomes Connected only after the native call returns on the scheduler
-                // thread.
-                State = ClickerState.Connected;
+                // thread, and not once a close has been requested.
+                if (State != ClickerState.Closed)
+                {
+                    State = ClickerState.Connected;
+                }
             });
         }
 

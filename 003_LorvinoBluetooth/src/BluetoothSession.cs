@@ -137,12 +137,15 @@ namespace Lorvino.Bluetooth
                     {
                         this.clicker.HandleBluetoothWriteSucceeded(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
                     }
+                    else
+                    {
+                        this.clicker.HandleBluetoothWriteFailed(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
+                    }
                 }
             }
-            catch (Exception writeException) when (string.Equals(
-                writeException.Message,
-                "The attribute cannot be written. (Exception from HRESULT: 0x80650003)",
-                StringComparison.OrdinalIgnoreCase))
+            // The attribute cannot be written: matched by its HRESULT, as the message is worded in
+            // the system's display language.
+            catch (Exception writeException) when (writeException.HResult == unchecked((int)0x80650003))
             {
                 this.clicker.HandleBluetoothWriteFailed(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
             }
@@ -226,8 +229,11 @@ namespace Lorvino.Bluetooth
         {
             try
             {
-                // Stale entries from an earlier device are removed so that callbacks never reach
-                // characteristics of a dropped connection.
+                // Stale entries and subscriptions from an earlier device are removed so that
+                // callbacks never reach characteristics of a dropped connection, nor do these
+                // forward updates any more.
+                this.sessionSubscriptions.DisposeAll();
+                this.sessionSubscriptions.Clear();
                 this.subscribedCharacteristics.Clear();
 
                 var device = await BluetoothLEDevice.FromBluetoothAddressAsync(bluetoothAddress);

@@ -245,8 +245,7 @@ void iop_CloseConnection(clicker_t *clicker)
     pthread_mutex_unlock(&clicker->lock);
 }
 
-/* Calls queued before the deinitialization may still arrive, so the handle stays allocated; it
- * only stops answering. */
+/* The handle is marked dead rather than freed, so a call that still reaches it is ignored. */
 void iop_DeinitializeClicker(clicker_t *clicker)
 {
     pthread_mutex_lock(&clicker->lock);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
@@ -126,6 +127,69 @@ namespace Lorvino.Tests.Bluetooth
 
                 Assert.Equal(BluetoothSessionState.ConnectionLost, await lost);
                 Assert.False(session.IsBluetoothDisabled);
+            }
+        }
+
+        [Fact]
+        public async Task AfterTheLinkComesBackACommandThePhoneSendsArrivesWhole()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var lost = Next(session, BluetoothSessionState.ConnectionLost);
+                phone.Drop();
+                await lost;
+                // The watcher restarts just after ConnectionLost, so the phone advertises until heard.
+                var connected = Next(session, BluetoothSessionState.Connected);
+                do
+                {
+                    phone.Advertise();
+                }
+                while (!connected.Wait(100));
+
+                var sent = new MoveCameraCommand(1.5, -2, 300, 200, 0.25);
+                var received = session.NavigationCommandRequested.FirstAsync().Timeout(Patience).ToTask();
+                SendInChunks(phone, ImageOf(sent));
+
+                Assert.Equal<NavigationCommand>(sent, await received);
+            }
+        }
+
+        // The clicker stand-in takes a failed write as a failed connection, which the session
+        // reports as Disconnected.
+        [Fact]
+        public async Task AWriteThePhoneCannotReachIsReportedAsFailed()
+        {
+            using (var session = Connect(out var phone))
+            {
+                var disconnected = Next(session, BluetoothSessionState.Disconnected);
+                phone.Drop();
+
+                session.SendNavigationCommand(new FlyToOverviewCommand());
+
+                Assert.Equal(BluetoothSessionState.Disconnected, await disconnected);
+            }
+        }
+
+        [Fact]
+        public async Task AWriteThePhoneRefusesIsReportedAsFailedInAnyDisplayLanguage()
+        {
+            var culture = CultureInfo.DefaultThreadCurrentUICulture;
+            CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var session = Connect(out var phone))
+                {
+                    var disconnected = Next(session, BluetoothSessionState.Disconnected);
+                    phone.RefuseWrites(ToPhoneUuid);
+
+                    session.SendNavigationCommand(new FlyToOverviewCommand());
+
+                    Assert.Equal(BluetoothSessionState.Disconnected, await disconnected);
+                }
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentUICulture = culture;
             }
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for the WinRT Bluetooth LE API (Windows.winmd), which exists only on Windows: it carries
 // the members that 003_LorvinoBluetooth calls, over a simulated radio and phone (see Simulation/).
 using System;
+using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Windows.Devices.Bluetooth.Simulation;
 using Windows.Foundation;
@@ -14,6 +16,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     /// </summary>
     public sealed class GattCharacteristic
     {
+        private const int WriteNotPermitted = unchecked((int)0x80650003);
         private readonly SimulatedPhone phone;
         private volatile bool notifying;
 
@@ -34,8 +37,20 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                 : new GattReadResult(GattCommunicationStatus.Unreachable, null));
         }
 
+        /// <summary>
+        /// A write the phone refuses fails with the system's error, worded in its display language.
+        /// </summary>
         public Task<GattCommunicationStatus> WriteValueAsync(IBuffer value, GattWriteOption writeOption)
         {
+            if (phone.Refuses(this))
+            {
+                return Task.FromException<GattCommunicationStatus>(new COMException(
+                    CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "de"
+                        ? "Das Attribut kann nicht geschrieben werden. (Ausnahme von HRESULT: 0x80650003)"
+                        : "The attribute cannot be written. (Exception from HRESULT: 0x80650003)",
+                    WriteNotPermitted));
+            }
+
             return Task.FromResult(phone.Receive(this, ((ByteBuffer)value).Bytes)
                 ? GattCommunicationStatus.Success
                 : GattCommunicationStatus.Unreachable);

@@ -10,7 +10,8 @@ namespace Windows.Devices.Bluetooth.Simulation
     /// <summary>
     /// A phone in range that a test drives: it advertises a local name, serves one GATT service,
     /// notifies values, takes the writes the program makes, and drops the link. Each connection
-    /// gets characteristic objects of its own, as a reconnect does on a real device.
+    /// gets characteristic objects of its own, as a reconnect does on a real device; a notification
+    /// also reaches those of earlier connections that asked for it, as the system's do.
     /// </summary>
     public sealed class SimulatedPhone
     {
@@ -19,6 +20,8 @@ namespace Windows.Devices.Bluetooth.Simulation
         private readonly Guid[] characteristicUuids;
         private readonly List<BluetoothLEDevice> devices = new List<BluetoothLEDevice>();
         private readonly Dictionary<Guid, byte[]> values = new Dictionary<Guid, byte[]>();
+        private readonly List<GattCharacteristic> handedOut = new List<GattCharacteristic>();
+        private readonly HashSet<Guid> refusedWrites = new HashSet<Guid>();
         private IReadOnlyList<GattCharacteristic> connection;
 
         public SimulatedPhone(ulong address, string localName, Guid serviceUuid, params Guid[] characteristicUuids)
@@ -60,14 +63,28 @@ namespace Windows.Devices.Bluetooth.Simulation
         /// </summary>
         public void Notify(Guid characteristicUuid, byte[] value)
         {
-            GattCharacteristic characteristic;
+            List<GattCharacteristic> characteristics;
             lock (sync)
             {
                 values[characteristicUuid] = value;
-                characteristic = connection?.FirstOrDefault(c => c.Uuid == characteristicUuid);
+                characteristics = connection == null
+                    ? new List<GattCharacteristic>()
+                    : handedOut.Where(c => c.Uuid == characteristicUuid).ToList();
             }
 
-            characteristic?.Notify(value);
+            characteristics.ForEach(characteristic => characteristic.Notify(value));
+        }
+
+        /// <summary>
+        /// From now on the phone refuses writes to the characteristic, as an attribute without the
+        /// write permission does.
+        /// </summary>
+        public void RefuseWrites(Guid characteristicUuid)
+        {
+            lock (sync)
+            {
+                refusedWrites.Add(characteristicUuid);
+            }
         }
 
         public void Drop()
@@ -109,6 +126,7 @@ namespace Windows.Devices.Bluetooth.Simulation
             {
                 wasConnected = connection != null;
                 connection = characteristics = characteristicUuids.Select(uuid => new GattCharacteristic(this, uuid)).ToList();
+                handedOut.AddRange(characteristics);
             }
 
             if (!wasConnected)
@@ -124,6 +142,14 @@ namespace Windows.Devices.Bluetooth.Simulation
             lock (sync)
             {
                 return connection != null && connection.Contains(characteristic);
+            }
+        }
+
+        internal bool Refuses(GattCharacteristic characteristic)
+        {
+            lock (sync)
+            {
+                return IsServing(characteristic) && refusedWrites.Contains(characteristic.Uuid);
             }
         }
 
