@@ -124,8 +124,7 @@ namespace Lorvino.Pitch.Utils
 		}
 
 		/// <summary>
-		/// This logs the open source as MyContent even though it opens from the editor. The only
-		/// difference from the synchronous overload is that this one awaits the dialog.
+		/// The only difference from the synchronous overload is that this one awaits the dialog.
 		/// </summary>
 		public override async Task<ShareDialogResult> ShowShareDialogInEditorAsync(
 			LorvinoDescriptor lorvinoDescriptor,
@@ -134,7 +133,7 @@ namespace Lorvino.Pitch.Utils
 			structuredLogging.Create(ActionLogFieldValues.Open, ObjectLogFieldValues.SharingLorvino, TriggerLogFieldValues.Code)
 				.WithLorvinoIds(lorvinoDescriptor)
 				.WithDetailedLorvinoInfo(lorvinoDescriptor)
-				.AddField("share_dialog_open_source", ShareDialogOpenSource.MyContent)
+				.AddField("share_dialog_open_source", ShareDialogOpenSource.Editor)
 				.Log();
 
 			using (var viewModel = pitchViewModelFactory.CreatePitchShareDialogViewModel())

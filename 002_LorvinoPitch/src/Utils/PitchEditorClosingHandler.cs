@@ -115,7 +115,8 @@ namespace Lorvino.Pitch.Utils
                 }
 
                 // Completing empty means the success branch below never runs after a timeout, so
-                // the reload is handled only once.
+                // the reload is handled only once, and the time measure is not needed.
+                timeMeasure.Dispose();
                 return Observable.Empty<bool>();
             }).Subscribe(_ =>
             {

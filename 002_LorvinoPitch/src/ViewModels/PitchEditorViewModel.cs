@@ -623,10 +623,12 @@ namespace Lorvino.Pitch.ViewModels
 
             // Each Connected state, after a one-second delay, reports the connection. It then
             // sends the position from stepIndex and actionIndex so the phone starts at the same
-            // place.
+            // place. A session disconnected or replaced within that second reports nothing.
+            var session = bluetoothSession;
             bluetoothSession.StateChanged
                 .Where(state => state == BluetoothSessionState.Connected)
                 .Delay(TimeSpan.FromSeconds(1), schedulerHelper.TimerScheduler)
+                .Where(_ => bluetoothSession == session)
                 .Subscribe(_ =>
                 {
                     SetClickerConnectionStatus(MobileClickerStatusMessage.Connected);

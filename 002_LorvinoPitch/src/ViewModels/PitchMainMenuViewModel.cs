@@ -237,8 +237,7 @@ namespace Lorvino.Pitch.ViewModels
             syncGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.R, System.Windows.Input.ModifierKeys.Control, $"{Translate("ControlKeyText")}+R");
             searchGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.F, System.Windows.Input.ModifierKeys.Control, $"{Translate("ControlKeyText")}+F");
             logoutGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.W, System.Windows.Input.ModifierKeys.Control | System.Windows.Input.ModifierKeys.Shift, $"{Translate("ControlKeyText")}+Shift+W");
-            // The display text says Alt+F4, but the gesture itself is built with Alt and Shift.
-            exitGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.F4, System.Windows.Input.ModifierKeys.Alt | System.Windows.Input.ModifierKeys.Shift, "Alt+F4");
+            exitGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.F4, System.Windows.Input.ModifierKeys.Alt, "Alt+F4");
             newLorvinoGesture = new System.Windows.Input.KeyGesture(System.Windows.Input.Key.N, System.Windows.Input.ModifierKeys.Control, $"{Translate("ControlKeyText")}+N");
             newLorvinoMenuItem.Text = Translate("NewLorvinoMenuItem");
             newLorvinoMenuItem.ShortcutText = newLorvinoGesture.DisplayString;

@@ -182,6 +182,7 @@ namespace Lorvino.Pitch.ViewModels
                 }
 
                 downloadSizeInMb = value;
+                NotifyOfPropertyChange("DownloadSizeInMB");
                 // The description text is not rebuilt here; it only changes on the next
                 // ProgressValue change while downloading.
                 NotifyOfPropertyChange("Description");

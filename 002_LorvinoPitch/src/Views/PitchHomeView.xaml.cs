@@ -20,6 +20,7 @@ namespace Lorvino.Pitch.Views
     public partial class PitchHomeView : HomeView
     {
         private IHomeViewModel homeViewModel;
+        private IDisposable sidebarSubscription;
 
         private Storyboard storyboard;
 
@@ -37,7 +38,8 @@ namespace Lorvino.Pitch.Views
             DataContextChanged += (s, e) =>
             {
                 // Any DataContext that is not an IHomeViewModel leaves the sidebar untouched and
-                // subscribes to nothing.
+                // subscribes to nothing. The earlier view model's sidebar is no longer followed.
+                sidebarSubscription?.Dispose();
                 homeViewModel = DataContext as IHomeViewModel;
                 if (homeViewModel == null)
                 {
@@ -50,7 +52,7 @@ namespace Lorvino.Pitch.Views
                 {
                     OpenSidebarWithoutAnimation();
                 }
-                homeViewModel.IsSidebarOpenObservable.Subscribe(isSidebarOpen =>
+                sidebarSubscription = homeViewModel.IsSidebarOpenObservable.Subscribe(isSidebarOpen =>
                 {
                     if (isSidebarOpen)
                     {

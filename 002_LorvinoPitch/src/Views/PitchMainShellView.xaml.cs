@@ -25,6 +25,8 @@ namespace Lorvino.Pitch.Views
             InitializeComponent();
             notifyIcon = new NotifyIcon();
             notifyIcon.Icon = Properties.Resources.LorvinoAppIcon;
+            // The tray icon goes with the shell, so none is left behind in the tray.
+            Closed += (_, __) => notifyIcon.Dispose();
         }
 
         protected override void MainShellView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

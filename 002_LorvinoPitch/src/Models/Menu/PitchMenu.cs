@@ -77,9 +77,9 @@ namespace Lorvino.Pitch.Models.Menu
 
         private void CreateOrUpdateMenuItem(IPitchMenuItem newItem)
         {
-            // This match is case-sensitive, unlike the removal above, so an item that differs only
-            // by case would be inserted beside the old one.
-            var menuItem = menuItems.SingleOrDefault(item => item.Id == newItem.Id);
+            // This match ignores case, as the removal above does, so an item that differs only by
+            // case updates the old one.
+            var menuItem = menuItems.SingleOrDefault(item => string.Equals(item.Id, newItem.Id, System.StringComparison.OrdinalIgnoreCase));
             if (menuItem == null)
                 InsertItem(newItem);
             else

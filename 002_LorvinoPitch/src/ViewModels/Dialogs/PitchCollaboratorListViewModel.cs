@@ -334,6 +334,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 			// invited may not have one yet.
 			if (collaborator.Id?.IsValid ?? false)
 			{
+				collaboratorId = collaborator.Id.Value;
 				logEntry = logEntry.AddField("collaborator_user_id", (double)collaboratorId);
 			}
 			logEntry = logEntry

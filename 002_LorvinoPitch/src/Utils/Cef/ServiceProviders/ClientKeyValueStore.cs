@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using JalleRio.Windows.Common.Core.Interfaces;
@@ -30,9 +31,10 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         private ConcurrentDictionary<string, string> localStorage;
 
         /// <summary>
-        /// Not used by the methods shown; the dictionary itself handles concurrent access.
+        /// The dictionary itself handles concurrent access; this keeps the file writes one at a
+        /// time, so the last write holds every entry.
         /// </summary>
-        private object lockobject = new object();
+        private readonly SemaphoreSlim lockobject = new SemaphoreSlim(1, 1);
 
         public ClientKeyValueStore(IFileManager fileManager, IUserSettingsService userSettingsService, ISerializationHelper serializationHelper, IUserStoragePathProvider userStoragePathProvider, IUserAuthenticator userAuthenticator, IApplicationInitializer applicationInitializer)
         {
@@ -49,8 +51,8 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             {
                 if (authenticationResult.AuthenticationEvent == AuthenticationEvent.UserLoggedOut)
                 {
-                    // After sign-out the store is null, and any get or set throws until the next
-                    // sign-in.
+                    // After sign-out the store is null until the next sign-in: a get finds nothing,
+                    // and a set fails, as there is no signed-in user's folder to write.
                     localStorage = null;
                 }
 
@@ -66,18 +68,26 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         public Task<string> GetValueFromStore(string key)
         {
             string value = null;
-            this.localStorage.TryGetValue(key, out value);
+            this.localStorage?.TryGetValue(key, out value);
             return value.ToTaskResult();
         }
 
         public async Task<string> SetValueInStore(string key, string value)
         {
             // Each set rewrites the whole file with every entry in the store.
-            localStorage.AddOrUpdate(key, value, (k, v) => value);
-            var contents = serializationHelper.Serialize(localStorage);
+            localStorage?.AddOrUpdate(key, value, (k, v) => value);
+            await lockobject.WaitAsync();
+            try
+            {
+                var contents = serializationHelper.Serialize(localStorage);
 
-            string path = userStoragePathProvider.GetPrezisContentPath();
-            await fileManager.WriteTextFileAsync(path, LocalStorageFileName, contents);
+                string path = userStoragePathProvider.GetPrezisContentPath();
+                await fileManager.WriteTextFileAsync(path, LocalStorageFileName, contents);
+            }
+            finally
+            {
+                lockobject.Release();
+            }
 
             return value;
         }

@@ -305,6 +305,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                     // a poll returns the error result.
                     uploadInfo.Phase = MediaUploadPhase.PREPROCESSING;
                     uploadInfo.State = MediaUploadToken.MediaUploadDataState.ERROR;
+                    RemoveIfTempFile(uploadInfo);
 
                     return uploadInfo.ToTaskResult();
                 }
@@ -867,8 +868,8 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public virtual void RemoveIfTempFile(MediaUploadToken uploadInfo)
         {
-            // Runs in the finally blocks, so a temporary file is deleted on both success and
-            // failure. By then any cloud upload of it has completed.
+            // Runs in the finally blocks and on the offline refusal, so a temporary file is
+            // deleted on both success and failure. By then any cloud upload of it has completed.
             if (uploadInfo.IsTemporary)
                 fileManager.DeleteFile(uploadInfo.FilePath);
         }

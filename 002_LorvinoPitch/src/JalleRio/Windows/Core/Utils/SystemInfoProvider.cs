@@ -115,9 +115,9 @@ namespace JalleRio.Windows.Core.Utils
                         .OfType<ManagementObject>()
                         .Select(t => new
                         {
-                            FreeSpace = (ulong) t["FreeSpace"] / dividerToMB,
+                            FreeSpace = (ulong?) t["FreeSpace"] / dividerToMB,
                             Name = t["Name"].ToString(),
-                            TotalSize = (ulong) t["Size"] / dividerToMB
+                            TotalSize = (ulong?) t["Size"] / dividerToMB
                         })
                         .SingleOrDefault(t => string.Equals(t.Name, LorvinoStorageVolume,
                                                   StringComparison.OrdinalIgnoreCase));

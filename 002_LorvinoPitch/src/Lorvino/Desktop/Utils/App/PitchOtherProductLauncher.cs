@@ -49,8 +49,9 @@ namespace Lorvino.Desktop.Utils.App
             using (var classesRootKey = Registry.ClassesRoot.OpenSubKey(@"Lorvino.pez\DefaultIcon"))
             {
                 // The registered icon path is taken as the executable and may be quoted, so the
-                // quotes are trimmed.
-                if (classesRootKey?.GetValue(null) is string appPath) return appPath.Trim('"');
+                // quotes are trimmed. A path that names no file (an icon index, a removed app) is
+                // not taken.
+                if (classesRootKey?.GetValue(null) is string appPath && File.Exists(appPath.Trim('"'))) return appPath.Trim('"');
             }
             var classicAppPath = Path.Combine(GetProgramFilesPath(), "Lorvino Classic", "Lorvino.Classic.exe");
             if (File.Exists(classicAppPath))
