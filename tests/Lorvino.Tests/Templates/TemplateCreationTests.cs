@@ -30,7 +30,8 @@ namespace Lorvino.Tests.Templates
         {
             var lorvino = new LorvinoDescriptor(Lid.Create("new1"));
             var shown = new List<object>();
-            var editor = new Fake<IEditorViewModel>().On("set_EditorDisplayState", a => { shown.Add(a[0]); return null; });
+            // The machine goes on setting states on its own thread while the dialog shows.
+            var editor = new Fake<IEditorViewModel>().On("set_EditorDisplayState", a => { lock (shown) shown.Add(a[0]); return null; });
             var templates = new Fake<IPitchTemplateUpdater>().On("get_AreOrgTemplatesLeftToDownload", _ => true);
             var dialog = new TaskCompletionSource<object>();
             var dialogs = new Fake<IPitchDialogDisplayer>().On(nameof(IPitchDialogDisplayer.ShowTemplateSyncInProgressDialogInEditorAsync), a =>
@@ -49,7 +50,10 @@ namespace Lorvino.Tests.Templates
             Assert.True(dialog.Task.Wait(TimeSpan.FromSeconds(10)));
             Assert.Same(lorvino, dialog.Task.Result);
             Assert.Contains(nameof(IPitchTemplateUpdater.StopBackgroundTemplateSync), templates.Calls);
-            Assert.Contains(EditorDisplayState.DelayedLorvinoCreation, shown);
+            lock (shown)
+            {
+                Assert.Contains(EditorDisplayState.DelayedLorvinoCreation, shown);
+            }
         }
     }
 }
