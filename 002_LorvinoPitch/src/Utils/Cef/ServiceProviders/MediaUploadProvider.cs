@@ -577,14 +577,9 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
                 uploadInfo.ConversionProgressToken = await StartConversion(uploadInfo, mediaUrl, startConversionToken);
             }
-            catch (MediaUploadException ex)
-            {
-                uploadInfo.SetError(ex.MediaError);
-                diagnosticsLoggingHelper.LogException(ex);
-            }
             catch (Exception ex)
             {
-                uploadInfo.SetError(MediaError.CONVERSION_JOB_FAILED);
+                uploadInfo.SetError((ex as MediaUploadException)?.MediaError ?? MediaError.CONVERSION_JOB_FAILED);
                 diagnosticsLoggingHelper.LogException(ex);
             }
         }
@@ -690,14 +685,9 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                 // download throws in DownloadConvertedMedia and the phase is never advanced.
                 uploadInfo.Phase = MediaUploadPhase.CONVERSION_DONE;
             }
-            catch (MediaUploadException ex)
-            {
-                uploadInfo.SetError(ex.MediaError);
-                diagnosticsLoggingHelper.LogException(ex);
-            }
             catch (Exception ex)
             {
-                uploadInfo.SetError(MediaError.CONVERSION_JOB_FAILED);
+                uploadInfo.SetError((ex as MediaUploadException)?.MediaError ?? MediaError.CONVERSION_JOB_FAILED);
                 diagnosticsLoggingHelper.LogException(ex);
             }
         }
