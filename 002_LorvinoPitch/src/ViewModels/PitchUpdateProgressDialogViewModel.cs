@@ -78,6 +78,7 @@ namespace Lorvino.Pitch.ViewModels
                             { UpdateProgressDialogState.DownloadingUpdate, PitchUpdateUserInteractions.RunInBackground },
                             { UpdateProgressDialogState.Updating, PitchUpdateUserInteractions.RunInBackground },
                             { UpdateProgressDialogState.ApplyingReleasesFailed, PitchUpdateUserInteractions.RetryUpdate },
+                            { UpdateProgressDialogState.UpdateFailed, PitchUpdateUserInteractions.RetryUpdate },
                         }
                     },
                 };
@@ -384,6 +385,7 @@ namespace Lorvino.Pitch.ViewModels
                     IsReleaseNotesVisible = false;
                     break;
                 case UpdateProgressDialogState.ApplyingReleasesFailed:
+                case UpdateProgressDialogState.UpdateFailed:
                     Title = Translate("PitchUpdaterApplyingReleasesFailed");
                     IsProgressVisible = false;
                     IsDescriptionVisible = true;

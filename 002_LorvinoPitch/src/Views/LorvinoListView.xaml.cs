@@ -47,22 +47,46 @@ namespace Lorvino.Pitch.Views
                     this.onboardingPopup.HorizontalOffset = horizontalOffset;
                 };
 
-                parentWindow.LocationChanged += (_, __) => refreshPopupPosition();
+                EventHandler locationChanged = (_, __) => refreshPopupPosition();
                 // Shows the open popup again when the window is activated, so it stays above its
                 // own window without becoming topmost over other apps.
-                parentWindow.Activated += (_, __) =>
+                EventHandler activated = (_, __) =>
                 {
                     if (this.onboardingPopup.IsOpen)
                         this.onboardingPopup.ShowNonTopmost();
                 };
-                if (this.onboardingPopup.PlacementTarget is CustomLorvinoCard lorvinoCard)
+                SizeChangedEventHandler sizeChanged = (_, __) => refreshPopupPosition();
+                // Passes the card's visibility to its view model, which decides whether the
+                // popup shows. The cast assumes the card's DataContext is a
+                // PitchOnboardingLorvinoCardViewModel.
+                DependencyPropertyChangedEventHandler visibleChanged = (card, args) =>
+                    (((FrameworkElement)card).DataContext as PitchOnboardingLorvinoCardViewModel).TargetVisible = (bool)args.NewValue;
+                var lorvinoCard = this.onboardingPopup.PlacementTarget as CustomLorvinoCard;
+
+                parentWindow.LocationChanged += locationChanged;
+                parentWindow.Activated += activated;
+                if (lorvinoCard != null)
                 {
-                    lorvinoCard.SizeChanged += (_, __) => refreshPopupPosition();
-                    // Passes the card's visibility to its view model, which decides whether the
-                    // popup shows. The cast assumes the card's DataContext is a
-                    // PitchOnboardingLorvinoCardViewModel.
-                    lorvinoCard.IsVisibleChanged += (_, args) => (lorvinoCard.DataContext as PitchOnboardingLorvinoCardViewModel).TargetVisible = (bool)args.NewValue;
+                    lorvinoCard.SizeChanged += sizeChanged;
+                    lorvinoCard.IsVisibleChanged += visibleChanged;
                 }
+
+                // The handlers go when the popup unloads, so a later Loaded does not add a second
+                // set and the window does not keep this view alive.
+                RoutedEventHandler unloaded = null;
+                unloaded = (popup, __) =>
+                {
+                    parentWindow.LocationChanged -= locationChanged;
+                    parentWindow.Activated -= activated;
+                    if (lorvinoCard != null)
+                    {
+                        lorvinoCard.SizeChanged -= sizeChanged;
+                        lorvinoCard.IsVisibleChanged -= visibleChanged;
+                    }
+
+                    ((FrameworkElement)popup).Unloaded -= unloaded;
+                };
+                this.onboardingPopup.Unloaded += unloaded;
             }
         }
 

@@ -4,12 +4,14 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Utils.Threading;
 using JalleRio.Windows.Core.ViewModels;
@@ -118,6 +120,51 @@ namespace Lorvino.Tests.Update
             }
 
             Assert.True(dialog.IsClosed && !dialogs.IsDialogOpened && checkForUpdates.Command.CanExecute(null));
+        }
+
+        [Fact]
+        public async Task ADownloadThatFailsInTheBackgroundShowsAnUpdateFailureWhoseRetryChecksAgain()
+        {
+            var texts = new ViewModelFakes();
+            var shown = new List<PitchUpdateProgressDialogViewModel>();
+            var factory = new Fake<IPitchViewModelFactory>().On(nameof(IPitchViewModelFactory.CreateUpdateProgressDialogViewModel), _ =>
+            {
+                shown.Add(new PitchUpdateProgressDialogViewModel(texts, texts, new EnvironmentInfoProvider(), new Fake<IPitchApplication>().Object));
+                return shown.Last();
+            });
+            var download = new Subject<ApplicationUpdateEvent>();
+            var downloader = new Fake<IUpdateDownloader<PitchUpdateInfo>>()
+                .On(nameof(IUpdateDownloader<PitchUpdateInfo>.DownloadAndInstallUpdateAsync), _ => download).Object;
+            var checks = 0;
+            var updater = new Fake<IPitchApplicationUpdater>()
+                .On(nameof(IPitchApplicationUpdater.CheckUpdateAvailabilityAsync), _ => Task.FromResult(checks++ == 0 ? downloader : null));
+            var fakes = new SignInTests.Fakes();
+            var updates = new PitchAutoUpdaterManager(new CancellationCoordinator(), updater.Object, new Dialogs(texts, factory.Object),
+                new Fake<IPitchPreferencesDataStorage>().Object, fakes, null, fakes, this, null, null, null);
+
+            var manualUpdate = updates.StartManualUpdateProcessAsync(UpdateStartedFrom.MenuBar, CancellationToken.None);
+            await Until(() => shown.Count == 2);
+            shown[1].DefaultAction();
+            download.OnError(new IOException("The connection was reset."));
+
+            await Until(() => shown[0].State == UpdateProgressDialogState.UpdateFailed);
+            await Task.Delay(100);
+            Assert.Equal(UpdateProgressDialogState.UpdateFailed, shown[0].State);
+            Assert.False(shown[0].IsClosed);
+            shown[0].DefaultAction();
+
+            await Until(() => shown.Count == 3 && shown[2].State == UpdateProgressDialogState.NoUpdateFound);
+            shown[2].DefaultAction();
+            Assert.Same(manualUpdate, await Task.WhenAny(manualUpdate, Task.Delay(10000)));
+            Assert.Equal(2, checks);
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                await Task.Delay(20);
+            }
         }
 
         public bool TryReadPerGlobalBoolValue(RegistryBoolStorageKeys key) => false;

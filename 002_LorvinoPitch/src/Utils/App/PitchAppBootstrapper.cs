@@ -290,17 +290,17 @@ namespace Lorvino.Pitch.Utils.App
 
         public override bool CheckAndNotify()
         {
-            var alreadyOpen = base.CheckAndNotify();
+            var isOnlyInstance = base.CheckAndNotify();
 
             // The base returns false when another instance runs; this launch then hands its link
             // to that instance.
-            if (!alreadyOpen && argumentParser.HasSchemeArgument)
+            if (!isOnlyInstance && argumentParser.HasSchemeArgument)
             {
                 // send lorvino url to the running app
                 base.SendStringDataToRunningInstance(argumentParser.LorvinoSchemeUrl);
             }
 
-            return alreadyOpen;
+            return isOnlyInstance;
         }
 
     }

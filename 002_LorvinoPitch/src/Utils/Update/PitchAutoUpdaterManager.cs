@@ -187,10 +187,14 @@ namespace Lorvino.Pitch.Utils.Update
                     }
                     catch
                     {
-                        // Failures are shown in the dialog rather than rethrown, so a retry
-                        // request can still be honoured after the dialog closes.
-                        updateProgressDialog.State = UpdateProgressDialogState.CheckingForUpdateFailed;
-                        await updateProgressDialog.WaitForResultAsync();
+                        // Failures are shown in the dialog rather than rethrown, and the answer is
+                        // kept, so a retry request can still be honoured after the dialog closes.
+                        // An update failure already shown stays.
+                        if (updateProgressDialog.State != UpdateProgressDialogState.UpdateFailed)
+                        {
+                            updateProgressDialog.State = UpdateProgressDialogState.CheckingForUpdateFailed;
+                        }
+                        updateUserInteraction = (await updateProgressDialog.WaitForResultAsync()).Interaction;
                     }
                 }
             }
@@ -202,9 +206,10 @@ namespace Lorvino.Pitch.Utils.Update
         public virtual async Task<PitchUpdateUserInteractions> DoManualUpdateProcessWithDialogAsync(
             UpdateStartedFrom startedFrom, IPitchUpdateProgressDialogViewModel updateProgressDialog, CancellationTokenSource combinedCancellationTokenSource)
         {
+            IUpdateDownloader<PitchUpdateInfo> downloader = null;
             try
             {
-                var downloader = await applicationUpdater
+                downloader = await applicationUpdater
                     .CheckUpdateAvailabilityAsync(startedFrom, combinedCancellationTokenSource.Token);
 
                 return downloader != null
@@ -214,9 +219,9 @@ namespace Lorvino.Pitch.Utils.Update
             }
             catch
             {
-                // Failing before any download started is reported as a check failure; failing
-                // later is reported as an update failure.
-                updateProgressDialog.State = updateProgressDialog.State == UpdateProgressDialogState.CheckingForUpdate
+                // Failing before an update was found is reported as a check failure; failing in
+                // its download or install is reported as an update failure.
+                updateProgressDialog.State = downloader == null
                     ? UpdateProgressDialogState.CheckingForUpdateFailed
                     : UpdateProgressDialogState.UpdateFailed;
                 // Rethrown so the caller's catch sees the failure; the state set here is kept.

@@ -79,7 +79,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             await lockobject.WaitAsync();
             try
             {
-                var contents = serializationHelper.Serialize(localStorage);
+                var contents = serializationHelper.Serialize(localStorage ?? throw new InvalidOperationException("No key-value store is loaded."));
 
                 string path = userStoragePathProvider.GetPrezisContentPath();
                 await fileManager.WriteTextFileAsync(path, LocalStorageFileName, contents);
@@ -105,6 +105,9 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
             }
             catch
             {
+                // A file that cannot be read now is not written over: the store stays as it was,
+                // and a set fails while none is loaded.
+                return;
             }
 
             // Also covers a missing file or a file that deserializes to null.
