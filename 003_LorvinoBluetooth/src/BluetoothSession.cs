@@ -237,6 +237,8 @@ namespace Lorvino.Bluetooth
                 this.subscribedCharacteristics.Clear();
 
                 var device = await BluetoothLEDevice.FromBluetoothAddressAsync(bluetoothAddress);
+                // The device is released with the session's subscriptions.
+                this.sessionSubscriptions.Add(device);
                 GattDeviceServicesResult result = await device.GetGattServicesForUuidAsync(this.serviceGuid);
                 var service = result.Services.FirstOrDefault() ?? throw new Exception("Service has not been found.");
                 var characteristicResult = await service.GetCharacteristicsAsync();
@@ -325,6 +327,8 @@ namespace Lorvino.Bluetooth
                     .Where(isConnected => !isConnected)
                     .Take(1)
                     .Subscribe(_ => this.HandleDeviceDisconnected()));
+            // Added after its handler, so that the handler is removed before the device is released.
+            this.sessionSubscriptions.Add(device);
         }
 
         private void HandleDeviceDisconnected()

@@ -8,7 +8,7 @@ using Windows.Foundation;
 
 namespace Windows.Devices.Bluetooth
 {
-    public sealed class BluetoothLEDevice
+    public sealed class BluetoothLEDevice : IDisposable
     {
         private readonly SimulatedPhone phone;
 
@@ -36,6 +36,14 @@ namespace Windows.Devices.Bluetooth
         public Task<GattDeviceServicesResult> GetGattServicesForUuidAsync(Guid serviceUuid)
         {
             return Task.FromResult(phone.Connect(serviceUuid));
+        }
+
+        /// <summary>
+        /// Releases the device: it no longer hears of the phone's connection changes.
+        /// </summary>
+        public void Dispose()
+        {
+            phone.Release(this);
         }
 
         internal void RaiseConnectionStatusChanged()

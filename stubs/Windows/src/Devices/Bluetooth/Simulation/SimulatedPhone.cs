@@ -113,6 +113,14 @@ namespace Windows.Devices.Bluetooth.Simulation
             return device;
         }
 
+        internal void Release(BluetoothLEDevice device)
+        {
+            lock (sync)
+            {
+                devices.Remove(device);
+            }
+        }
+
         internal GattDeviceServicesResult Connect(Guid requestedServiceUuid)
         {
             if (!BluetoothSimulation.RadioOn || requestedServiceUuid != serviceUuid)
