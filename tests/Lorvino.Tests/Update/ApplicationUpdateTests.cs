@@ -86,14 +86,8 @@ namespace Lorvino.Tests.Update
         public async Task AFailedCheckStaysShownUntilItsOkThenCheckForUpdatesIsEnabledAgain()
         {
             // The release folder does not exist, so the check fails.
-            var texts = new ViewModelFakes();
             var shown = new List<PitchUpdateProgressDialogViewModel>();
-            var factory = new Fake<IPitchViewModelFactory>().On(nameof(IPitchViewModelFactory.CreateUpdateProgressDialogViewModel), _ =>
-            {
-                shown.Add(new PitchUpdateProgressDialogViewModel(texts, texts, new EnvironmentInfoProvider(), new Fake<IPitchApplication>().Object));
-                return shown.Last();
-            });
-            var dialogs = new Dialogs(texts, factory.Object);
+            var dialogs = new Dialogs(shown);
             var fakes = new SignInTests.Fakes();
             var updates = new PitchAutoUpdaterManager(new CancellationCoordinator(),
                 new PitchApplicationUpdater(new SquirrelUpdateManagerFactory(this, null), null, new FileManager(), this), dialogs,
@@ -125,13 +119,7 @@ namespace Lorvino.Tests.Update
         [Fact]
         public async Task ADownloadThatFailsInTheBackgroundShowsAnUpdateFailureWhoseRetryChecksAgain()
         {
-            var texts = new ViewModelFakes();
             var shown = new List<PitchUpdateProgressDialogViewModel>();
-            var factory = new Fake<IPitchViewModelFactory>().On(nameof(IPitchViewModelFactory.CreateUpdateProgressDialogViewModel), _ =>
-            {
-                shown.Add(new PitchUpdateProgressDialogViewModel(texts, texts, new EnvironmentInfoProvider(), new Fake<IPitchApplication>().Object));
-                return shown.Last();
-            });
             var download = new Subject<ApplicationUpdateEvent>();
             var downloader = new Fake<IUpdateDownloader<PitchUpdateInfo>>()
                 .On(nameof(IUpdateDownloader<PitchUpdateInfo>.DownloadAndInstallUpdateAsync), _ => download).Object;
@@ -139,7 +127,7 @@ namespace Lorvino.Tests.Update
             var updater = new Fake<IPitchApplicationUpdater>()
                 .On(nameof(IPitchApplicationUpdater.CheckUpdateAvailabilityAsync), _ => Task.FromResult(checks++ == 0 ? downloader : null));
             var fakes = new SignInTests.Fakes();
-            var updates = new PitchAutoUpdaterManager(new CancellationCoordinator(), updater.Object, new Dialogs(texts, factory.Object),
+            var updates = new PitchAutoUpdaterManager(new CancellationCoordinator(), updater.Object, new Dialogs(shown),
                 new Fake<IPitchPreferencesDataStorage>().Object, fakes, null, fakes, this, null, null, null);
 
             var manualUpdate = updates.StartManualUpdateProcessAsync(UpdateStartedFrom.MenuBar, CancellationToken.None);
@@ -177,12 +165,21 @@ namespace Lorvino.Tests.Update
         public TemporaryFile GetTemporaryFile() => throw new NotSupportedException();
 
         /// <summary>
-        /// The program's dialog displayer, which here shows no window.
+        /// The program's dialog displayer, which here shows no window; each update dialog it creates
+        /// is added to the given list.
         /// </summary>
         private class Dialogs : PitchDialogDisplayer
         {
-            public Dialogs(ViewModelFakes texts, IPitchViewModelFactory factory)
-                : base(texts, texts, factory, null, null, null, null, new DialogStackViewModel())
+            public Dialogs(List<PitchUpdateProgressDialogViewModel> shown) : this(new ViewModelFakes(), shown)
+            {
+            }
+
+            private Dialogs(ViewModelFakes texts, List<PitchUpdateProgressDialogViewModel> shown)
+                : base(texts, texts, new Fake<IPitchViewModelFactory>().On(nameof(IPitchViewModelFactory.CreateUpdateProgressDialogViewModel), _ =>
+                {
+                    shown.Add(new PitchUpdateProgressDialogViewModel(texts, texts, new EnvironmentInfoProvider(), new Fake<IPitchApplication>().Object));
+                    return shown.Last();
+                }).Object, null, null, null, null, new DialogStackViewModel())
             {
             }
 

@@ -75,11 +75,12 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         public async Task<string> SetValueInStore(string key, string value)
         {
             // Each set rewrites the whole file with every entry in the store.
-            localStorage?.AddOrUpdate(key, value, (k, v) => value);
+            var store = localStorage ?? throw new InvalidOperationException("No key-value store is loaded.");
+            store.AddOrUpdate(key, value, (k, v) => value);
             await lockobject.WaitAsync();
             try
             {
-                var contents = serializationHelper.Serialize(localStorage ?? throw new InvalidOperationException("No key-value store is loaded."));
+                var contents = serializationHelper.Serialize(store);
 
                 string path = userStoragePathProvider.GetPrezisContentPath();
                 await fileManager.WriteTextFileAsync(path, LocalStorageFileName, contents);
