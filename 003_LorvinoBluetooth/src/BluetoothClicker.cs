@@ -91,10 +91,10 @@ namespace Lorvino.Bluetooth
         public delegate void NavigationCommandListenerCallback(NavigationCommandStruct navigationCommand);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate void ReadHandlerCallback(IntPtr id, Int32 iDsize);
+        public delegate void ReadHandlerCallback(IntPtr id, Int32 idSize);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        public delegate void WriteHandlerCallback(IntPtr id, Int32 iDsize, IntPtr chunk, Int32 chunkSize);
+        public delegate void WriteHandlerCallback(IntPtr id, Int32 idSize, IntPtr chunk, Int32 chunkSize);
 
         private Boolean IsDisposed => Interlocked.Read(ref isDisposed) == CALLED;
 
@@ -123,7 +123,7 @@ namespace Lorvino.Bluetooth
             // The native side passes the characteristic id as raw bytes; they are turned into hex
             // digits and parsed as a Guid, so 16 bytes give the 32-digit form Guid.Parse accepts
             // and any other length makes Parse throw.
-            readHandler = new ReadHandlerCallback(async (id, iDsize) =>
+            readHandler = new ReadHandlerCallback(async (id, idSize) =>
             {
                 // Callbacks that arrive after disposal are ignored.
                 if (IsDisposed)
@@ -131,8 +131,8 @@ namespace Lorvino.Bluetooth
                     return;
                 }
 
-                var bytes = new Byte[iDsize];
-                Marshal.Copy(id, bytes, 0, iDsize);
+                var bytes = new Byte[idSize];
+                Marshal.Copy(id, bytes, 0, idSize);
                 var value = BitConverter.ToString(bytes).Replace("-", "");
                 // Faults from the app's handler are swallowed so none surface as unobserved task
                 // exceptions.
@@ -141,15 +141,15 @@ namespace Lorvino.Bluetooth
 
             // Both buffers are copied into managed arrays before the first await, since the native
             // memory may not outlive the call.
-            writeHandler = new WriteHandlerCallback(async (id, iDsize, chunk, chunkSize) =>
+            writeHandler = new WriteHandlerCallback(async (id, idSize, chunk, chunkSize) =>
             {
                 if (IsDisposed)
                 {
                     return;
                 }
 
-                var bytes = new Byte[iDsize];
-                Marshal.Copy(id, bytes, 0, iDsize);
+                var bytes = new Byte[idSize];
+                Marshal.Copy(id, bytes, 0, idSize);
 
                 var chunkBytes = new Byte[chunkSize];
                 Marshal.Copy(chunk, chunkBytes, 0, chunkSize);
@@ -235,7 +235,7 @@ namespace Lorvino.Bluetooth
             State = ClickerState.Closed;
         }
 
-        public void ChangeNavigationCommand(Base.Model.NavigationCommands.NavigationCommand command)
+        public void ChangeNavigationCommand(NavigationCommand command)
         {
             AddTaskToScheduler(() =>
             {
@@ -301,10 +301,10 @@ namespace Lorvino.Bluetooth
         {
             // The native side returns a 16-byte UUID buffer owned by the caller and released
             // below.
-            var charSize = 16; // Size(GUID) = 16
-            Byte[] buffer = new Byte[charSize];
+            var uuidSize = 16; // Size(GUID) = 16
+            Byte[] buffer = new Byte[uuidSize];
             var ptr = iop_GetServiceUUID(clicker);
-            Marshal.Copy(ptr, buffer, 0, charSize);
+            Marshal.Copy(ptr, buffer, 0, uuidSize);
             Marshal.FreeCoTaskMem(ptr);
             return buffer;
         }

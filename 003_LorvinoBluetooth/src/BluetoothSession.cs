@@ -135,11 +135,11 @@ namespace Lorvino.Bluetooth
                     var result = await characteristic.WriteValueAsync(writer.DetachBuffer(), writeOption);
                     if (result == GattCommunicationStatus.Success)
                     {
-                        this.clicker.HandleBluetoothWriteSucceeded(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
+                        this.clicker.HandleBluetoothWriteSucceeded(this.HexadecimalStringToByteArray(uuid.ToString("N")));
                     }
                     else
                     {
-                        this.clicker.HandleBluetoothWriteFailed(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
+                        this.clicker.HandleBluetoothWriteFailed(this.HexadecimalStringToByteArray(uuid.ToString("N")));
                     }
                 }
             }
@@ -147,7 +147,7 @@ namespace Lorvino.Bluetooth
             // the system's display language.
             catch (Exception writeException) when (writeException.HResult == unchecked((int)0x80650003))
             {
-                this.clicker.HandleBluetoothWriteFailed(this.HexaDecimalStringListToByteArray(uuid.ToString("N")));
+                this.clicker.HandleBluetoothWriteFailed(this.HexadecimalStringToByteArray(uuid.ToString("N")));
             }
         }
 
@@ -371,11 +371,11 @@ namespace Lorvino.Bluetooth
 
             // The clicker is keyed by the UUID bytes in textual order, so the Guid goes back
             // through its "N" form rather than ToByteArray, which reorders the first three fields.
-            var byteArray = this.HexaDecimalStringListToByteArray(uuid.ToString("N"));
+            var byteArray = this.HexadecimalStringToByteArray(uuid.ToString("N"));
             this.clicker.HandleBluetoothUpdate(byteArray, data);
         }
 
-        public byte[] HexaDecimalStringListToByteArray(string hex)
+        public byte[] HexadecimalStringToByteArray(string hex)
         {
             // Reads the string two characters at a time as hex bytes, so "0a1b" gives { 0x0A, 0x1B
             // }. An odd length throws on the last single character.
