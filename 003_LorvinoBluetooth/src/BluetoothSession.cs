@@ -259,7 +259,7 @@ namespace Lorvino.Bluetooth
                     // notifying. The status of the descriptor write is not checked here.
                     if (this.usedCharacteristics[characteristic.Uuid].canNotify)
                     {
-                        GattCommunicationStatus status = await characteristic
+                        await characteristic
                             .WriteClientCharacteristicConfigurationDescriptorAsync(
                                 GattClientCharacteristicConfigurationDescriptorValue.Notify);
 
@@ -377,8 +377,8 @@ namespace Lorvino.Bluetooth
 
         public byte[] HexadecimalStringToByteArray(string hex)
         {
-            // Reads the string two characters at a time as hex bytes, so "0a1b" gives { 0x0A, 0x1B
-            // }. An odd length throws on the last single character.
+            // Reads the string two characters at a time as hex bytes, so "0a1b" gives
+            // { 0x0A, 0x1B }. An odd length throws on the last single character.
             return Enumerable.Range(0, hex.Length)
                 .Where(x => x % 2 == 0)
                 .Select(x => Convert.ToByte(hex.Substring(x, 2), 16))
