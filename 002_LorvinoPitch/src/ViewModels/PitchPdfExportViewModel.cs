@@ -410,9 +410,9 @@ namespace Lorvino.Pitch.ViewModels
 				.PublishLast();
 			pdfResultStream.Connect();
 
-			IDisposable subscription1 = exportedPdfStream.Connect();
+			IDisposable connection = exportedPdfStream.Connect();
 			// Cancelling the token disconnects the shared stream, which tears down the export.
-			subscription.Disposable = cancellationToken.Register(subscription1.Dispose);
+			subscription.Disposable = cancellationToken.Register(connection.Dispose);
 			return pdfResultStream;
 		}
 
