@@ -268,8 +268,7 @@ namespace Lorvino.Pitch.ViewModels
 
         public override void CanClose(Action<bool> callback)
         {
-            var shellClosable = IsMainShellClosable();
-            callback.Invoke(shellClosable);
+            callback.Invoke(IsMainShellClosable());
         }
 
         public virtual bool IsMainShellClosable()

@@ -494,7 +494,7 @@ namespace Lorvino.Pitch.ViewModels
 		private void HandleEditorClosing()
 		{
 			exportCancellationTokenSource.Cancel();
-			((IDisposable)i18n).Dispose();
+			i18n.Dispose();
 		}
 	}
 }
