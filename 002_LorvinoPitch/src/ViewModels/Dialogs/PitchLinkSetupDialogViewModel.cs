@@ -84,7 +84,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         {
             // The list view model is disposed here too, so this dialog owns it.
             base.Dispose();
-            ((IDisposable)LinkList).Dispose();
+            LinkList.Dispose();
         }
 
         public async Task InitializeAsync(LorvinoDescriptor lorvinoDescriptor, bool showInEditorWindow)

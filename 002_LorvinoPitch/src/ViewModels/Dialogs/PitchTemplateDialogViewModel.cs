@@ -515,7 +515,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         public override void Dispose()
         {
             base.Dispose();
-            ((IDisposable)i18n).Dispose();
+            i18n.Dispose();
             // May be null if no sync was ever started or the user already cancelled.
             TemplateSyncSubscription?.Dispose();
         }
