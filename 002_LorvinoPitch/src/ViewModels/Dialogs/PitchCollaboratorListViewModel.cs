@@ -245,8 +245,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 
 		public override async Task<bool> RemoveCollaboratorServiceCallAsync(LorvinoCollaboratorItem collaborator)
 		{
-			var removed = await shareService.RemoveCollaboratorAsync(LorvinoDescriptor.Oid, collaborator.Email);
-			return removed;
+			return await shareService.RemoveCollaboratorAsync(LorvinoDescriptor.Oid, collaborator.Email);
 		}
 
 		public override async Task<RemoveCollaboratorResult> RemoveCollaboratorFromLorvino(LorvinoCollaboratorItem collaborator)

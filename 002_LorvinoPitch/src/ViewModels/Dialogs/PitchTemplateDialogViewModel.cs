@@ -423,7 +423,7 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
         {
             // Finally runs before ObserveOn, so the token source is released on the updater's
             // thread, while the property updates below run on the UI scheduler.
-            IDisposable subscription = templateUpdater.StartManualOrgOnlyTemplateSync(cancellationTokenSource)
+            return templateUpdater.StartManualOrgOnlyTemplateSync(cancellationTokenSource)
                     .Finally(cancellationDisposable.Dispose)
                     .ObserveOn(schedulerHelper.UIScheduler)
                     .Subscribe(progress =>
@@ -444,7 +444,6 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
                     {
                         State = PitchTemplateSyncDialogState.Success;
                     });
-            return subscription;
         }
 
         public virtual void UpdateProperties()
