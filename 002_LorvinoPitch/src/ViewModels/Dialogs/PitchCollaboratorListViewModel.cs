@@ -306,9 +306,9 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 		{
 			// The owner and the current user are filtered out here, so neither appears twice.
 			var collaboratorsWithoutOwnerAndCurrentUser = collaborators.Where(x => !x.IsOwner && !x.IsCurrentUser);
-			foreach (var userWithoutPermission in collaboratorsWithoutOwnerAndCurrentUser)
+			foreach (var otherUser in collaboratorsWithoutOwnerAndCurrentUser)
 			{
-				CollaboratorItems.Add(userWithoutPermission.ToLorvinoCollaboratorItem(this));
+				CollaboratorItems.Add(otherUser.ToLorvinoCollaboratorItem(this));
 			}
 		}
 
