@@ -78,8 +78,7 @@ namespace Lorvino.Pitch.Utils
             else
             {
                 // Otherwise the server decides, and its answer is copied to the local flag.
-                var isEnabled = await SyncLocalOnboardingAsync();
-                IsOnboardingEnabled = isEnabled;
+                IsOnboardingEnabled = await SyncLocalOnboardingAsync();
             }
         }
 

@@ -22,7 +22,7 @@ namespace Lorvino.Pitch.Utils.Localization
 
 		public void Dispose()
 		{
-			((IDisposable)i18n).Dispose();
+			i18n.Dispose();
 		}
 	}
 }
