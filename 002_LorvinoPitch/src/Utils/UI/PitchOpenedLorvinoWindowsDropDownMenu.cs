@@ -105,8 +105,8 @@ namespace Lorvino.Pitch.Utils.UI
 
         private void HandleWindowOpened(WindowId id)
         {
-            var lorvino = lorvinoWindowManager.GetChildWindow(id);
-            var title = lorvino.Title;
+            var childWindow = lorvinoWindowManager.GetChildWindow(id);
+            var title = childWindow.Title;
 
             var menuItem = new WindowMenuItem(lorvinoWindowManager, id, title);
             // The offset places window entries after the leading dashboard items: 2 inside the
