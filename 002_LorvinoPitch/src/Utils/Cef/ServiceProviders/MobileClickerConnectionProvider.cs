@@ -24,7 +24,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public Task CancelConnectToMobileClicker()
         {
-            ((ILorvinoBluetoothNavigator) EditorViewModel).Disconnect();
+            EditorViewModel.Disconnect();
             return DummyTask;
         }
 
@@ -38,7 +38,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                 return Task.FromResult(false);
             }
             
-            return ((ILorvinoBluetoothNavigator) EditorViewModel).ConnectToBluetooth(stepIndex, actionIndex).ToTaskResult();
+            return EditorViewModel.ConnectToBluetooth(stepIndex, actionIndex).ToTaskResult();
         }
     }
 }

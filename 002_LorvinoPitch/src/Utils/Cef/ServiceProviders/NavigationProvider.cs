@@ -19,13 +19,13 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public Task FlyToOverview()
         {
-            ((ILorvinoBluetoothNavigator) EditorViewModel).Navigate(new FlyToOverviewCommand());
+            EditorViewModel.Navigate(new FlyToOverviewCommand());
             return DummyTask;
         }
 
         public Task GoToPath(int stepIndex, int actionIndex)
         {
-            ((ILorvinoBluetoothNavigator) EditorViewModel).Navigate(new GoToPathCommand(stepIndex, actionIndex));
+            EditorViewModel.Navigate(new GoToPathCommand(stepIndex, actionIndex));
             return DummyTask;
         }
 
@@ -36,7 +36,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public Task MoveCamera(float centerX, float centerY, float width, float height, float rotation)
         {
-            ((ILorvinoBluetoothNavigator) EditorViewModel).Navigate(new MoveCameraCommand(centerX, centerY, width, height, rotation));
+            EditorViewModel.Navigate(new MoveCameraCommand(centerX, centerY, width, height, rotation));
             return DummyTask;
         }
     }

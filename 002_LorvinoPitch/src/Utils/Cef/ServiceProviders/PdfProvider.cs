@@ -15,11 +15,11 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         {
             if (string.IsNullOrWhiteSpace(result.error))
             {
-                ((IPitchPdfExportProgressReporter) EditorViewModel).SetPdfExportFinished(Convert.FromBase64String(result.pdfData));
+                EditorViewModel.SetPdfExportFinished(Convert.FromBase64String(result.pdfData));
             }
             else
             {
-                ((IPitchPdfExportProgressReporter) EditorViewModel).SetPdfExportError(result.error);
+                EditorViewModel.SetPdfExportError(result.error);
             }
 
             return DummyTask;
@@ -27,13 +27,13 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public Task PdfExportInitialized()
         {
-            ((IPitchPdfExportProgressReporter) EditorViewModel).SetPdfExportInitialized();
+            EditorViewModel.SetPdfExportInitialized();
             return DummyTask;
         }
 
         public Task PdfExportProgress(int pagesProcessed, int pagesTotal)
         {
-            ((IPitchPdfExportProgressReporter) EditorViewModel).SetPdfExportProgress(pagesProcessed, pagesTotal);
+            EditorViewModel.SetPdfExportProgress(pagesProcessed, pagesTotal);
             return DummyTask;
         }
     }
