@@ -55,8 +55,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                 url = $"https:{url}";
             }
 
-            var result = await forwardService.GetResponseWithoutAuthAsync(url);
-            return result;
+            return await forwardService.GetResponseWithoutAuthAsync(url);
         }
 
     }

@@ -33,7 +33,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
         {
             // The result is not used; the call only needs to finish before the returned task
             // completes.
-            var result = await this.conflictResolver.ForceResolveConflictInEditorWithoutSyncAsync(LorvinoDescriptor, lorvinoXml, (Models.PitchLorvinoCoeditSessionState)sessionState, EditorViewModel);
+            await this.conflictResolver.ForceResolveConflictInEditorWithoutSyncAsync(LorvinoDescriptor, lorvinoXml, (Models.PitchLorvinoCoeditSessionState)sessionState, EditorViewModel);
         }
     }
 }

@@ -187,9 +187,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                 }
                 this.LorvinoDescriptor.LastModifiedAt = DateTimeExtensions.NowBudapestLocalTime();
                 this.folderStore.AddLorvinoToFolderIfAssignedAsync(LorvinoDescriptor, CancellationToken.None).Forget();
-                var saveLorvinoDescriptorSucceeded = await this.lorvinoStore.SaveLorvinoDescriptorAndCoeditSessionStateAsync(this.LorvinoDescriptor, (PitchLorvinoCoeditSessionState)sessionState);
-
-                return saveLorvinoDescriptorSucceeded;
+                return await this.lorvinoStore.SaveLorvinoDescriptorAndCoeditSessionStateAsync(this.LorvinoDescriptor, (PitchLorvinoCoeditSessionState)sessionState);
             }
 
             return PitchSaveLorvinoDataResult.SaveLorvinoXmlFailed;

@@ -161,8 +161,7 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
                 {
                     MediaUploadPhase.CONVERTING, async (uploadInfo) =>
                     {
-                        var state = await this.OnConvertingPhase(uploadInfo);
-                        return state;
+                        return await this.OnConvertingPhase(uploadInfo);
                     }
                 },
                 {
