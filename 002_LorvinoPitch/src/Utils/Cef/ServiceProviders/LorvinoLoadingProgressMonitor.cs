@@ -74,12 +74,12 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
       LorvinoLoadingProgressEventType eventType, LorvinoDescriptor lorvinoDescriptor)
     {
       if (LorvinoLoadingProgressEventTypeMap.TryGetValue(
-          eventType, out ObjectLogFieldValues action))
+          eventType, out ObjectLogFieldValues objectValue))
       {
         structuredLogging
           .Create(
             ActionLogFieldValues.LorvinoLoading,
-            action,
+            objectValue,
             TriggerLogFieldValues.Other)
           .WithDetailedLorvinoInfo(lorvinoDescriptor)
           .WithLorvinoIds(lorvinoDescriptor)
