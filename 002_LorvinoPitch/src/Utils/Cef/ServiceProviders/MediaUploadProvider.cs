@@ -850,8 +850,8 @@ namespace Lorvino.Pitch.Utils.Cef.ServiceProviders
 
         public virtual string GetFileNameFromUrl(string url)
         {
-            // Returns the last path segment after decoding. For example, "a/b%20c.png" gives "b
-            // c.png".
+            // Returns the last path segment after decoding. For example, "a/b%20c.png" gives
+            // "b c.png".
             return System.Web.HttpUtility.UrlDecode(url).Split('/').Last();
         }
 
