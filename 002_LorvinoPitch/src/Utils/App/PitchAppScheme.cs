@@ -70,9 +70,9 @@ namespace Lorvino.Pitch.Utils.App
         {
             try
             {
-                var commandLine = Assembly.GetExecutingAssembly().Location;
-                using (var keyMachine = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes", true))
-                using (var key = keyMachine.CreateSubKey(SchemeName))
+                var executablePath = Assembly.GetExecutingAssembly().Location;
+                using (var classesKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes", true))
+                using (var key = classesKey.CreateSubKey(SchemeName))
                 {
                     key.SetValue("", $"URL:{SchemeProtocolName}");
                     // An empty "URL Protocol" value is what makes Windows treat the key as a URL
@@ -80,7 +80,7 @@ namespace Lorvino.Pitch.Utils.App
                     key.SetValue("URL Protocol", "");
                     using (var iconKey = key.CreateSubKey("DefaultIcon"))
                     {
-                        iconKey.SetValue("", $"\"{commandLine}\",0");
+                        iconKey.SetValue("", $"\"{executablePath}\",0");
                     }
                     using (var shellKey = key.CreateSubKey("shell"))
                     using (var openKey = shellKey.CreateSubKey("open"))
@@ -88,7 +88,7 @@ namespace Lorvino.Pitch.Utils.App
                     {
                         // Windows substitutes the full link for %1, and Parse later reads it back
                         // as the scheme argument.
-                        command.SetValue("", $"\"{commandLine}\" \"%1\"");
+                        command.SetValue("", $"\"{executablePath}\" \"%1\"");
                     }
                 }
             }

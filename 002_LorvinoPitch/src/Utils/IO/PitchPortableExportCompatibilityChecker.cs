@@ -45,8 +45,8 @@ namespace Lorvino.Pitch.Utils.IO
             
             try
             {
-                string lorvinoDescriptorPath = this.lorvinoStore.GetLorvinoXmlFilePath(lorvinoDescriptor.Lid);
-                CheckLorvinoXmlCompatibilityResult errorCode = await this.PerformCompatibilityCheckAsync(lorvinoDescriptorPath);
+                string lorvinoXmlFilePath = this.lorvinoStore.GetLorvinoXmlFilePath(lorvinoDescriptor.Lid);
+                CheckLorvinoXmlCompatibilityResult errorCode = await this.PerformCompatibilityCheckAsync(lorvinoXmlFilePath);
 
                 switch(errorCode)
                 {

@@ -126,11 +126,11 @@ namespace Lorvino.Pitch.Utils.IO
         {
             // Reads the cached file by the entity's FileName, but names the target after the URL's
             // last segment.
-            string localPdfMediaFilePath = Path.Combine(this.mediaStore.GetMediaLibraryPath(lid), mediaEntity.FileName);
+            string localSwfMediaFilePath = Path.Combine(this.mediaStore.GetMediaLibraryPath(lid), mediaEntity.FileName);
             string swfFileName =
                 mediaEntity.UnifiedUrl.GetLastUrlSegment();
             // Page graphics go in a "swf" subfolder of the package data folder.
-            this.CopyFile(localPdfMediaFilePath, Path.Combine(lorvinoDataFolder, "swf", swfFileName), stepper);
+            this.CopyFile(localSwfMediaFilePath, Path.Combine(lorvinoDataFolder, "swf", swfFileName), stepper);
         }
     }
 }

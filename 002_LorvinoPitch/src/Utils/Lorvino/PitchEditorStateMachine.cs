@@ -71,11 +71,11 @@ namespace Lorvino.Pitch.Utils.Lorvino
         /// </summary>
         public override Dictionary<EditorDisplayState, Func<OpenLorvinoArgs, Task<EditorDisplayState>>> CreateMappings()
         {
-            var d = base.CreateMappings();
+            var mappings = base.CreateMappings();
 
             // Template sync is paused before creating from a template. Creation is delayed only
             // when org templates are still pending and the app is online.
-            d[EditorDisplayState.TemplateDownloadAndLorvinoCreation] = async (args) =>
+            mappings[EditorDisplayState.TemplateDownloadAndLorvinoCreation] = async (args) =>
             {
                 bool shouldCreateDelayed = await StopBackgroundTemplateSyncOnLorvinoCreationAndScheduleContinuation(args);
                 if (shouldCreateDelayed)
@@ -89,7 +89,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 return baseScreen == EditorDisplayState.EditorLoading ? args.EditorViewModel.LorvinoLoadingDisplayState : baseScreen;
             };
 
-            d[EditorDisplayState.DelayedLorvinoCreation] = (args) =>
+            mappings[EditorDisplayState.DelayedLorvinoCreation] = (args) =>
             {
                 // Fire-and-forget, so the loading state returns at once while the dialog waits on
                 // the user.
@@ -99,7 +99,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
 
             // Queues a priority upload of the descriptor and moves straight to LorvinoCreation
             // without waiting for the upload to finish.
-            d[EditorDisplayState.UploadForCopy] = async (args) =>
+            mappings[EditorDisplayState.UploadForCopy] = async (args) =>
             {
                 var lorvinoDescriptor = args.LorvinoDescriptor;
                 var uploadCommand = uploadCommandFactory.Create(
@@ -111,7 +111,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 return await Task.FromResult(EditorDisplayState.LorvinoCreation);
             };
 
-            d[EditorDisplayState.SyncLorvinoError] = async (args) =>
+            mappings[EditorDisplayState.SyncLorvinoError] = async (args) =>
             {
                 LorvinoSyncFailureDialogResult dialogResult = await dialogDisplayer.ShowSyncLorvinoFailedAsync(args.EditorViewModel);
                 // Retry loops back to UploadForCopy. Any other choice drops the failure and shows
@@ -123,7 +123,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
 
             // The view model is cast with "as", so an editor that is not a PitchEditorViewModel
             // reaches the resolver as null.
-            d[EditorDisplayState.VersionConflictError] = async (args) =>
+            mappings[EditorDisplayState.VersionConflictError] = async (args) =>
             {
                 var strategy = 
                     await conflictResolver.ResolveConflictInEditorAsync(
@@ -145,7 +145,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                         throw new NotImplementedException($"{strategy} is not handled.");
                 }
             };
-            return d;
+            return mappings;
         }
 
         /// <summary>

@@ -48,14 +48,14 @@ namespace Lorvino.Pitch.Utils.Lorvino
         }
 
         /// <summary>
-        /// When fromMainMenu is true the trigger is recorded as the context menu, and when false as
+        /// When fromContextMenu is true the trigger is recorded as the context menu, and when false as
         /// the main menu.
         /// </summary>
-        private void LogClicked(LorvinoDescriptor lorvinoDescriptor, bool fromMainMenu)
+        private void LogClicked(LorvinoDescriptor lorvinoDescriptor, bool fromContextMenu)
         {
             structuredLogging
                 .CreateLogEntry(ActionLogFieldValues.Clicked, ObjectLogFieldValues.PrivacyIconPopup,
-                    fromMainMenu ? TriggerLogFieldValues.ContextMenu : TriggerLogFieldValues.MainMenuUser)
+                    fromContextMenu ? TriggerLogFieldValues.ContextMenu : TriggerLogFieldValues.MainMenuUser)
                 .WithDetailedLorvinoInfo(lorvinoDescriptor)
                 .WithLorvinoIds(lorvinoDescriptor)
                 .WithFeature(FeatureLogFieldValues.SharingPrivacy)

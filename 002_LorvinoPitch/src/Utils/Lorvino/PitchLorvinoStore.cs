@@ -145,7 +145,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
         public virtual async Task<PitchLorvinoCoeditSessionState> GetLorvinoCoeditSessionStateAsync(Lid lid)
         {
             var json = await robustFileManager.ReadTextExclusivelyAsync(
-                GetLorvinoCoeditSessionStateAsyncFilePath(lid));
+                GetLorvinoCoeditSessionStateFilePath(lid));
             // Returns null for a missing or empty file, as well as for whatever the read returns
             // when it fails.
             return string.IsNullOrEmpty(json)
@@ -153,7 +153,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 : serializationHelper.Deserialize<PitchLorvinoCoeditSessionState>(json);
         }
 
-        public virtual string GetLorvinoCoeditSessionStateAsyncFilePath(Lid lid)
+        public virtual string GetLorvinoCoeditSessionStateFilePath(Lid lid)
         {
             return Path.Combine(
                 userStoragePathProvider.GetLorvinoFilesRootPath(lid),
@@ -170,7 +170,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 return false;
             }
 
-            var path = GetLorvinoCoeditSessionStateAsyncFilePath(lid);
+            var path = GetLorvinoCoeditSessionStateFilePath(lid);
 
             return await robustFileManager.WriteTextFileExclusivelyAsync(path, json);
         }
@@ -191,7 +191,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
             {
                 // Some file manipulating software (such as antivirus) may hold the coedit session file open which causes read/write exceptions
                 // In that case we try to delete it and then save a new one
-                var path = GetLorvinoCoeditSessionStateAsyncFilePath(lid);
+                var path = GetLorvinoCoeditSessionStateFilePath(lid);
                 // Deleting first gives the retry a fresh file. The retry is made only once.
                 fileManager.DeleteFile(path);
 
@@ -208,7 +208,7 @@ namespace Lorvino.Pitch.Utils.Lorvino
                 var sessionState = await GetLorvinoCoeditSessionStateAsync(lid);
                 // Writes a default state only when nothing was read and the file truly does not
                 // exist, so an unreadable existing file is not replaced with defaults.
-                if (sessionState == null && !fileManager.FileExistsWithExceptions(GetLorvinoCoeditSessionStateAsyncFilePath(lid)))
+                if (sessionState == null && !fileManager.FileExistsWithExceptions(GetLorvinoCoeditSessionStateFilePath(lid)))
                 {
                     await SaveLorvinoCoeditSessionStateAsync(
                         lid,

@@ -225,12 +225,12 @@ namespace Lorvino.Pitch.Utils.Sync
         {
             LogCoordinator.SetCurrentStep(SyncStep.CoeditUploadStarted);
 
-            var localSyncInfo = await lorvinoStore.GetLorvinoCoeditSessionStateAsync(LorvinoDescriptor.Lid);
+            var localCoeditSessionState = await lorvinoStore.GetLorvinoCoeditSessionStateAsync(LorvinoDescriptor.Lid);
 
             // A null result from the coedit service is treated as cancellation or failure. The
             // stored SyncInfo is passed through as-is, and is null when no session state exists
             // yet.
-            var coeditUploadResult = await pitchCoeditService.UploadLorvinoXmlAsync(LorvinoDescriptor.Oid, State.LorvinoXml, localSyncInfo?.SyncInfo)
+            var coeditUploadResult = await pitchCoeditService.UploadLorvinoXmlAsync(LorvinoDescriptor.Oid, State.LorvinoXml, localCoeditSessionState?.SyncInfo)
                                      ?? throw ThrowsCancelledOrCreateSyncFailedException();
 
             State.IsCoeditMergeSucceded = coeditUploadResult.IsSuccessful;
@@ -241,7 +241,7 @@ namespace Lorvino.Pitch.Utils.Sync
             // ContainsLocalChanges == false ends the sync as NoSyncNeeded. A null session state
             // counts as having local changes. A failed merge with the flag false, or with
             // ForceDownloadLorvino set, goes on and saves the server's xml locally.
-            if (!State.IsCoeditMergeSucceded && !State.ForceDownloadLorvino && localSyncInfo?.ContainsLocalChanges != false)
+            if (!State.IsCoeditMergeSucceded && !State.ForceDownloadLorvino && localCoeditSessionState?.ContainsLocalChanges != false)
             {
                 throw new SyncProcessException(SyncResult.NoSyncNeeded);
             }
