@@ -64,7 +64,7 @@ namespace Lorvino.Pitch.Utils.App
                     dictionary["Top"] = point.Y;
                 }
 
-                windowManager.ShowWindow((object) presenterViewModel, null, dictionary);
+                windowManager.ShowWindow(presenterViewModel, null, dictionary);
             }
         }
 

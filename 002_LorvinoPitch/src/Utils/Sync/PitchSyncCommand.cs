@@ -185,8 +185,7 @@ namespace Lorvino.Pitch.Utils.Sync
 
         protected override async Task ReadLorvinoXml()
         {
-            var uploadState = State;
-            uploadState.LorvinoXml = await lorvinoStore.GetLorvinoXmlContent(LorvinoDescriptor.Lid);
+            State.LorvinoXml = await lorvinoStore.GetLorvinoXmlContent(LorvinoDescriptor.Lid);
             // The starting hash is taken from the descriptor, not computed from the xml just read.
             // It changes only if media properties are rewritten after upload.
             State.LorvinoXmlHash = LorvinoDescriptor.Hash;
