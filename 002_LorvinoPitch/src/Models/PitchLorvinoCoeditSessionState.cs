@@ -33,18 +33,18 @@ namespace Lorvino.Pitch.Models
         /// <summary>
         /// Copies the three fields into the editor's generated type; null maps to null.
         /// </summary>
-        public static explicit operator LocallyStoredSessionState(PitchLorvinoCoeditSessionState syncInfo)
+        public static explicit operator LocallyStoredSessionState(PitchLorvinoCoeditSessionState sessionState)
         {
-           if (syncInfo == null)
+           if (sessionState == null)
            {
                return null;
            }
 
            return new LocallyStoredSessionState
            {
-               contentHash = syncInfo.ContentHash,
-               syncInfo = syncInfo.SyncInfo,
-               containsLocalChanges = syncInfo.ContainsLocalChanges
+               contentHash = sessionState.ContentHash,
+               syncInfo = sessionState.SyncInfo,
+               containsLocalChanges = sessionState.ContainsLocalChanges
            };
         }
     }

@@ -90,8 +90,8 @@ namespace Lorvino.Pitch.Models.Menu
         {
             // The item goes before the first item with a greater Position, or at the end; items
             // with an equal Position keep their arrival order.
-            var positionBasedInsertIndex = menuItems.FirstOrDefault(menuItem => menuItem.Position > itemToInsert.Position);
-            var indexToInsert = positionBasedInsertIndex != null ? menuItems.IndexOf(positionBasedInsertIndex) : menuItems.Count;
+            var followingItem = menuItems.FirstOrDefault(menuItem => menuItem.Position > itemToInsert.Position);
+            var indexToInsert = followingItem != null ? menuItems.IndexOf(followingItem) : menuItems.Count;
 
             menuItems.Insert(indexToInsert, itemToInsert);
         }

@@ -124,9 +124,9 @@ namespace Lorvino.Pitch.Models.Menu
         {
             // Items with the same Id keep the first one taken, and position ties go to the
             // generated side.
-            var mergedMenus = MergeCollection(menu.MenuItems.ToList(), otherMenu.MenuItems.ToList(),
+            var mergedMenuItems = MergeCollection(menu.MenuItems.ToList(), otherMenu.MenuItems.ToList(),
                 (x, y) => x);
-            return new PitchMenu(menu.Id, menu.Header, menu.Position, mergedMenus);
+            return new PitchMenu(menu.Id, menu.Header, menu.Position, mergedMenuItems);
         }
 
         /// <summary>

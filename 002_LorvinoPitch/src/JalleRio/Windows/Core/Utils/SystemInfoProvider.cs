@@ -111,7 +111,7 @@ namespace JalleRio.Windows.Core.Utils
                 LorvinoStorageVolume = Path.GetPathRoot(userStoragePathProvider.LorvinoStorageRoot).Replace(@"\", @"");
                 if (LorvinoStorageVolume != null)
                 {
-                    var first = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk").Get()
+                    var storageDrive = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk").Get()
                         .OfType<ManagementObject>()
                         .Select(t => new
                         {
@@ -122,7 +122,7 @@ namespace JalleRio.Windows.Core.Utils
                         .SingleOrDefault(t => string.Equals(t.Name, LorvinoStorageVolume,
                                                   StringComparison.OrdinalIgnoreCase));
                     // Only free space is kept; TotalSize is computed but not stored.
-                    if (first != null) SpaceOnDriveAtLorvinoStoragePathInMB = first.FreeSpace;
+                    if (storageDrive != null) SpaceOnDriveAtLorvinoStoragePathInMB = storageDrive.FreeSpace;
                 }
             }
             catch
