@@ -177,9 +177,8 @@ namespace Lorvino.Pitch.Models.Menu
             if (!string.IsNullOrWhiteSpace(keyName) && Key.TryParse(keyName, true, out Key result))
             {
                 ShortcutKey = result;
-                var functionKeyEndsRange = (int)Key.F12;
                 // F1 through F12 get no modifier; every other parsed key gets Control.
-                var isFunctionKey = (int)result >= (int)Key.F1 && (int)result <= functionKeyEndsRange;
+                var isFunctionKey = result >= Key.F1 && result <= Key.F12;
                 ModifierKey = isFunctionKey
                     ? ModifierKeys.None
                     : ModifierKeys.Control;
