@@ -1,4 +1,4 @@
-// Namespaces (own and of the framework) that first-commit files import but take no type from. A
+// Namespaces (own and of the framework) that files import but take no type from. A
 // using directive of a namespace that does not exist does not compile, so they are declared here, empty.
 
 namespace Lorvino.Pitch.Interfaces.Platform { }                 // Utils/App/PitchAppBootstrapper.cs

@@ -5,7 +5,7 @@ namespace Lorvino.Pitch.Interfaces
     public interface IPresenterWindow : IChildWindow
     {
         /// <summary>
-        /// Moves this window to the screen that otherData window is not on.
+        /// Moves this window to the screen that the other window is not on.
         /// </summary>
         void SwitchScreen(IChildWindow otherWindow);
     }
