@@ -54,7 +54,7 @@ namespace Lorvino.Pitch.Views
             // set by that handler.
             var handler = new LorvinoCefContextMenuHandler(true);
 
-            var browser = new PitchCefWebBrowser(
+            return new PitchCefWebBrowser(
                 RequestHandler,
                 cefMessageProc,
                 diagnosticsLoggingHelper,
@@ -66,8 +66,6 @@ namespace Lorvino.Pitch.Views
                 Dock = DockStyle.Fill,
                 Padding = new Padding(0)
             };
-
-            return browser;
         }
 
         protected override void UpdateUploadedMediaEntityReference(JalleRio.Windows.Common.Models.UploadMediaEntity uploadedMediaEntity)

@@ -217,9 +217,8 @@ namespace Lorvino.Pitch.Utils.Cef
             // The name match ignores case, and the first public method found is used. Overloads
             // that share a name are not told apart, so which one is picked depends on the order of
             // GetMethods.
-            var methodInfo = serviceProvider.GetType().GetMethods()
+            return serviceProvider.GetType().GetMethods()
                 .FirstOrDefault(info => string.Equals(info.Name, methodName, StringComparison.OrdinalIgnoreCase));
-            return methodInfo;
         }
 
         private object[] GetParametersForInvocation(MethodInfo methodInfo, CefRequest cefRequest)
@@ -279,10 +278,8 @@ namespace Lorvino.Pitch.Utils.Cef
                 // Parameters with no value from the browser are kept only if they have a native
                 // default. ToDictionary throws on duplicate names, which the catch above turns
                 // into null.
-                var valueDictionary = parameters.Where(parameter => parameter.HasBoxfishSideValue || parameter.IsNativeMethodParameterWithDefaultValue)
+                return parameters.Where(parameter => parameter.HasBoxfishSideValue || parameter.IsNativeMethodParameterWithDefaultValue)
                     .ToDictionary(param => param.Name, param => param.NativeValue);
-
-                return valueDictionary;
             }
             catch
             {

@@ -61,9 +61,7 @@ namespace Lorvino.Pitch.Utils.Cef
         /// </summary>
         private CefRequestResponse LoadPresenterView()
         {
-            var contentText = fileManager.ReadTextFile(JsPresenterHtmlPath);
-            
-            return contentText.ToResponse();
+            return fileManager.ReadTextFile(JsPresenterHtmlPath).ToResponse();
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Lorvino.Pitch.Views.Utils
 
             // Compares command references, so a menu item with a new command instance counts as
             // changed even when its shortcut is the same.
-            return !this.keyBindingCommands.TryGetValue(hashCodeForKeyEvent, out var value) || (object)menuItem.Command != value;
+            return !this.keyBindingCommands.TryGetValue(hashCodeForKeyEvent, out var value) || menuItem.Command != value;
         }
 
         private void UpdateInputBindingsFromEditorDropDownItems(IEnumerable<EditorDropDownItem> menuItems)
@@ -74,7 +74,7 @@ namespace Lorvino.Pitch.Views.Utils
             var newInputBindingFromTopMenu = menuItems.Select(menuItem =>
             {
                 var keyGesture = new KeyGesture(menuItem.ShortcutKey.Value, menuItem.ModifierKey);
-                return new KeyBinding((ICommand)menuItem.Command, keyGesture);
+                return new KeyBinding(menuItem.Command, keyGesture);
             });
 
             // Both the collection and the map are cleared before refilling, so bindings for menu
