@@ -85,10 +85,10 @@ namespace Lorvino.Pitch.Views
                     FileName = kvp.Value.FileName
                 });
 
-            var jsonConvert = JsonConvert.SerializeObject(transformed);
+            var json = JsonConvert.SerializeObject(transformed);
             // The JSON is placed straight into the script as an object literal, so the page
             // receives an object, not a string.
-            ExecuteJavascript($"window['DesktopAPI'].updateMediaAssets({jsonConvert});");
+            ExecuteJavascript($"window['DesktopAPI'].updateMediaAssets({json});");
         }
 
         protected override void OnViewModelChanged(IPitchEditorViewModel editorViewModel)

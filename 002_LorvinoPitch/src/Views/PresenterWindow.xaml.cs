@@ -45,8 +45,8 @@ namespace Lorvino.Pitch.Views
             var targetBrowserContainerWindow = lorvinoWindow.Window;
             // Both states are saved before any change, as each window is made Normal before it is
             // moved.
-            var presenterWindowInCurrentScreenBeforeSwitch = this.WindowState;
-            var presenterWindowInTargetScreenBeforeSwitch = targetBrowserContainerWindow.WindowState;
+            var presenterWindowStateBeforeSwitch = this.WindowState;
+            var targetWindowStateBeforeSwitch = targetBrowserContainerWindow.WindowState;
 
             // Dispatcher processing is held off while the windows move, so no layout or input runs
             // with only one of them moved.
@@ -61,12 +61,12 @@ namespace Lorvino.Pitch.Views
                 this.WindowState = WindowState.Normal;
                 this.Top = targetBrowserContainerWindow.RestoreBounds.Top;
                 this.Left = targetBrowserContainerWindow.RestoreBounds.Left;
-                this.WindowState = presenterWindowInCurrentScreenBeforeSwitch;
+                this.WindowState = presenterWindowStateBeforeSwitch;
                 
                 targetBrowserContainerWindow.WindowState = WindowState.Normal;
                 targetBrowserContainerWindow.Top = currentScreenExpectedContainerWindowRestoreBound.Top;
                 targetBrowserContainerWindow.Left = currentScreenExpectedContainerWindowRestoreBound.Left;
-                targetBrowserContainerWindow.WindowState = presenterWindowInTargetScreenBeforeSwitch;
+                targetBrowserContainerWindow.WindowState = targetWindowStateBeforeSwitch;
             }
         }
     }

@@ -105,8 +105,8 @@ namespace Lorvino.Pitch.Utils.Cef
                         
                         // Reached when Path or Data is null. The response is still built from
                         // Data, so a missing path still returns the data, with status 500.
-                        CefRequestResponseDetails e = new CefRequestResponseDetails { StatusCode = HttpStatusCode.InternalServerError };
-                        return customFileResult.Data.ToResponse(e);
+                        CefRequestResponseDetails errorDetails = new CefRequestResponseDetails { StatusCode = HttpStatusCode.InternalServerError };
+                        return customFileResult.Data.ToResponse(errorDetails);
                     }),
                 new EditorServiceCallResultSerializer(type => type.IsPrimitive,
                     result =>

@@ -39,10 +39,10 @@ namespace Lorvino.Pitch.Utils.Cef
         
         public Generated.DropDownMenu[] ParseInitialMenus(string menusJson)
         {
-            var obj = JArray.Parse(menusJson);
+            var menus = JArray.Parse(menusJson);
 
             // Array entries that are not JSON objects are passed through untouched.
-            foreach (var jObject in obj.OfType<JObject>())
+            foreach (var jObject in menus.OfType<JObject>())
             {
                 UpdateText(jObject);
 
@@ -57,7 +57,7 @@ namespace Lorvino.Pitch.Utils.Cef
 
             // Localization edits the parsed tree in place, so the modified tree is serialized back
             // and then deserialized.
-            return serializationHelper.Deserialize<DropDownMenu[]>(obj.ToString());
+            return serializationHelper.Deserialize<DropDownMenu[]>(menus.ToString());
         }
     }
 }
