@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Core.Interfaces.Localization;
 
 namespace Lorvino.Pitch.Utils.Localization

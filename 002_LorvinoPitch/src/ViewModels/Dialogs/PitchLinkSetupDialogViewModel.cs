@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Logging.Interfaces;
 using Lorvino.Pitch.Interfaces;

@@ -2,7 +2,6 @@
 
 using System.Threading.Tasks;
 using Lorvino.Pitch.Interfaces;
-using Lorvino.Pitch.Interfaces.Lorvino;
 using Lorvino.Pitch.Utils.Cef.Generated;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 

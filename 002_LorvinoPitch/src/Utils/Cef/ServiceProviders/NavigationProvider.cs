@@ -3,7 +3,6 @@
 using System.Threading.Tasks;
 using Lorvino.Bluetooth.Base.Model.NavigationCommands;
 using Lorvino.Pitch.Interfaces;
-using Lorvino.Pitch.Interfaces.Lorvino;
 using Lorvino.Pitch.Utils.Cef.Generated;
 
 #endregion
