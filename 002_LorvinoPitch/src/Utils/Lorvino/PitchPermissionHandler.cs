@@ -19,12 +19,11 @@ namespace Lorvino.Pitch.Utils.Lorvino {
         }
 
         /// <summary>
-        /// Copy is allowed for editors or the owner. Move is allowed only for the owner. The base
-        /// copy checker is read but then replaced.
+        /// Copy is allowed for editors or the owner. Move is allowed only for the owner. Both
+        /// replace the base checkers.
         /// </summary>
         protected override Dictionary<LorvinoFeatureName, Func<LorvinoDescriptor, bool>> CreatePermissionCheckerDictionary() {
             var pDictionary = base.CreatePermissionCheckerDictionary();
-            pDictionary.TryGetValue(LorvinoFeatureName.Copy, out Func<LorvinoDescriptor, bool> copyFunc);
             pDictionary[LorvinoFeatureName.Copy] = lorvinoDescriptor =>
                 lorvinoDescriptor.CanEdit || IsOwner(lorvinoDescriptor);
             pDictionary[LorvinoFeatureName.Move] = IsOwner;

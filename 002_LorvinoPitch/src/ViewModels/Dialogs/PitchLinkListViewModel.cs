@@ -345,8 +345,6 @@ namespace Lorvino.Pitch.ViewModels.Dialogs
 
         private void RemoveSelectedLink(IPitchLinkDetailsViewModel link)
         {
-            int idx = Links.IndexOf(link);
-
             Links.Remove(link);
 
             NotifyOfPropertyChange(() => Links);
